@@ -1,0 +1,15 @@
+using NLog;
+
+namespace DravoLio.Managers
+{
+    /// <summary>
+    /// Has no members beyond its logger and an empty constructor.
+    /// </summary>
+    public class FooterManager
+    {
+        private static Logger _logger = LogManager.GetCurrentClassLogger();
+
+        public FooterManager()
+        { }
+    }
+}

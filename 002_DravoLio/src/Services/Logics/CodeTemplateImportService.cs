@@ -1,0 +1,14 @@
+using DravoLio.Managers;
+
+namespace DravoLio.Services.Logics
+{
+    /// <summary>
+    /// Holds no logic; it only supplies ICodeTemplateImportService.
+    /// </summary>
+    public class CodeTemplateImportService : ICodeTemplateImportService
+    {
+	public CodeTemplateImportService()
+        {
+        }
+    }
+}

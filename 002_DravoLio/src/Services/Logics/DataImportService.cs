@@ -1,0 +1,14 @@
+using DravoLio.Managers;
+
+namespace DravoLio.Services.Logics
+{
+    /// <summary>
+    /// Holds no logic; it only supplies IDataImportService.
+    /// </summary>
+    public class DataImportService : IDataImportService
+    {
+        public DataImportService() 
+        {
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using System;
+using System.Net;
+
+namespace DravoLio.Utilities.Helpers
+{
+    public class HttpWebHelper
+    {
+        private static NLog.Logger _logger = NLog.LogManager.GetCurrentClassLogger();
+        /// <summary>
+        /// Returns the response's status code. Any failure is logged and reported as BadRequest,
+        /// including error statuses that GetResponse raises as WebException.
+        /// </summary>
+        public static HttpStatusCode GetRequest(string url)
+        {
+            HttpStatusCode httpStatusCode = HttpStatusCode.BadRequest;
+            try
+            {
+                HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(url);
+                httpWebRequest.Method = "GET";
+                httpStatusCode = ((HttpWebResponse)httpWebRequest.GetResponse()).StatusCode;
+            }
+            catch (Exception e)
+            {
+                _logger.Error(e.Message);
+            }
+
+            return httpStatusCode;
+        }
+    }
+}

@@ -1,0 +1,72 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using DravoLio.Interface;
+using DravoLio.Managers.Navigation.Messages;
+using DravoLio.ViewModels;
+using DravoLio.Views.Pojo.Designer;
+using DravoLio.Managers.ProjectManagement;
+using DravoLio.Managers.Navigation;
+using DravoLio.Managers.ModelManagement;
+using DravoLio.IPC;
+using Telerik.Windows.Controls;
+using Telerik.Windows.Documents.Spreadsheet.Model;
+using DravoLio.Managers;
+using DravoLio.Managers.Navigation.Routing;
+using System.IO.Compression;
+using DravoLio.Managers.ModelManagement.ModelFiles;
+using NLog;
+using DravoLio.Services;
+using NGettext.Wpf;
+using Kveer.XmlRPC;
+
+namespace DravoLio.Views.CustomControl
+{
+    /// <summary>
+    /// A title paired with a command and its parameter, for a template that presents the title as a
+    /// clickable link.
+    /// </summary>
+    public class CustomTextBlock : Control
+    {
+        public static DependencyProperty TitleProperty;
+        public static DependencyProperty CommandProperty;
+        public static DependencyProperty CommandParameterProperty;
+
+        /// <summary>
+        /// Registers the properties without defaults, so Command and CommandParameter start as
+        /// null.
+        /// </summary>
+        static CustomTextBlock()
+        {
+            CustomTextBlock.TitleProperty = DependencyProperty.Register("Title", typeof(String), typeof(CustomTextBlock));
+            CustomTextBlock.CommandProperty = DependencyProperty.Register("Command", typeof(ICommand), typeof(CustomTextBlock));
+            CustomTextBlock.CommandParameterProperty= DependencyProperty.Register("CommandParameter", typeof(Object), typeof(CustomTextBlock));
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(CustomTextBlock), new FrameworkPropertyMetadata(typeof(CustomTextBlock)));
+        }
+
+        public string Title
+        {
+            get
+            {
+                return (string)GetValue(TitleProperty);
+            }
+            set
+            {
+                SetValue(TitleProperty, value);
+            }
+        }
+
+        public ICommand Command
+        {
+            get { return (ICommand)GetValue(CommandProperty); }
+            set { SetValue(CommandProperty, value); }
+        }
+
+        public Object CommandParameter
+        {
+            get { return (Object)GetValue(CommandParameterProperty); }
+            set { SetValue(CommandParameterProperty, value); }
+        }
+    }
+}
