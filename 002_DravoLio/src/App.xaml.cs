@@ -7,7 +7,6 @@ using NLog.Targets;
 using GalaSoft.MvvmLight.Threading;
 using CefSharp.Wpf;
 using CefSharp;
-using DravoLio.Utilities.Others;
 using DravoLio.Utilities.Commons;
 using DravoLio.Utilities.Helpers;
 using System.Windows;

@@ -18,7 +18,6 @@ using DravoLio.Utilities.Helpers;
 using CefSharp;
 using DravoLio.Managers;
 using NLog;
-using DravoLio.Utilities.Constants;
 
 namespace DravoLio
 {

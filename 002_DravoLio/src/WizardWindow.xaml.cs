@@ -1,5 +1,4 @@
 using System.Windows;
-using DravoLio.Utilities.Others;
 using DravoLio.Managers;
 using System.Management;
 using DravoLio.Utilities.Commons;

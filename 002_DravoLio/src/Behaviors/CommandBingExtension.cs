@@ -1,4 +1,5 @@
-using System.Windows;
+using System;
+using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Markup;
 
@@ -23,5 +24,13 @@ namespace DravoLio.Behaviors
         }
 
         public string CommandName { set; get; }
+
+        /// <summary>
+        /// Binds the target to the command of that name on its DataContext.
+        /// </summary>
+        public override object ProvideValue(IServiceProvider serviceProvider)
+        {
+            return new Binding(CommandName).ProvideValue(serviceProvider);
+        }
     }
 }

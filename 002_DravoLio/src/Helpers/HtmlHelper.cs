@@ -1,4 +1,3 @@
-using DravoLio.Behaviors.Validation;
 using DravoLio.Managers;
 using DravoLio.Utilities.Commons;
 using NLog;
@@ -13,7 +12,6 @@ using System.Xml.XPath;
 using HtmlAgilityPack;
 using System.Windows;
 using Telerik.Windows.Controls;
-using DravoLio.Services.ServiceModels;
 
 namespace DravoLio.Helpers
 {

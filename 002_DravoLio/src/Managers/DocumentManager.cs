@@ -330,7 +330,7 @@ namespace DravoLio.Managers
                     if (vm.DocType == documentType && vm.AbsoluteFilePath == filePath)
                     {
                         // Unfixed_Saved becomes Fixed_Saved. In the else branch the Unfixed_Saved
-                        // test can never be true, so only UnFix_And_UnSaved becomes Fixed_UnSaved.
+                        // test can never be true, so only Unfixed_Unsaved becomes Fixed_UnSaved.
                         // The break stops only the inner loop, and the method always returns
                         // false.
                         if (vm.DocumentState == DocumentViewModelBase.DocumentPaneState.Unfixed_Saved)
@@ -340,7 +340,7 @@ namespace DravoLio.Managers
                         else
                         {
                             if (vm.DocumentState == DocumentViewModelBase.DocumentPaneState.Unfixed_Saved ||
-                                vm.DocumentState == DocumentViewModelBase.DocumentPaneState.UnFix_And_UnSaved)
+                                vm.DocumentState == DocumentViewModelBase.DocumentPaneState.Unfixed_Unsaved)
                             {
                                 vm.DocumentState = DocumentViewModelBase.DocumentPaneState.Fixed_UnSaved;
                             }

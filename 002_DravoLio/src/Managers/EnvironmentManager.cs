@@ -34,6 +34,8 @@ namespace DravoLio.Managers
         public const string DRAVOLIO_FOLDER = "\\DravoLio-Studio\\";
         public const string DRAVOLIO_LOCAL_CONFIG_FILENAME = "dravolio-config.json";
         public const string DRAVOLIO_LOCAL_KEYMAP_FILENAME = "keymap.json";
+        public const string ChinaCultureName = "zh-CN";
+        public const string EnglishCultureName = "en-US";
         private const string DRAVOLIO_CONFIG_FILE = "Startup\\Config\\KeyMap.json";
         private const string DRAVOLIO_KEYMAP_FILE = "Startup\\Config\\DravoLioConfig.json";
 
@@ -438,7 +440,7 @@ namespace DravoLio.Managers
                 AlertWindow(Translation._("警告"), Translation._("当前版本的 DravoLio Studio 无法打开该项目文件，请安装最新版本。"));
                 return false;
             }
-            else if (CurrentEnvironmentMode == EnvironmentMode.Normal &&
+            else if (CurrentEnvironmentMode == EnvironmentMode.Global &&
                 projectVersion < ProjectVersion)
             {
                 //升级项目不提示

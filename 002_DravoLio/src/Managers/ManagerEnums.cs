@@ -17,6 +17,11 @@ namespace DravoLio.Managers
         /// </summary>
         [Description("项目")]
         Project,
+        /// <summary>
+        /// 未选择
+        /// </summary>
+        [Description("未选择")]
+        UnSelected,
     }
 
     /// <summary>

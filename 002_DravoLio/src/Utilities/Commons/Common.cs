@@ -317,6 +317,11 @@ namespace DravoLio.Utilities.Commons
         public static string OutputTempDirectory => AppDataLocalPath + "\\Temp\\DravoLio-Studio\\OutputTempFiles\\";
 
         /// <summary>
+        /// Gets module import temp directory of DravoLio application.
+        /// </summary>
+        public static string ModelImportTempDirectory => AppDataLocalPath + "\\Temp\\DravoLio-Studio\\ModelImportTempFiles\\";
+
+        /// <summary>
         /// Gets data import temp directory of DravoLio application.
         /// </summary>
         public static string DataImportTempDirectory =>
@@ -446,6 +451,11 @@ namespace DravoLio.Utilities.Commons
         {
             get => _pkEnabled;
             set => _pkEnabled = value;
+        }
+
+        public static bool NcaEnabled
+        {
+            get => _ncaEnabled;
         }
 
         public static bool BeEnabled

@@ -2,7 +2,6 @@ using DravoLio.ViewModels;
 using NGettext.Wpf;
 using System;
 using System.Windows.Data;
-using static DravoLio.Utilities.Constants;
 
 namespace DravoLio.Utilities.Converts
 {

@@ -1,5 +1,3 @@
-using DravoLio.Modules.DataTransform;
-using DravoLio.Properties;
 using DravoLio.Utilities.Helpers;
 using DravoLio.Views.Pojo;
 using System;
@@ -10,7 +8,6 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Controls;
 using System.Windows.Data;
-using static DravoLio.Utilities.Constants;
 using static DravoLio.Views.Pojo.FloatingPromptPojo;
 
 namespace DravoLio.Utilities.Converts

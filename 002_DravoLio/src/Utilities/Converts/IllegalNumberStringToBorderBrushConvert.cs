@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Media;
-using Telerik.Windows.Controls.VisualStudio2013Palette;
+using static Telerik.Windows.Controls.VisualStudio2013Palette;
 using DravoLio.Views.Pojo;
 using NGettext.Wpf;
 

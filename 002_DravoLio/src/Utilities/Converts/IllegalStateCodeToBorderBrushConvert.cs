@@ -6,7 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Media;
 using DravoLio.Views.Pojo;
-using Telerik.Windows.Controls.VisualStudio2013Palette;
+using static Telerik.Windows.Controls.VisualStudio2013Palette;
 using NGettext.Wpf;
 
 namespace DravoLio.Utilities.Converts

@@ -2,7 +2,6 @@ using DravoLio.Utilities.Helpers;
 using System;
 using System.Windows.Data;
 using System.Windows.Media;
-using static DravoLio.Utilities.Constants;
 
 namespace DravoLio.Utilities.Converts
 {

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Windows;
-using static DravoLio.Utilities.Constants;
 
 namespace DravoLio.Utilities.Converts
 {

@@ -2,7 +2,6 @@ using DravoLio.Views.Pojo.ProjectExplorer;
 using System;
 using System.Windows.Data;
 using System.Windows.Media;
-using static DravoLio.Utilities.Constants;
 
 namespace DravoLio.Utilities.Converts
 {

@@ -3,7 +3,7 @@ using System;
 using System.Globalization;
 using System.Windows.Data;
 using System.Windows.Media;
-using Telerik.Windows.Controls.VisualStudio2013Palette;
+using static Telerik.Windows.Controls.VisualStudio2013Palette;
 
 namespace DravoLio.Utilities.Converts
 {

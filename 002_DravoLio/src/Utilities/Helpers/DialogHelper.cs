@@ -1,4 +1,4 @@
-using DravoLio.Managers.EnvironmentManager;
+using static DravoLio.Managers.EnvironmentManager;
 using Microsoft.Win32;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using System;

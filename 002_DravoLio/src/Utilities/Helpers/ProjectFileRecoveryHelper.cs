@@ -1,5 +1,4 @@
 using DravoLio.Managers;
-using DravoLio.Managers.EnvironmentManager;
 using DravoLio.Utilities.Commons;
 using DravoLio.Views.Pojo.ProjectExplorer;
 using NGettext.Wpf;

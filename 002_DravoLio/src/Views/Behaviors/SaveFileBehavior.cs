@@ -8,7 +8,7 @@ namespace DravoLio.Views.Behaviors
         /// <summary>
         /// Attached property: every change of IsEnabled runs OnIsEnabledPropertyChanged.
         /// </summary>
-        public static readonly DependencyProperty IsEnabledProperty = DependencyProperty.RegisterAttached("IsEnabled", typeof(bool), typeof(WizardPageBehavior), new PropertyMetadata(OnIsEnabledPropertyChanged));
+        public static readonly DependencyProperty IsEnabledProperty = DependencyProperty.RegisterAttached("IsEnabled", typeof(bool), typeof(SaveFileBehavior), new PropertyMetadata(OnIsEnabledPropertyChanged));
         private readonly RadMenuItem _menuItem;
 
         public SaveFileBehavior(RadMenuItem menuItem)

@@ -2,24 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using DravoLio.Interface;
-using DravoLio.Managers.Navigation.Messages;
-using DravoLio.ViewModels;
-using DravoLio.Views.Pojo.Designer;
-using DravoLio.Managers.ProjectManagement;
-using DravoLio.Managers.Navigation;
-using DravoLio.Managers.ModelManagement;
-using DravoLio.IPC;
-using Telerik.Windows.Controls;
-using Telerik.Windows.Documents.Spreadsheet.Model;
-using DravoLio.Managers;
-using DravoLio.Managers.Navigation.Routing;
-using System.IO.Compression;
-using DravoLio.Managers.ModelManagement.ModelFiles;
-using NLog;
-using DravoLio.Services;
-using NGettext.Wpf;
-using Kveer.XmlRPC;
 
 namespace DravoLio.Views.CustomControl
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Telerik.Windows.Controls.GridView;
 using System.Windows.Controls;
-using Telerik.Windows.Controls.VisualStudio2013Palette;
+using static Telerik.Windows.Controls.VisualStudio2013Palette;
 using System.Windows.Media;
 using System.Windows;
 using System.ComponentModel;

@@ -1,9 +1,5 @@
-using DravoLio.Managers.Navigation;
-using DravoLio.Managers.ProjectManagement;
-using DravoLio.Services;
 using System.Windows;
 using System.Windows.Controls;
-using Telerik.Windows.Controls;
 
 namespace DravoLio.Views.Pojo.ProjectExplorer
 {

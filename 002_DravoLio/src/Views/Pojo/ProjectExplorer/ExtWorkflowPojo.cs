@@ -2,27 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using DravoLio.Interface;
-using DravoLio.Managers.Navigation.Messages;
 using DravoLio.ViewModels;
-using DravoLio.Views.Pojo.Designer;
-using DravoLio.Managers.ProjectManagement;
-using DravoLio.Managers.Navigation;
-using DravoLio.Managers.ModelManagement;
-using DravoLio.IPC;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Documents.Spreadsheet.Model;
 using DravoLio.Managers;
-using DravoLio.Managers.Navigation.Routing;
-using System.IO.Compression;
-using DravoLio.Managers.ModelManagement.ModelFiles;
-using NLog;
-using DravoLio.Services;
 using NGettext.Wpf;
-using Kveer.XmlRPC;
-using FileHelpers;
-using DravoLio.Models;
-using DravoLio.Views.Table;
 
 namespace DravoLio.Views.Pojo.ProjectExplorer
 {
