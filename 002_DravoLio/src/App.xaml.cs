@@ -195,7 +195,7 @@ namespace DravoLio
         /// </summary>
         private void OnPowerModeChanged(object sender, PowerModeChangedEventArgs e)
         {
-            HttpWebHelper.GetRequest(BackgroundServiceManager.GetUrl(e.Mode.ToString().ToLower()));
+            HttpWebHelper.GetRequest(BackgroundServiceManager.GetUrl("/" + e.Mode.ToString().ToLower()));
         }
     }
 }

@@ -172,10 +172,34 @@ namespace CefSharp
     }
 
     /// <summary>
-    /// Download handler slot of ChromiumWebBrowser. No member is declared: the code base's own
-    /// implementing class is not in the tree, so its signatures are unknown here.
+    /// Download handler slot of ChromiumWebBrowser. Without an engine no download starts here, so
+    /// nothing calls it.
     /// </summary>
     public interface IDownloadHandler
+    {
+        /// <summary>Before a download starts; the callback decides where it is saved.</summary>
+        void OnBeforeDownload(IWebBrowser chromiumWebBrowser, IBrowser browser, DownloadItem downloadItem, IBeforeDownloadCallback callback);
+
+        /// <summary>Progress, completion or cancellation of a download.</summary>
+        void OnDownloadUpdated(IWebBrowser chromiumWebBrowser, IBrowser browser, DownloadItem downloadItem, IDownloadItemCallback callback);
+    }
+
+    /// <summary>A download as the page offers it.</summary>
+    public sealed class DownloadItem
+    {
+        /// <summary>File name the page proposes for the download.</summary>
+        public string SuggestedFileName { get; set; }
+    }
+
+    public interface IBeforeDownloadCallback : IDisposable
+    {
+        bool IsDisposed { get; }
+
+        /// <summary>Goes on with the download to downloadPath, or lets the user choose when showDialog is true.</summary>
+        void Continue(string downloadPath, bool showDialog);
+    }
+
+    public interface IDownloadItemCallback
     {
     }
 }

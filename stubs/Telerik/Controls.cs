@@ -24,24 +24,147 @@ namespace Telerik.Windows.Controls
 
     public class RadComboBox : ComboBox
     {
+        protected override DependencyObject GetContainerForItemOverride() => new RadComboBoxItem();
+
+        protected override bool IsItemItsOwnContainerOverride(object item) => item is ComboBoxItem;
     }
 
+    public class RadComboBoxItem : ComboBoxItem
+    {
+    }
+
+    /// <summary>
+    /// List box; with a DragDropBehavior its items can be dragged (mouse) to reorder them or to
+    /// move them to another RadListBox, the behaviour deciding what happens.
+    /// </summary>
     public class RadListBox : ListBox
     {
+        private const string DragFormat = "Telerik.Windows.Controls.RadListBox.DraggedItems";
+        private Point? dragStart;
+        private Telerik.Windows.DragDrop.Behaviors.ListBoxDragDropBehavior dragDropBehavior;
+
         protected override DependencyObject GetContainerForItemOverride() => new RadListBoxItem();
 
         protected override bool IsItemItsOwnContainerOverride(object item) => item is ListBoxItem;
 
-        /// <summary>Behaviour that reorders items dropped within the list (see ListBoxDragDropBehavior).</summary>
-        public Telerik.Windows.DragDrop.Behaviors.ListBoxDragDropBehavior DragDropBehavior { get; set; }
+        public Telerik.Windows.DragDrop.Behaviors.ListBoxDragDropBehavior DragDropBehavior
+        {
+            get { return dragDropBehavior; }
+            set
+            {
+                dragDropBehavior = value;
+                AllowDrop = value != null;
+            }
+        }
+
+        private sealed class DragPayload
+        {
+            public RadListBox Source;
+            public Telerik.Windows.DragDrop.Behaviors.DragDropState State;
+        }
+
+        protected override void OnPreviewMouseLeftButtonDown(MouseButtonEventArgs e)
+        {
+            base.OnPreviewMouseLeftButtonDown(e);
+            dragStart = DragDropBehavior != null && ItemFrom(e.OriginalSource) != null ? e.GetPosition(this) : (Point?)null;
+        }
+
+        protected override void OnPreviewMouseMove(MouseEventArgs e)
+        {
+            base.OnPreviewMouseMove(e);
+            if (dragStart == null || e.LeftButton != MouseButtonState.Pressed) return;
+            var delta = e.GetPosition(this) - dragStart.Value;
+            if (Math.Abs(delta.X) < SystemParameters.MinimumHorizontalDragDistance && Math.Abs(delta.Y) < SystemParameters.MinimumVerticalDragDistance) return;
+            dragStart = null;
+            var items = SelectedItems.Cast<object>().ToList();
+            if (items.Count == 0) return;
+            var state = new Telerik.Windows.DragDrop.Behaviors.DragDropState { DraggedItems = items, SourceItemsSource = ItemsSource ?? Items };
+            if (!DragDropBehavior.CanStartDrag(state)) return;
+            var payload = new DragPayload { Source = this, State = state };
+            var effects = System.Windows.DragDrop.DoDragDrop(this, new DataObject(DragFormat, payload), DragDropEffects.Move);
+            if (effects == DragDropEffects.None) DragDropBehavior.DragDropCanceled(state);
+            else DragDropBehavior.DragDropCompleted(state);
+        }
+
+        private DragPayload PayloadFrom(DragEventArgs e) =>
+            DragDropBehavior != null && e.Data.GetDataPresent(DragFormat) ? e.Data.GetData(DragFormat) as DragPayload : null;
+
+        private Telerik.Windows.DragDrop.Behaviors.DragDropState TargetState(DragPayload payload, DragEventArgs e)
+        {
+            var state = payload.State;
+            state.TargetItemsSource = ItemsSource ?? Items;
+            state.IsSameControl = ReferenceEquals(payload.Source, this);
+            var target = ItemFrom(e.OriginalSource);
+            state.TargetItem = target?.DataContext;
+            state.InsertIndex = target == null ? Items.Count : ItemContainerGenerator.IndexFromContainer(target);
+            return state;
+        }
+
+        protected override void OnDragOver(DragEventArgs e)
+        {
+            base.OnDragOver(e);
+            var payload = PayloadFrom(e);
+            if (payload == null) return;
+            e.Effects = DragDropBehavior.CanDrop(TargetState(payload, e)) ? DragDropEffects.Move : DragDropEffects.None;
+            e.Handled = true;
+        }
+
+        protected override void OnDrop(DragEventArgs e)
+        {
+            base.OnDrop(e);
+            var payload = PayloadFrom(e);
+            if (payload == null) return;
+            var state = TargetState(payload, e);
+            if (DragDropBehavior.CanDrop(state))
+            {
+                DragDropBehavior.Drop(state);
+                e.Effects = DragDropEffects.Move;
+            }
+            else e.Effects = DragDropEffects.None;
+            e.Handled = true;
+        }
+
+        private ListBoxItem ItemFrom(object originalSource) =>
+            originalSource as ListBoxItem ?? (originalSource as DependencyObject)?.ParentOfType<ListBoxItem>();
     }
 
     public class RadListBoxItem : ListBoxItem
     {
     }
 
+    /// <summary>Menu item whose Click and SubmenuOpened/Closed events carry RadRoutedEventArgs.</summary>
     public class RadMenuItem : MenuItem
     {
+        protected override void OnClick()
+        {
+            if (IsCheckable) SetCurrentValue(IsCheckedProperty, !IsChecked);
+            if (!IsKeyboardFocusWithin) Focus();
+            // As with WPF's menu item, Click and the command run after the menu has rendered its close.
+            Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Render, new Action(() =>
+            {
+                RaiseEvent(new RadRoutedEventArgs(ClickEvent, this));
+                var command = Command;
+                if (command is RoutedCommand routed)
+                {
+                    var target = CommandTarget ?? this;
+                    if (routed.CanExecute(CommandParameter, target)) routed.Execute(CommandParameter, target);
+                }
+                else if (command != null && command.CanExecute(CommandParameter))
+                {
+                    command.Execute(CommandParameter);
+                }
+            }));
+        }
+
+        protected override void OnSubmenuOpened(RoutedEventArgs e)
+        {
+            base.OnSubmenuOpened(e is RadRoutedEventArgs ? e : new RadRoutedEventArgs(e.RoutedEvent, this));
+        }
+
+        protected override void OnSubmenuClosed(RoutedEventArgs e)
+        {
+            base.OnSubmenuClosed(e is RadRoutedEventArgs ? e : new RadRoutedEventArgs(e.RoutedEvent, this));
+        }
     }
 
     /// <summary>A separator line in a menu.</summary>
@@ -72,9 +195,86 @@ namespace Telerik.Windows.Controls
 
     public class RadTreeView : System.Windows.Controls.TreeView
     {
+        /// <summary>Raised (bubbling, OriginalSource = the item) when an item is clicked.</summary>
+        public static readonly RoutedEvent ItemClickEvent = EventManager.RegisterRoutedEvent(
+            "ItemClick", RoutingStrategy.Bubble, typeof(EventHandler<RadRoutedEventArgs>), typeof(RadTreeView));
+
+        /// <summary>Raised (bubbling, OriginalSource = the item) when an item is double-clicked.</summary>
+        public static readonly RoutedEvent ItemDoubleClickEvent = EventManager.RegisterRoutedEvent(
+            "ItemDoubleClick", RoutingStrategy.Bubble, typeof(EventHandler<RadRoutedEventArgs>), typeof(RadTreeView));
+
+        public event EventHandler<RadRoutedEventArgs> ItemClick
+        {
+            add { AddHandler(ItemClickEvent, value); }
+            remove { RemoveHandler(ItemClickEvent, value); }
+        }
+
+        public event EventHandler<RadRoutedEventArgs> ItemDoubleClick
+        {
+            add { AddHandler(ItemDoubleClickEvent, value); }
+            remove { RemoveHandler(ItemDoubleClickEvent, value); }
+        }
+
         protected override DependencyObject GetContainerForItemOverride() => new RadTreeViewItem();
 
         protected override bool IsItemItsOwnContainerOverride(object item) => item is TreeViewItem;
+
+        public static readonly new DependencyProperty SelectedItemProperty = DependencyProperty.Register(
+            "SelectedItem", typeof(object), typeof(RadTreeView),
+            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnSelectedItemPropertyChanged));
+
+        private bool syncingSelection;
+
+        /// <summary>The selected item; unlike WPF's TreeView it can be set (and bound two-way).</summary>
+        public new object SelectedItem
+        {
+            get { return GetValue(SelectedItemProperty); }
+            set { SetValue(SelectedItemProperty, value); }
+        }
+
+        protected override void OnSelectedItemChanged(RoutedPropertyChangedEventArgs<object> e)
+        {
+            base.OnSelectedItemChanged(e);
+            if (syncingSelection) return;
+            syncingSelection = true;
+            SetCurrentValue(SelectedItemProperty, base.SelectedItem);
+            syncingSelection = false;
+        }
+
+        private static void OnSelectedItemPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var tree = (RadTreeView)d;
+            if (tree.syncingSelection) return;
+            tree.syncingSelection = true;
+            try
+            {
+                if (e.NewValue == null)
+                {
+                    if (tree.ContainerFor(tree, base_SelectedItem(tree)) is TreeViewItem old) old.IsSelected = false;
+                }
+                else if (tree.ContainerFor(tree, e.NewValue) is TreeViewItem item)
+                {
+                    item.IsSelected = true;
+                }
+            }
+            finally
+            {
+                tree.syncingSelection = false;
+            }
+        }
+
+        private static object base_SelectedItem(System.Windows.Controls.TreeView tree) => tree.SelectedItem;
+
+        // Looks through the generated containers (depth first) for the item.
+        private TreeViewItem ContainerFor(ItemsControl parent, object item)
+        {
+            if (item == null) return null;
+            if (parent.ItemContainerGenerator.ContainerFromItem(item) is TreeViewItem direct) return direct;
+            foreach (var child in parent.Items)
+                if (parent.ItemContainerGenerator.ContainerFromItem(child) is TreeViewItem container && ContainerFor(container, item) is TreeViewItem found)
+                    return found;
+            return null;
+        }
 
         /// <summary>Expands every item (containers are generated level by level).</summary>
         public void ExpandAll()
@@ -106,7 +306,37 @@ namespace Telerik.Windows.Controls
 
         public bool IsInEditMode { get; set; }
 
+        // Only the item under the mouse reports the click (not its parent items).
+        protected override void OnMouseLeftButtonUp(MouseButtonEventArgs e)
+        {
+            base.OnMouseLeftButtonUp(e);
+            if (IsHeaderHit(e)) RaiseEvent(new RadRoutedEventArgs(RadTreeView.ItemClickEvent, this));
+        }
+
+        protected override void OnMouseDoubleClick(MouseButtonEventArgs e)
+        {
+            base.OnMouseDoubleClick(e);
+            if (e.ChangedButton == MouseButton.Left && IsHeaderHit(e))
+                RaiseEvent(new RadRoutedEventArgs(RadTreeView.ItemDoubleClickEvent, this));
+        }
+
+        private bool IsHeaderHit(MouseEventArgs e) =>
+            e.OriginalSource is DependencyObject source && ReferenceEquals(source as TreeViewItem ?? source.ParentOfType<TreeViewItem>(), this);
+
         public RadTreeView ParentTreeView => this.ParentOfType<RadTreeView>();
+
+        /// <summary>The item that holds this one (null for a root item).</summary>
+        public RadTreeViewItem ParentItem => ItemsControlFromItemContainer(this) as RadTreeViewItem;
+
+        public int Level
+        {
+            get
+            {
+                int level = 0;
+                for (var parent = ParentItem; parent != null; parent = parent.ParentItem) level++;
+                return level;
+            }
+        }
     }
 
     public class RadToolBar : ToolBar
@@ -429,6 +659,132 @@ namespace Telerik.Windows.Controls
         public int SelectedPageIndex { get; }
     }
 
+    /// <summary>
+    /// Runs Command when the named event of the element it is attached to (through
+    /// EventToCommandBehavior.EventBindings) is raised.
+    /// </summary>
+    public class EventBinding : Freezable
+    {
+        private Delegate handler;
+        private System.Reflection.EventInfo eventInfo;
+        private object target;
+
+        public static readonly DependencyProperty CommandProperty = DependencyProperty.Register(
+            "Command", typeof(ICommand), typeof(EventBinding), new PropertyMetadata(null));
+
+        public ICommand Command
+        {
+            get { return (ICommand)GetValue(CommandProperty); }
+            set { SetValue(CommandProperty, value); }
+        }
+
+        public static readonly DependencyProperty CommandParameterProperty = DependencyProperty.Register(
+            "CommandParameter", typeof(object), typeof(EventBinding), new PropertyMetadata(null));
+
+        public object CommandParameter
+        {
+            get { return GetValue(CommandParameterProperty); }
+            set { SetValue(CommandParameterProperty, value); }
+        }
+
+        public static readonly DependencyProperty EventNameProperty = DependencyProperty.Register(
+            "EventName", typeof(string), typeof(EventBinding), new PropertyMetadata(null));
+
+        public string EventName
+        {
+            get { return (string)GetValue(EventNameProperty); }
+            set { SetValue(EventNameProperty, value); }
+        }
+
+        public static readonly DependencyProperty PassEventArgsToCommandProperty = DependencyProperty.Register(
+            "PassEventArgsToCommand", typeof(bool), typeof(EventBinding), new PropertyMetadata(false));
+
+        /// <summary>When true (and CommandParameter is not set) the event arguments are the command parameter.</summary>
+        public bool PassEventArgsToCommand
+        {
+            get { return (bool)GetValue(PassEventArgsToCommandProperty); }
+            set { SetValue(PassEventArgsToCommandProperty, value); }
+        }
+
+        public bool RaiseOnHandledEvents { get; set; }
+
+        protected override Freezable CreateInstanceCore() => new EventBinding();
+
+        internal void Attach(object element)
+        {
+            Detach();
+            if (element == null || string.IsNullOrEmpty(EventName)) return;
+            eventInfo = element.GetType().GetEvent(EventName);
+            if (eventInfo == null) return;
+            var method = typeof(EventBinding).GetMethod(nameof(OnEvent), System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            handler = Delegate.CreateDelegate(eventInfo.EventHandlerType, this, method, false);
+            if (handler == null) return;
+            eventInfo.AddEventHandler(element, handler);
+            target = element;
+        }
+
+        internal void Detach()
+        {
+            if (target != null && eventInfo != null && handler != null) eventInfo.RemoveEventHandler(target, handler);
+            target = null;
+            eventInfo = null;
+            handler = null;
+        }
+
+        private void OnEvent(object sender, object args)
+        {
+            if (args is RoutedEventArgs routed && routed.Handled && !RaiseOnHandledEvents) return;
+            var command = Command;
+            if (command == null) return;
+            object parameter = CommandParameter ?? (PassEventArgsToCommand ? args : null);
+            if (command.CanExecute(parameter)) command.Execute(parameter);
+        }
+    }
+
+    public class EventBindingCollection : FreezableCollection<EventBinding>
+    {
+    }
+
+    /// <summary>Attached EventBindings: event-to-command bindings of an element.</summary>
+    public static class EventToCommandBehavior
+    {
+        public static readonly DependencyProperty EventBindingsProperty = DependencyProperty.RegisterAttached(
+            "EventBindingsInternal", typeof(EventBindingCollection), typeof(EventToCommandBehavior),
+            new PropertyMetadata(null, OnEventBindingsChanged));
+
+        /// <summary>The bindings of an element (created on first use).</summary>
+        public static EventBindingCollection GetEventBindings(DependencyObject element)
+        {
+            var bindings = (EventBindingCollection)element.GetValue(EventBindingsProperty);
+            if (bindings == null)
+            {
+                bindings = new EventBindingCollection();
+                element.SetValue(EventBindingsProperty, bindings);
+            }
+            return bindings;
+        }
+
+        public static void SetEventBindings(DependencyObject element, EventBindingCollection value)
+        {
+            element.SetValue(EventBindingsProperty, value);
+        }
+
+        private static void OnEventBindingsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            if (e.OldValue is EventBindingCollection oldBindings)
+                foreach (var binding in oldBindings) binding.Detach();
+            if (e.NewValue is EventBindingCollection newBindings)
+            {
+                foreach (var binding in newBindings) binding.Attach(d);
+                ((INotifyCollectionChanged)newBindings).CollectionChanged += (s, args) =>
+                {
+                    if (args.OldItems != null) foreach (EventBinding binding in args.OldItems) binding.Detach();
+                    if (args.NewItems != null) foreach (EventBinding binding in args.NewItems) binding.Attach(d);
+                };
+            }
+        }
+    }
+
     /// <summary>ICommand running an action (with optional can-execute predicate).</summary>
     public class DelegateCommand : ICommand
     {
@@ -495,7 +851,8 @@ namespace Telerik.Windows.DragDrop.Behaviors
 
         public virtual bool CanStartDrag(DragDropState state) => state.DraggedItems.Count > 0;
 
-        public virtual bool CanDrop(DragDropState state) => state.TargetItemsSource is IList list && !list.IsReadOnly && !list.IsFixedSize;
+        public virtual bool CanDrop(DragDropState state) =>
+            state.TargetItemsSource is IList list && !list.IsReadOnly && !list.IsFixedSize && (AllowReorder || !state.IsSameControl);
 
         public virtual void Drop(DragDropState state)
         {

@@ -137,15 +137,29 @@ namespace Telerik.Windows.Controls
 
         private DockingPanesFactory Factory => DockingPanesFactory ?? (DockingPanesFactory = new DockingPanesFactory());
 
+        // Panes are placed once the control is initialised (after XAML has set DocumentHost and
+        // DockingPanesFactory), and from then on as the source collection changes.
         private static void OnPanesSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var docking = (RadDocking)d;
             if (e.OldValue is INotifyCollectionChanged oldIncc) oldIncc.CollectionChanged -= docking.OnPanesSourceCollectionChanged;
+            if (e.NewValue is INotifyCollectionChanged newIncc) newIncc.CollectionChanged += docking.OnPanesSourceCollectionChanged;
+            if (!docking.IsInitialized) return;
             if (e.OldValue is IEnumerable oldItems)
                 foreach (var pane in oldItems.OfType<RadPane>().ToList()) docking.Factory.RemovePaneInternal(pane);
-            if (e.NewValue is IEnumerable newItems)
-                foreach (var item in newItems.Cast<object>().ToList()) docking.AddFromSource(item);
-            if (e.NewValue is INotifyCollectionChanged newIncc) newIncc.CollectionChanged += docking.OnPanesSourceCollectionChanged;
+            docking.AddAllFromSource();
+        }
+
+        protected override void OnInitialized(EventArgs e)
+        {
+            base.OnInitialized(e);
+            AddAllFromSource();
+        }
+
+        private void AddAllFromSource()
+        {
+            if (PanesSource == null) return;
+            foreach (var item in PanesSource.Cast<object>().ToList()) AddFromSource(item);
         }
 
         private void AddFromSource(object item)
@@ -157,6 +171,7 @@ namespace Telerik.Windows.Controls
 
         private void OnPanesSourceCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
+            if (!IsInitialized) return;
             if (e.OldItems != null)
                 foreach (var pane in e.OldItems.OfType<RadPane>()) Factory.RemovePaneInternal(pane);
             if (e.NewItems != null)
@@ -191,13 +206,29 @@ namespace Telerik.Windows.Controls
         /// <summary>Closes a pane: PreviewClose may cancel (Handled), then the pane is removed and Close is raised.</summary>
         internal void ClosePane(RadPane pane)
         {
+            if (!RequestClose(pane)) return;
+            pane.IsHidden = true;
+            Factory.RemovePaneInternal(pane);
+        }
+
+        /// <summary>Raises PreviewClose (false when cancelled) and then Close.</summary>
+        internal bool RequestClose(RadPane pane)
+        {
             var panes = new[] { pane };
             var preview = new StateChangeEventArgs(panes) { Source = this };
             PreviewClose?.Invoke(this, preview);
-            if (preview.Handled) return;
-            pane.IsHidden = true;
-            Factory.RemovePaneInternal(pane);
+            if (preview.Handled) return false;
             Close?.Invoke(this, new StateChangeEventArgs(panes) { Source = this });
+            return true;
+        }
+
+        /// <summary>Raised when a floating pane gets its ToolWindow.</summary>
+        public event EventHandler<HostWindowCreatedEventArgs> ToolWindowCreated;
+
+        internal void RaiseToolWindowCreated(ToolWindow window)
+        {
+            ToolWindowCreated?.Invoke(this, new HostWindowCreatedEventArgs(window) { Source = this });
+            RaiseElementCreated(this, window);
         }
 
         internal void RaiseElementCreated(DependencyObject source, DependencyObject created)
@@ -390,26 +421,94 @@ namespace Telerik.Windows.Controls
 
         public RadPaneGroup PaneGroup => ItemsControl.ItemsControlFromItemContainer(this) as RadPaneGroup ?? Parent as RadPaneGroup;
 
-        /// <summary>Marks the pane as floating (its place in the layout is kept).</summary>
+        private RadDocking floatingOwner;
+        private RadPaneGroup dockedGroup;
+        private int dockedIndex;
+        private ToolWindow toolWindow;
+
+        /// <summary>
+        /// Moves the pane into a ToolWindow placed at RadDocking.FloatingLocation with
+        /// RadDocking.FloatingSize. Closing that window closes the pane (RadDocking.PreviewClose/Close).
+        /// </summary>
         public void MakeFloatingDockable()
         {
-            IsFloating = true;
-            IsDockable = true;
-            this.ParentOfType<RadDocking>()?.OnPaneStateChanged(this);
+            MakeFloating(true);
         }
 
         public void MakeFloatingOnly()
         {
-            IsFloating = true;
-            IsDockable = false;
-            this.ParentOfType<RadDocking>()?.OnPaneStateChanged(this);
+            MakeFloating(false);
         }
 
+        private void MakeFloating(bool dockable)
+        {
+            IsDockable = dockable;
+            if (IsFloating) return;
+            var docking = this.ParentOfType<RadDocking>();
+            dockedGroup = PaneGroup;
+            dockedIndex = dockedGroup?.Items.IndexOf(this) ?? -1;
+            dockedGroup?.Items.Remove(this);
+
+            var group = new RadPaneGroup();
+            group.Items.Add(this);
+            var container = new RadSplitContainer();
+            container.Items.Add(group);
+            var size = RadDocking.GetFloatingSize(this);
+            var location = RadDocking.GetFloatingLocation(this);
+            toolWindow = new ToolWindow
+            {
+                Content = container,
+                Title = Title?.ToString() ?? Header?.ToString() ?? string.Empty,
+                Width = size.Width,
+                Height = size.Height,
+                Owner = docking == null ? null : Window.GetWindow(docking),
+            };
+            if (!double.IsNaN(location.X) && !double.IsNaN(location.Y))
+            {
+                toolWindow.WindowStartupLocation = WindowStartupLocation.Manual;
+                toolWindow.Left = location.X;
+                toolWindow.Top = location.Y;
+            }
+            toolWindow.Closing += OnToolWindowClosing;
+            floatingOwner = docking;
+            IsFloating = true;
+            docking?.RaiseElementCreated(docking, group);
+            docking?.RaiseToolWindowCreated(toolWindow);
+            toolWindow.Show();
+            docking?.OnPaneStateChanged(this);
+        }
+
+        private void OnToolWindowClosing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            if (!IsFloating) return;
+            if (floatingOwner != null && !floatingOwner.RequestClose(this))
+            {
+                e.Cancel = true;
+                return;
+            }
+            LeaveToolWindow();
+            IsHidden = true;
+        }
+
+        private void LeaveToolWindow()
+        {
+            PaneGroup?.Items.Remove(this);
+            IsFloating = false;
+            if (toolWindow != null) toolWindow.Closing -= OnToolWindowClosing;
+            toolWindow = null;
+        }
+
+        /// <summary>Puts a floating pane back into the group it came from.</summary>
         public void MakeDockable()
         {
-            IsFloating = false;
             IsDockable = true;
-            this.ParentOfType<RadDocking>()?.OnPaneStateChanged(this);
+            if (!IsFloating) return;
+            var window = toolWindow;
+            LeaveToolWindow();
+            window?.Close();
+            if (dockedGroup != null)
+                dockedGroup.Items.Insert(Math.Max(0, Math.Min(dockedIndex, dockedGroup.Items.Count)), this);
+            floatingOwner?.OnPaneStateChanged(this);
         }
 
         /// <summary>Removes the pane from its group (through RadDocking when it has one).</summary>
@@ -489,6 +588,16 @@ namespace Telerik.Windows.Controls.Docking
 
         public DependencyObject AffectedElement { get; }
         public string AffectedElementSerializationTag { get; }
+    }
+
+    /// <summary>The window that hosts floating panes.</summary>
+    public class ToolWindow : WindowBase
+    {
+        public ToolWindow()
+        {
+            ShowInTaskbar = false;
+            WindowStyle = WindowStyle.ToolWindow;
+        }
     }
 
     public class PreviewCloseWindowEventArgs : RadRoutedEventArgs

@@ -1,26 +1,9 @@
-namespace Telerik.Windows { internal class NsMarker { } }
-namespace Telerik.Windows.Controls { internal class NsMarker { } }
-namespace Telerik.Windows.Controls.Docking { internal class NsMarker { } }
-namespace Telerik.Windows.Controls.GridView { internal class NsMarker { } }
-namespace Telerik.Windows.Controls.FileDialogs { internal class NsMarker { } }
-namespace Telerik.Windows.Controls.Spreadsheet { internal class NsMarker { } }
-namespace Telerik.Windows.Controls.Spreadsheet.Worksheets { internal class NsMarker { } }
-namespace Telerik.Windows.Controls.Spreadsheet.Dialogs { internal class NsMarker { } }
-namespace Telerik.Windows.Controls.Navigation { internal class NsMarker { } }
-namespace Telerik.Windows.Controls.Wizard { internal class NsMarker { } }
-namespace Telerik.Windows.Controls.TreeView { internal class NsMarker { } }
-namespace Telerik.Windows.Controls.TabControl { internal class NsMarker { } }
-namespace Telerik.Windows.Controls.Primitives { internal class NsMarker { } }
-namespace Telerik.Windows.Data { internal class NsMarker { } }
-namespace Telerik.Windows.DragDrop.Behaviors { internal class NsMarker { } }
-namespace Telerik.Windows.Documents.Spreadsheet.Model { internal class NsMarker { } }
-namespace Telerik.Windows.Documents.Spreadsheet.Model.Protection { internal class NsMarker { } }
-namespace Telerik.Windows.Documents.Spreadsheet.Model.Events { internal class NsMarker { } }
-namespace Telerik.Windows.Documents.Spreadsheet.Model.Drawing { internal class NsMarker { } }
-namespace Telerik.Windows.Documents.Spreadsheet.Model.DataValidation { internal class NsMarker { } }
-namespace Telerik.Windows.Documents.Spreadsheet.FormatProviders { internal class NsMarker { } }
-namespace Telerik.Windows.Documents.Spreadsheet.FormatProviders.TextBased.Csv { internal class NsMarker { } }
-namespace Telerik.Windows.Documents.Spreadsheet.FormatProviders.TextBased.Txt { internal class NsMarker { } }
-namespace Telerik.Windows.Documents.Spreadsheet.FormatProviders.OpenXml.Xlsx { internal class NsMarker { } }
-namespace Telerik.Windows.Documents.Spreadsheet.Utilities { internal class NsMarker { } }
-namespace Telerik.Windows.Documents.Spreadsheet.PropertySystem { internal class NsMarker { } }
+// Stands in here for Telerik UI for WPF; written for this code base, not the maker's code.
+// Namespaces that the callers import (using directives) without using any type from them;
+// each needs one type so that the using directives resolve.
+namespace Telerik.Windows.Controls.Navigation { internal static class NamespaceMarker { } }
+namespace Telerik.Windows.Controls.TreeView { internal static class NamespaceMarker { } }
+namespace Telerik.Windows.Controls.Primitives { internal static class NamespaceMarker { } }
+namespace Telerik.Windows.Controls.Spreadsheet.Dialogs { internal static class NamespaceMarker { } }
+namespace Telerik.Windows.Documents.Spreadsheet.Model.Events { internal static class NamespaceMarker { } }
+namespace Telerik.Windows.Documents.Spreadsheet.Model.Drawing { internal static class NamespaceMarker { } }

@@ -1,5 +1,4 @@
 using CookComputing.XmlRpc;
-using DravoLio.ViewModels;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 

@@ -1,5 +1,4 @@
 using CookComputing.XmlRpc;
-using DravoLio.ViewModels;
 using Newtonsoft.Json.Linq;
 
 namespace DravoLio.Services

@@ -2,7 +2,6 @@ using CookComputing.XmlRpc;
 using Newtonsoft.Json.Linq;
 using System.Collections.ObjectModel;
 using System.Data;
-using DravoLio.Views;
 using DravoLio.ViewModels;
 
 namespace DravoLio.Services

@@ -1,5 +1,4 @@
 using DravoLio.ViewModels;
-using DravoLio.Views.Pojo.ProjectExplorer;
 using System.Collections.ObjectModel;
 using Newtonsoft.Json.Linq;
 using DravoLio.Views;

@@ -1,6 +1,4 @@
 using CookComputing.XmlRpc;
-using DravoLio.ViewModels;
-using DravoLio.Views.Pojo.ProjectExplorer;
 using Newtonsoft.Json.Linq;
 
 namespace DravoLio.Services

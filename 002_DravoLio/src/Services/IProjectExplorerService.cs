@@ -1,5 +1,4 @@
 using CookComputing.XmlRpc;
-using DravoLio.Managers.Services;
 using DravoLio.Views.Pojo.ProjectExplorer;
 using System.Xml.Linq;
 

@@ -1,14 +1,5 @@
 using System.Collections.Generic;
-using System.Windows;
-using Kveer.XmlRPC;
-using DravoLio.Managers;
-using DravoLio.Utilities;
-using DravoLio.Utilities.Helpers;
-using DravoLio.ViewModels;
-using DravoLio.ViewModels.HelpCenter;
 using DravoLio.Views.Pojo;
-using Newtonsoft.Json;
-using NLog;
 
 namespace DravoLio.Services
 {

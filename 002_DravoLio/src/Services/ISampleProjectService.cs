@@ -1,19 +1,5 @@
 using System.Collections.ObjectModel;
-using System.Net.NetworkInformation;
-using System.Web;
-using System.Windows.Interactivity;
-using GalaSoft.MvvmLight;
-using Kveer.XmlRPC;
-using Kveer.XmlRPC.Server;
-using DravoLio.Common.Resource;
-using DravoLio.Managers;
 using DravoLio.Views.Pojo;
-using DravoLio.Views.Pojo.ProjectExplorer;
-using DravoLio.Views.Pojo.Tree;
-using DravoLio.Views.Pojo.WorkflowTree;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
-using NLog;
 
 namespace DravoLio.Services
 {

@@ -1,9 +1,3 @@
-using System.Web;
-using GalaSoft.MvvmLight;
-using DravoLio.Common.Resource;
-using DravoLio.Managers;
-using NLog;
-
 namespace DravoLio.Services
 {
     /// <summary>

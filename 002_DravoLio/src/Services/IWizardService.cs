@@ -1,15 +1,6 @@
 using System.Collections.ObjectModel;
-using System.Windows;
-using Kveer.XmlRPC;
-using DravoLio.Common.Resource;
 using DravoLio.Managers;
-using DravoLio.Models;
-using DravoLio.Utilities.Cataline;
 using DravoLio.Views.Pojo;
-using DravoLio.Views.Pojo.ProjectExplorer;
-using DravoLio.Views.Pojo.Tree;
-using NLog;
-using Telerik.Windows.Controls;
 
 
 namespace DravoLio.Services

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using CefSharp;
 using CefSharp.Wpf;
-using CustomResources = DravoLio.Startup.Localization.Languages.Analysis_CommonDocs.Resources;
 using GalaSoft.MvvmLight.Command;
 
 using DravoLio.Utilities.Commons;
@@ -12,7 +11,6 @@ using DravoLio.Managers;
 using DravoLio.Utilities.Helpers;
 using DravoLio.Utilities.Exceptions;
 using DravoLio.Utilities.Handlers;
-using DravoLio.Utilities.Handlers.XmlRpcHandler;
 using NLog;
 using DravoLio.ViewModels;
 using System.Collections;

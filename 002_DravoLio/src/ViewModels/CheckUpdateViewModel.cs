@@ -1,10 +1,7 @@
-using EFInit.InformationModule;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
-using DravoLio.Extensions;
 using DravoLio.Managers;
 using DravoLio.Utilities.Helpers;
-using NonInfringement.Tools;
 using Telerik.Windows.Controls;
 using System;
 using System.Collections.Generic;

@@ -13,14 +13,11 @@ using System.Globalization;
 
 using DravoLio.Services;
 using DravoLio.Models;
-using DravoLio.Pojo;
-using DravoLio.Utilities.Managers;
 using DravoLio.Utilities.Helpers;
 using DravoLio.Startup.Localization;
 using DravoLio.Managers;
 using DravoLio.Startup.Localization.Languages.CodeEditor;
 using DravoLio.Startup.Localization.Languages.Common;
-using DravoLio.ViewModels.DragDock.Service;
 using DravoLio.Properties;
 using DravoLio.Views;
 using DravoLio.Views.Pojo;
@@ -31,6 +28,7 @@ using GalaSoft.MvvmLight.Messaging;
 using CefSharp;
 using CefSharp.Wpf;
 
+using Telerik.Windows;
 using Telerik.Windows.Controls;
 using System.Threading;
 
@@ -199,9 +197,9 @@ namespace DravoLio.ViewModels
         {
             get
             {
-                // A tab with no name gets "Untitled-" plus the current Editor.MaxTabIndex, for
+                // A tab with no name gets "Untitled-" plus the current Input.MaxTabIndex, for
                 // example "Untitled-3". The name is fixed the first time it is read.
-                if (String.IsNullOrEmpty(_currentFileName)) { _currentFileName = "Untitled-" + Editor.MaxTabIndex; }
+                if (String.IsNullOrEmpty(_currentFileName)) { _currentFileName = "Untitled-" + Input.MaxTabIndex; }
                 return _currentFileName;
             }
             set
@@ -910,7 +908,7 @@ namespace DravoLio.ViewModels
 
             Messenger.Default.Send<NotificationMessage<string>>(new NotificationMessage<string>(this, command, "WfnExecute"));
 
-            Messenger.Default.Send<NotificationMessage<string>>(new NotificationMessage<string>(this, ViewModelLocator.CurrrentTheme.ToString(), "RefreshLstPane"));
+            Messenger.Default.Send<NotificationMessage<string>>(new NotificationMessage<string>(this, EnvironmentManager.DravolioEnvironment.CurrrentTheme.ToString(), "RefreshLstPane"));
 
             // Output plots area
             if (this.CheckedPlotFlag)

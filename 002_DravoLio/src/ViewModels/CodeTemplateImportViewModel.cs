@@ -6,7 +6,6 @@ using CommonServiceLocator;
 using DravoLio.Services;
 using DravoLio.Utilities.Commons;
 using DravoLio.Utilities.Helpers;
-using DravoLio.Utilities.Managers;
 using DravoLio.Views.Pojo;
 using DravoLio.Views.Pojo.ProjectExplorer;
 using System;

@@ -1,12 +1,6 @@
 using DravoLio.Managers;
-using DravoLio.Managers.Cef;
-using DravoLio.ModelDependency;
-using DravoLio.Utilities.Constants;
-using DravoLio.Utilities.Conversion;
 using DravoLio.Utilities.Helpers;
-using DravoLio.Utilities.Toolkits;
 using DravoLio.Views;
-using DravoLio.Views.Consts;
 using Microsoft.Win32;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using NLog;
@@ -24,7 +18,6 @@ using Telerik.Windows.Controls.Spreadsheet.Worksheets;
 using CefSharp.Wpf;
 using GalaSoft.MvvmLight.Command;
 using Telerik.Windows.Controls.Navigation;
-using DravoLio.Views.Dialogs;
 
 namespace DravoLio.ViewModels
 {

@@ -1,7 +1,6 @@
 using FileHelpers;
 using GalaSoft.MvvmLight.Command;
 using DravoLio.Utilities.Helpers;
-using DravoLio.ViewModels.OdataContext;
 using NLog;
 using System;
 using System.Collections.Generic;
@@ -341,7 +340,7 @@ namespace DravoLio.ViewModels
         {
             if (_gridView == null)
                 return;
-            ((RadGridViewCommands.Copy as RoutedUICommand).Execute(null, _gridView));
+            (RadGridViewCommands.Copy as RoutedUICommand).Execute(null, _gridView);
         }
 
         /// <summary>
@@ -352,7 +351,7 @@ namespace DravoLio.ViewModels
         {
             if (_gridView == null)
                 return;
-            ((RadGridViewCommands.Copy as RoutedUICommand).Execute(null, _gridView));
+            (RadGridViewCommands.Copy as RoutedUICommand).Execute(null, _gridView);
             // Flag 0 is key down and flag 2 is key up, so one full key press is sent.
             keybd_event(VkDelete, 0, 0, 0);
             keybd_event(VkDelete, 0, 2, 0);
@@ -370,7 +369,7 @@ namespace DravoLio.ViewModels
         {
             if (_gridView == null)
                 return;
-            ((RadGridViewCommands.Paste as RoutedUICommand).Execute(null, _gridView));
+            (RadGridViewCommands.Paste as RoutedUICommand).Execute(null, _gridView);
         }
     }
 }

@@ -5,7 +5,6 @@ using DravoLio.Managers;
 using DravoLio.Services;
 using DravoLio.Utilities.Commons;
 using DravoLio.Utilities.Handlers;
-using DravoLio.Utilities.Handlers.XmlRpcHandler;
 using DravoLio.Utilities.Helpers;
 using DravoLio.Views.Pojo;
 using Microsoft.Win32;
@@ -128,10 +127,8 @@ namespace DravoLio.ViewModels
             _dataId = dataId; 
             _includeUnitRow = false;
             _unitRow = 1;
-            // These names end in a space, so they do not match the IncludeUnitRow and UnitRow
-            // properties, and bindings on those properties are not refreshed by these calls.
-            OnPropertyChanged("IncludeUnitRow ");
-            OnPropertyChanged("UnitRow ");
+            OnPropertyChanged("IncludeUnitRow");
+            OnPropertyChanged("UnitRow");
 
             try
             {

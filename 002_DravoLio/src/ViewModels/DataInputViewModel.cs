@@ -6,8 +6,6 @@ using GalaSoft.MvvmLight.Threading;
 using HtmlAgilityPack;
 using DravoLio.Managers;
 using DravoLio.Models.Persistent;
-using DravoLio.Models.Persistent.ServerObject;
-using DravoLio.Models.XmlRpc;
 using DravoLio.Utilities.Helpers;
 using DravoLio.Views;
 using DravoLio.Views.Pojo;
@@ -128,7 +126,7 @@ namespace DravoLio.ViewModels
                 {
                     // A missing name is filled in lazily from the editor's tab counter and then
                     // kept. Later reads return the same name even if MaxTabIndex changes.
-                    _currentFileName = "Untitled-" + Editor.MaxTabIndex;
+                    _currentFileName = "Untitled-" + Input.MaxTabIndex;
                 }
                 return _currentFileName;
             }

@@ -507,5 +507,51 @@ namespace DravoLio.ViewModels
             sampleProjectDialogWindow.WindowHeight = 780;
             OpenWindow(sampleProjectDialogWindow);
         }
+
+        /// <summary>
+        /// Address of the editor page that the control-stream editor loads.
+        /// </summary>
+        public string GetCtlAddress()
+        {
+            return AppDomain.CurrentDomain.BaseDirectory + "Views/Web/Editor/index.html";
+        }
+
+        /// <summary>
+        /// Address of the editor page that the R script editor loads; it is the same page as for
+        /// control streams.
+        /// </summary>
+        public string GetRAddress()
+        {
+            return AppDomain.CurrentDomain.BaseDirectory + "Views/Web/Editor/index.html";
+        }
+
+        /// <summary>
+        /// Column that the $INPUT record of a model labels as ID, e.g. "SUBJ" for "SUBJ=ID";
+        /// empty when there is no such label.
+        /// </summary>
+        public string GetMatchIDValue(string contents)
+        {
+            return GetMatchInputLabelValue(contents, "ID");
+        }
+
+        public string GetMatchTimeValue(string contents)
+        {
+            return GetMatchInputLabelValue(contents, "TIME");
+        }
+
+        public string GetMatchDVValue(string contents)
+        {
+            return GetMatchInputLabelValue(contents, "DV");
+        }
+
+        /// <summary>
+        /// Accepts either order on the $INPUT line, "CONC=DV" or "DV=CONC"; only the first match
+        /// is kept.
+        /// </summary>
+        private string GetMatchInputLabelValue(string contents, string label)
+        {
+            string pattern = @"(?<=\$INPUT.+)(\w+(?==" + label + @"\b)|(?<=\b" + label + @"=)\w+)";
+            return RegexHelper.GetMatchValue(contents, pattern);
+        }
     }
 }

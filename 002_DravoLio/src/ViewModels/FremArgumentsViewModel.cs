@@ -1,6 +1,5 @@
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
-using DravoLio.Utilities.Folder.Settings;
 using DravoLio.Utilities.Helpers;
 using System;
 using System.IO;

@@ -7,10 +7,8 @@ using System.Timers;
 using System.Windows.Input;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
-using DravoLio.Data.Domain;
  
 using DravoLio.Managers;
-using DravoLio.Models.ExplorerTree;
 using DravoLio.Views;
 using DravoLio.Views.Pojo;
 using NGettext.Wpf;

@@ -12,12 +12,9 @@ using Telerik.Windows.Controls.FileDialogs;
 
 using DravoLio.Managers;
 using DravoLio.Services;
-using DravoLio.Startup.Localization.Languages.ProjectTree;
 using DravoLio.Utilities.Commons;
 using DravoLio.Utilities.Exceptions;
-using DravoLio.Utilities.Handlers.XmlRpcHandler;
 using NLog;
-using Resources = DravoLio.Startup.Localization.Languages.ProjectTree.Resources;
 using DravoLio.Utilities.Helpers;
 using DravoLio.Views;
 using DravoLio.Views.Pojo.ProjectExplorer;

@@ -4,8 +4,6 @@ using NGettext.Wpf;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using DravoLio.Utilities.Commons;
-using DravoLio.Utilities.Toolkits;
-using DravoLio.Assets.Toolkit;
 using DravoLio.Managers;
 using GalaSoft.MvvmLight.Command;
 using static NGettext.Wpf.Translation;

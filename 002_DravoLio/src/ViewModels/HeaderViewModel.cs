@@ -8,7 +8,6 @@ using DravoLio.Services;
 using DravoLio.Utilities.Commons;
 using DravoLio.Utilities.Handlers;
 using DravoLio.Utilities.Helpers;
-using DravoLio.ViewModels.Generic;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -361,7 +360,7 @@ namespace DravoLio.ViewModels
             , Dictionary<string, ObservableCollection<RadPane>> paneDic)
         {
             if (route.changedAfterState == DocumentViewModelBase.DocumentPaneState.Fixed_UnSaved
-                || route.changedAfterState == DocumentViewModelBase.DocumentPaneState.Temporary_UnSaved)
+                || route.changedAfterState == DocumentViewModelBase.DocumentPaneState.Unfixed_Unsaved)
             {
                 this.SavedEnabled = true;
             }
@@ -377,7 +376,7 @@ namespace DravoLio.ViewModels
                         {
                             var _documentViewModelBase = (DocumentViewModelBase)pane.DataContext;
                             if (_documentViewModelBase.DocumentState == DocumentViewModelBase.DocumentPaneState.Fixed_UnSaved
-                                || _documentViewModelBase.DocumentState == DocumentViewModelBase.DocumentPaneState.Temporary_UnSaved)
+                                || _documentViewModelBase.DocumentState == DocumentViewModelBase.DocumentPaneState.Unfixed_Unsaved)
                             {
                                 this.SavedEnabled = true;
                                 return;
@@ -1509,7 +1508,7 @@ namespace DravoLio.ViewModels
                         AlgorithmKey = _moduleHeadPojo.Key
                     };
 
-                    DocumentDispatcher.OpenDocument(DocumentViewModelBase.DocumentType.Module, "EditorGroupArea", null, _moduleAlgorithmStruct);
+                    DocumentDispatcher.OpenDocument(DocumentViewModelBase.DocumentType.Module, "EditorGroupArea", null, new object[] { _moduleAlgorithmStruct });
                     break;
             }
         }

@@ -258,7 +258,7 @@ namespace DravoLio.ViewModels
         /// When this method is invoked, the following properties should be set as the
         /// correct values.
         /// </summary>
-        public void SetTargetViewModel(ViewModelBase vm, ImportMode importMode, Telerik.Windows.Controls.RadWindow window)
+        public void SetTargetViewModel(ViewModelBase vm, ImportMode importMode, Telerik.Windows.Controls.RadWindow window = null)
         {
             // Must be called before the window is shown: ImportHandler sends the dataset to this
             // target.

@@ -4,7 +4,6 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
-using DravoLio.Interfaces;
 using DravoLio.Managers;
 using DravoLio.Services;
 using DravoLio.Utilities.Commons;

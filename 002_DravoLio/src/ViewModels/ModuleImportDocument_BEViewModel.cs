@@ -3,11 +3,9 @@ using CookComputing.XmlRpc;
 using GalaSoft.MvvmLight.Command;
 using DravoLio.Managers;
 using DravoLio.Services;
-using DravoLio.Services.Imp;
 using DravoLio.Startup.Localization.Languages;
 using DravoLio.Utilities.Commons;
 using DravoLio.Utilities.Helpers;
-using DravoLio.ViewModels.Templates.RadWindows;
 using DravoLio.Views;
 using DravoLio.Views.Pojo;
 using DravoLio.Views.Pojo.ProjectExplorer;
@@ -1056,7 +1054,7 @@ namespace DravoLio.ViewModels
             ModuleDataImportList view = new ModuleDataImportList();
             DialogWindow window = new DialogWindow
             {
-                WindowHeader = ModuleImport.Resources.SelectData,
+                WindowHeader = DravoLio.Startup.Localization.Languages.ModuleImport.Resources.SelectData,
                 WindowContent = view,
                 CanResize = System.Windows.ResizeMode.NoResize,
                 WindowHeight = 450,
@@ -1251,7 +1249,7 @@ namespace DravoLio.ViewModels
             {
                 if (p.IsNecessary && !p.HasSet)
                 {
-                    ThrowExceptionDialog(string.Format(_("请设定 \"{0}\""), MouduleMappingHeader.Resources.GetResourceByKey(p.Name)));
+                    ThrowExceptionDialog(string.Format(_("请设定 \"{0}\""), DravoLio.Startup.Localization.Languages.MouduleMappingHeader.Resources.GetResourceByKey(p.Name)));
                     return false;
                 }
             }

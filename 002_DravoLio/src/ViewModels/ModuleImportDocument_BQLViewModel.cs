@@ -1,15 +1,10 @@
 using CommonServiceLocator;
-using ComputingObjectManager.ApplicationRegister;
 using CookComputing.XmlRpc;
 using GalaSoft.MvvmLight.Command;
-using DravoLio.Ipc.IpcManager;
 using DravoLio.Managers;
-using DravoLio.Modules.ModuleDataFilter.Commons;
-using DravoLio.Popups.ViewModels;
 using DravoLio.Services;
 using DravoLio.Startup.Localization.Languages;
 using DravoLio.Utilities.Commons;
-using DravoLio.Utilities.Commons.ExceptionClasses;
 using DravoLio.Utilities.Helpers;
 using DravoLio.Views;
 using DravoLio.Views.Pojo;

@@ -1441,7 +1441,7 @@ namespace DravoLio.ViewModels {
                     this._slopeMode = value;
                     // Import mode rebuilds the table from the chart, and graph mode redraws the
                     // chart from the table, so both views show the same ranges after a switch.
-                    if (this._slopeMode == SlopeMode.ImportMode)
+                    if (this._slopeMode == SlopeMode.FormMode)
                     {
                         MakeOrUpdateForm();
                     }
@@ -1872,7 +1872,7 @@ namespace DravoLio.ViewModels {
                 if ((bool)JWorkflowData[DICT_SETTING_PARAMS]["dict_params"]["force_extrapolate"] != value)
                 {
                     JWorkflowData[DICT_SETTING_PARAMS]["dict_params"]["force_extrapolate"] = value;
-                    OnPropertyChanged("SelectedAucMethod");
+                    OnPropertyChanged("IsForceExtrapolate");
                 }
             }
         }
@@ -2008,7 +2008,7 @@ namespace DravoLio.ViewModels {
             if (!((JObject)this.JWorkflowData[DICT_SETTING_PARAMS]["dict_params"]).ContainsKey("force_extrapolate"))
             {
                 this.JWorkflowData[DICT_SETTING_PARAMS]["dict_params"]["force_extrapolate"] = false;
-                OnPropertyChanged("SelectedAucMethod");
+                OnPropertyChanged("IsForceExtrapolate");
             }
             else
             {

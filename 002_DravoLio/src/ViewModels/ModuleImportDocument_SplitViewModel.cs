@@ -1,13 +1,11 @@
 using CommonServiceLocator;
 using CookComputing.XmlRpc;
 using DravoLio.Managers;
-using DravoLio.Resources.Themes;
 using DravoLio.Services;
 using DravoLio.Startup.Localization;
 using DravoLio.Startup.Localization.Languages;
 using DravoLio.Utilities.Commons;
 using DravoLio.Utilities.Helpers;
-using DravoLio.Views.Pojo.DragDrop;
 using DravoLio.Views.Pojo.ProjectExplorer;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

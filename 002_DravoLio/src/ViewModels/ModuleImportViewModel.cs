@@ -8,9 +8,7 @@ using DravoLio.Managers;
 using DravoLio.Models;
 using DravoLio.Services;
 using DravoLio.Utilities.Commons;
-using DravoLio.Utilities.Log;
 using DravoLio.Views;
-using DravoLio.Views.Main;
 using DravoLio.Views.Pojo.ProjectExplorer;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
@@ -742,7 +740,7 @@ namespace DravoLio.ViewModels
             var window = sender as RadWindow;
             // The sender is expected to be the wizard RadWindow whose content is a ModuleImport
             // view holding a "PaneGroup". Otherwise group is null and the code below throws.
-            var content = (window?.Content as ModuleImport)?.Content as Grid;
+            var content = (window?.Content as Views.ModuleImport)?.Content as Grid;
             var group = content?.FindName("PaneGroup") as RadPaneGroup;
             DispatcherHelper.UIDispatcher.Invoke(() =>
             {

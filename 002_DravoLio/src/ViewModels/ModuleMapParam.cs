@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Windows;
 using Newtonsoft.Json.Linq;
 using DravoLio.Utilities.Helpers;
 
@@ -135,6 +136,28 @@ namespace DravoLio.ViewModels
             this.IsMulit = isMulit;
             this.IsNecessary = isNecessary;
             this.IsDefaultUnit = false;
+        }
+
+        /// <summary>
+        /// Form used by the module wizard, whose map lists carry no multi-choice or necessary
+        /// flags.
+        /// </summary>
+        public ModuleMapParam(string name, string key, bool hasUnit, string unit)
+            : this(name, key, hasUnit, false, false, unit)
+        {
+        }
+
+        /// <summary>
+        /// Set when the parameter has a fixed column name of its own and needs no mapped column.
+        /// </summary>
+        public bool HasName { get; set; }
+
+        public Visibility UnitVisibility
+        {
+            get
+            {
+                return this.HasUnit ? Visibility.Visible : Visibility.Collapsed;
+            }
         }
 
         public ModuleMapParam CopySelf()

@@ -347,7 +347,7 @@ namespace DravoLio.ViewModels
                     else if (GlobalOptions.SelectedWorkflowDisplayMode == "xlsx")
                     {
                         string viewPath = Common.ModelImportTempDirectory + filePath + "#0";
-                        DocumentDispatcher.OpenWorkFlowResult(viewPath, pojo, true);
+                        DocumentDispatcher.OpenProjectPojoFile(pojo, true);
                     }
                 }
             ));
@@ -460,7 +460,7 @@ namespace DravoLio.ViewModels
                 admin_Data.Add("data_id", Path.GetFileNameWithoutExtension(doseFileInfo.Name));
                 if (doseFileInfo.Exists)
                 {
-                    _ = ProjectHelper.GetInstance().SaveFile(EnvironmentManager.ZipFilePath, doseFileInfo.FullName, "data/" + doseFileInfo.Name);
+                    ProjectHelper.GetInstance().SaveFile(EnvironmentManager.ZipFilePath, doseFileInfo.FullName, "data/" + doseFileInfo.Name);
                 }
             }
             else
@@ -498,7 +498,7 @@ namespace DravoLio.ViewModels
             if (!string.IsNullOrEmpty(_slopeCsvFile))
             {
                 FileInfo slopeSelectorFileInfo = new FileInfo(_slopeCsvFile);
-                _ = ProjectHelper.GetInstance().SaveFile(EnvironmentManager.ZipFilePath, slopeSelectorFileInfo.FullName, "data/" + slopeSelectorFileInfo.Name);
+                ProjectHelper.GetInstance().SaveFile(EnvironmentManager.ZipFilePath, slopeSelectorFileInfo.FullName, "data/" + slopeSelectorFileInfo.Name);
             }
 
             XmlRpcStruct params_setting = new XmlRpcStruct();
@@ -660,7 +660,7 @@ namespace DravoLio.ViewModels
                     admin_Data.Add("data_id", Path.GetFileNameWithoutExtension(doseFileInfo.Name));
                     if (doseFileInfo.Exists)
                     {
-                        _ = ProjectHelper.GetInstance().SaveFile(EnvironmentManager.ZipFilePath, doseFileInfo.FullName, "data/" + doseFileInfo.Name);
+                        ProjectHelper.GetInstance().SaveFile(EnvironmentManager.ZipFilePath, doseFileInfo.FullName, "data/" + doseFileInfo.Name);
                     }
                 }
                 else
@@ -701,7 +701,7 @@ namespace DravoLio.ViewModels
                 if (!string.IsNullOrEmpty(_slopeCsvFile))
                 {
                     FileInfo slopeSelectorFileInfo = new FileInfo(_slopeCsvFile);
-                    _ = ProjectHelper.GetInstance().SaveFile(EnvironmentManager.ZipFilePath, slopeSelectorFileInfo.FullName, "data/" + slopeSelectorFileInfo.Name);
+                    ProjectHelper.GetInstance().SaveFile(EnvironmentManager.ZipFilePath, slopeSelectorFileInfo.FullName, "data/" + slopeSelectorFileInfo.Name);
                 }
 
 
@@ -894,7 +894,7 @@ namespace DravoLio.ViewModels
                         resourceDic.Add("slope-selector", _slopeCsvId);
                     }
 
-                    string verfication = ProjectHelper.GetInstance().GetWorkflowVerification(
+                    string verfication = ProjectExplorer.GetWorkflowVerification(
                         workflowId, resourceDic);
 
                     AddWorkFlowPojo(workflowId, workflowName, resultId, _algorithm.Key, verfication, resourceDic, resultsDataStruct["tables"] as string[]);
@@ -1110,7 +1110,7 @@ namespace DravoLio.ViewModels
             ModuleDataImportListViewModel viewModel = (ModuleDataImportListViewModel)moduleImport.DataContext;
             if (sender != null && sender is Telerik.Windows.Controls.RadWindow)
             {
-                viewModel.SetTargetViewModel(this, ModuleDataImportListViewModel.ImprotMode.Data, sender as Telerik.Windows.Controls.RadWindow);
+                viewModel.SetTargetViewModel(this, ModuleDataImportListViewModel.ImportMode.Data, sender as Telerik.Windows.Controls.RadWindow);
                 OpenWindow(dialogWindow);
             }
         }
@@ -1785,7 +1785,7 @@ namespace DravoLio.ViewModels
             dialogWindow.WindowWidth = 600;
 
             ModuleDataImportListViewModel viewModel = (ModuleDataImportListViewModel)moduleImport.DataContext;
-            viewModel.SetTargetViewModel(this, ModuleDataImportListViewModel.ImprotMode.DoseOrSlope, null);
+            viewModel.SetTargetViewModel(this, ModuleDataImportListViewModel.ImportMode.DoseOrSlope, null);
             OpenWindow(dialogWindow);
         }
         

@@ -1305,7 +1305,7 @@ namespace DravoLio.ViewModels
                                                 {
                                                     resourcesDic.Add("dose-value", _csvDoseValuesFileId);
                                                 }
-                                                string verification = ProjectHelper.GetInstance().GetWorkflowVerification(workflowId, resourcesDic);
+                                                string verification = ProjectExplorer.GetWorkflowVerification(workflowId, resourcesDic);
                                                 AddWorkFlowPojo(workflowId, workflowName, resultId, this._algorithm.Key, verification, resourcesDic, 
                                                     summaryResp["tables"] as string[]);
                                             }
@@ -1333,7 +1333,7 @@ namespace DravoLio.ViewModels
                                                 }
                                             }));
 
-                                            DravoLio.ViewModels.Plots.CreateDiagnosticPlot(workflowId, "pk");
+                                            Plots.CreateDiagnosticPlot(workflowId, "pk");
                                         }
 
                                     }
@@ -1383,7 +1383,7 @@ namespace DravoLio.ViewModels
                 {
                     string sheetName = "0";
                     string filesAdrress = Common.ModelImportTempDirectory + filePath + "#" + sheetName;
-                    DocumentDispatcher.OpenWorkFlowResult(filesAdrress, pojo, true);
+                    DocumentDispatcher.OpenProjectPojoFile(pojo, true);
                 }
             }));
         }
@@ -1585,7 +1585,7 @@ namespace DravoLio.ViewModels
 
             if (sender != null && sender is RadWindow)
             {
-                viewModel.SetTargetViewModel(this, ModuleDataImportListViewModel.ImprotMode.Data, sender as RadWindow);
+                viewModel.SetTargetViewModel(this, ModuleDataImportListViewModel.ImportMode.Data, sender as RadWindow);
                 this.OpenWindow(_dialogWindow);
             }
         }
@@ -1955,7 +1955,7 @@ namespace DravoLio.ViewModels
             _dialogWindow.WindowWidth = 600;
 
             ModuleDataImportListViewModel viewModel = (ModuleDataImportListViewModel)moduleDataImportList.DataContext;
-            viewModel.SetTargetViewModel(this, ModuleDataImportListViewModel.ImprotMode.DoseOrSlope, null);
+            viewModel.SetTargetViewModel(this, ModuleDataImportListViewModel.ImportMode.DoseOrSlope, null);
 
             this.OpenWindow(_dialogWindow);
         }
@@ -2344,7 +2344,7 @@ namespace DravoLio.ViewModels
             _dialogWindow.WindowWidth = 600;
 
             ModuleDataImportListViewModel viewModel = (ModuleDataImportListViewModel)moduleDataImportList.DataContext;
-            viewModel.SetTargetViewModel(this, ModuleDataImportListViewModel.ImprotMode.Initial, null);
+            viewModel.SetTargetViewModel(this, ModuleDataImportListViewModel.ImportMode.Initial, null);
 
             this.OpenWindow(_dialogWindow);
         }

@@ -1,5 +1,4 @@
 using GalaSoft.MvvmLight.Command;
-using DravoLio.Utilities.Handlers.XmlRpcHandler;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;

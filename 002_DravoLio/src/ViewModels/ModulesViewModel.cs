@@ -27,7 +27,6 @@ using System.Windows.Controls;
 
 using NGettext.Wpf;
 using static NGettext.Wpf.Translation;
-using static DravoLio.Managers.EnvironmentManager.DravolioEnvironment;
 
 
 namespace DravoLio.ViewModels

@@ -18,6 +18,7 @@ using DravoLio.Views;
 using DravoLio.Views.Pojo;
 using NGettext;
 using NGettext.Wpf;
+using Telerik.Windows;
 using Telerik.Windows.Controls;
 
 namespace DravoLio.ViewModels
@@ -1354,7 +1355,7 @@ namespace DravoLio.ViewModels
         /// </summary>
         private Boolean ValidateIsSaved()
         {
-            if (string.IsNullOrEmpty(AbsoluteFilePath) || DocumentState == DocumentPaneState.Fixed_UnSaved || DocumentState == DocumentPaneState.UnDefine)
+            if (string.IsNullOrEmpty(AbsoluteFilePath) || DocumentState == DocumentPaneState.Fixed_UnSaved || DocumentState == DocumentPaneState.Unfixed_Unsaved)
             {
                 return false;
             }

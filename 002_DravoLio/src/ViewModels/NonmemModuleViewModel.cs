@@ -1,5 +1,4 @@
 using DravoLio.Managers;
-using DravoLio.Managers.Cef;
 using DravoLio.Views.Pojo;
 using Microsoft.Win32;
 using NGettext.Wpf;

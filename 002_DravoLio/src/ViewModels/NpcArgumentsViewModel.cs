@@ -413,8 +413,7 @@ namespace DravoLio.ViewModels
             if (!string.IsNullOrEmpty(PsnMsfoFile))
             {
                 extraArguments.Append(" -msfo_file=");
-                // The quoting test here reads PsnLstFile, not PsnMsfoFile.
-                if (PsnLstFile.Contains("\\"))
+                if (PsnMsfoFile.Contains("\\"))
                 {
                     extraArguments.Append("\"" + PsnMsfoFile + "\"");
                 }

@@ -5,7 +5,6 @@ using System.Xml.Linq;
 using DravoLio.Managers;
 using System.Collections.ObjectModel;
 using GalaSoft.MvvmLight.Command;
-using DravoLio.Multilingual.Implements;
 using DravoLio.Services;
 using Telerik.Windows.Controls;
 using System.Threading;
@@ -15,15 +14,12 @@ using DravoLio.Utilities.Commons;
 using System.IO;
 using ProjectPojo = DravoLio.Views.Pojo.ProjectExplorer.ProjectPojo;
 using DravoLio.Utilities.Helpers;
-using DravoLio.Fggongu.Implements;
-using DravoLio.Views.Multilingual.Implements;
 using System.Windows.Controls;
 using DravoLio.Views;
 using Telerik.Windows;
 using System.Linq;
 using GalaSoft.MvvmLight.Messaging;
 using System.Threading.Tasks;
-using DravoLio.Transfer;
 using NGettext.Wpf;
 using CookComputing.XmlRpc;
 using GalaSoft.MvvmLight.Threading;
@@ -161,7 +157,7 @@ namespace DravoLio.ViewModels
             CurrentTreeItemPojo = projectPojo;
             if (projectPojo == null || !Common.ExitModule) return;
 
-            DocumentDispatcher.OpenDocument(DocumentViewModelBase.DocumentType.Module, "EditorGroupArea", null,projectPojo);
+            DocumentDispatcher.OpenDocument(DocumentViewModelBase.DocumentType.Module, "EditorGroupArea", null, new object[] { projectPojo });
         }
         private void ChooseModuleImportHandler()
         {
@@ -1470,7 +1466,7 @@ namespace DravoLio.ViewModels
             {
                 filePath = null;
             }
-            DocumentDispatcher.OpenDocument(DocumentViewModelBase.DocumentType.Module, "EditorGroupArea", filePath, pojo);
+            DocumentDispatcher.OpenDocument(DocumentViewModelBase.DocumentType.Module, "EditorGroupArea", filePath, new object[] { pojo });
         }
         public ProjectPojo FindWorkflowPojoById(string workflow_id)
         {

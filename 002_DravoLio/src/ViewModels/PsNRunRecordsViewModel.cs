@@ -23,7 +23,6 @@ using DravoLio.Utilities.Exceptions;
 using DravoLio.Utilities.Helpers;
 using NGettext.Wpf;
 using DocType = DravoLio.ViewModels.DocumentViewModelBase.DocumentType;
-using DravoLio.Startup.Telerik.Ext.Docking.Windows;
 using System.IO;
 
 namespace DravoLio.ViewModels

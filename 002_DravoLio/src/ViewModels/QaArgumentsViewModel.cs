@@ -190,11 +190,11 @@ namespace DravoLio.ViewModels
             // stops at the first word boundary, so "-categorical_covariates=AGE,WT" gives "AGE".
             if (RegexHelper.IsMatch(str, @"(?<=-categorical_covariates=)[^-]+?\b"))
             {
-                PsnContinuousCovariates = RegexHelper.GetMatchValue(str, @"(?<=-categorical_covariates=)[^-]+?\b");
+                PsnCategoricalCovariates = RegexHelper.GetMatchValue(str, @"(?<=-categorical_covariates=)[^-]+?\b");
             }
             else
             {
-                PsnContinuousCovariates = null;
+                PsnCategoricalCovariates = null;
             }
         }
 

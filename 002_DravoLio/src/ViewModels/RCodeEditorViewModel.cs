@@ -111,9 +111,9 @@ namespace DravoLio.ViewModels
             {
                 if (string.IsNullOrEmpty(_currentFileName))
                 {
-                    // A tab with no name gets one numbered from Editor.MaxTabIndex. The name is
+                    // A tab with no name gets one numbered from Input.MaxTabIndex. The name is
                     // cached, so the number is fixed at first read.
-                    _currentFileName = "Untitled-" + Editor.MaxTabIndex;
+                    _currentFileName = "Untitled-" + Input.MaxTabIndex;
                 }
                 return _currentFileName;
             }

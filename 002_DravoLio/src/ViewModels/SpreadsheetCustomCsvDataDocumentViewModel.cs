@@ -179,7 +179,7 @@ namespace DravoLio.ViewModels
         public void SaveHandler()
         {
             // Saving only acts on unsaved states; a saved pane ignores the command.
-            if (DocumentState == DocumentViewModelBase.DocumentPaneState.Fixed_UnSaved || DocumentState == DocumentViewModelBase.DocumentPaneState.Loose_UnSaved)
+            if (DocumentState == DocumentViewModelBase.DocumentPaneState.Fixed_UnSaved || DocumentState == DocumentViewModelBase.DocumentPaneState.Unfixed_Unsaved)
             {
                 Views.Pojo.ProjectExplorer.DatasetPojo pojo = ProjectExplorer.FindDatasetPojoById(CurrentFileUuid);
                 // The CSV is written to disk before validation, because the service reads the file

@@ -1,6 +1,7 @@
 using GalaSoft.MvvmLight.Command;
 using DravoLio.Utilities.Commons;
-using DravoLio.Utilities.Handlers.XmlRpcHandler;
+using DravoLio.Utilities.Handlers;
+using static DravoLio.Utilities.Handlers.XmlRpcHandler;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections;
@@ -370,7 +371,7 @@ namespace DravoLio.ViewModels
             }
             OnPropertyChanged("HasIntercept");
 
-            if (this.Mode == VarianceStructureMode.Group)
+            if (this.Mode == VarianceStructureMode.Repeat)
             {
                 if (!this.VarianceStruct.ContainsKey("group"))
                 {

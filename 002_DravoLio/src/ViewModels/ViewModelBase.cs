@@ -2,7 +2,6 @@ using System.ComponentModel;
 using GalaSoft.MvvmLight;
 using Telerik.Windows.Controls;
 using System.Windows;
-using DravoLio.Views.Windows;
 using DravoLio.Views.Pojo;
 using GalaSoft.MvvmLight.Threading;
 using NGettext;

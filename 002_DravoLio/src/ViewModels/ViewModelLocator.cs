@@ -95,6 +95,9 @@ namespace DravoLio.ViewModels
 
             SimpleIoc.Default.Register<IModuleImportDocumentService,ModuleImportDocumentService>();
 
+            SimpleIoc.Default.Register<IModuleImportService, ModuleImportService>();
+            SimpleIoc.Default.Register<ModuleImportViewModel>();
+
             SimpleIoc.Default.Register<IPlotsService, PlotsService>();
             SimpleIoc.Default.Register<PlotsViewModel>();
 
@@ -317,6 +320,11 @@ namespace DravoLio.ViewModels
         public ModuleDataImportListViewModel ModuleDataImportList
         {
             get { return ServiceLocator.Current.GetInstance<ModuleDataImportListViewModel>(); }
+        }
+
+        public ModuleImportViewModel ModuleImport
+        {
+            get { return ServiceLocator.Current.GetInstance<ModuleImportViewModel>(); }
         }
 
 

@@ -8,11 +8,9 @@ using Telerik.Windows.Controls.Wizard;
 using DravoLio.Managers;
 using DravoLio.Utilities.Helpers;
 using DravoLio.Services;
-using DravoLio.Views.Windows;
 using System.Windows;
 using System.Windows.Controls.Primitives;
 using DravoLio.Views.Pojo;
-using DravoLio.Utilities.Loggers;
 
 namespace DravoLio.ViewModels
 {

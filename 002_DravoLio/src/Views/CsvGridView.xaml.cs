@@ -1,4 +1,3 @@
-using DravoLio.Utilities.ExtensionMethods;
 using DravoLio.ViewModels;
 using DravoLio.Views.CustomControl;
 using DravoLio.Views.Provider;

@@ -5,7 +5,6 @@ using Telerik.Windows.Controls.Docking;
 using System.Windows;
 using System.Windows.Media;
 using DravoLio.Views.Pojo;
-using DravoLio.Views.ContextMenus;
 using DravoLio.Models;
 
 namespace DravoLio.Views

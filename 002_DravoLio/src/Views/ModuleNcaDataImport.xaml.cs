@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using GalaSoft.MvvmLight.Messaging;
-using DravoLio.Models.MessengerParameters;
 using DravoLio.ViewModels;
 
 namespace DravoLio.Views

@@ -1,5 +1,3 @@
-using DravoLio.Managers;
-
 namespace DravoLio.Services.Logics
 {
     /// <summary>

@@ -1,4 +1,3 @@
-using DravoLio.Utilities.Helpers;
 using NLog;
 
 namespace DravoLio.Services.Logics

@@ -1,13 +1,10 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Dynamic;
 using CookComputing.XmlRpc;
 using NGettext.Wpf;
 using NLog;
 
 using DravoLio.Managers;
-using DravoLio.Models;
-using DravoLio.Startup.Localization.Languages;
 using DravoLio.Utilities.Handlers;
 using DravoLio.Utilities.Helpers;
 

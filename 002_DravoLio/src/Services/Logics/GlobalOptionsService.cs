@@ -5,14 +5,8 @@ using System.Drawing.Text;
 using System.IO;
 using DravoLio.Managers;
 using DravoLio.Utilities.Commons;
-using DravoLio.ViewModels;
 using DravoLio.Views.Pojo;
-using DravoLio.Views.UserControls.Workflow;
-using NGettext.Wpf;
 using NLog;
-using static System.Char;
-using static System.Int32;
-using static System.Globalization.NumberStyles;
 using Translation = NGettext.Wpf.Translation;
 
 namespace DravoLio.Services.Logics

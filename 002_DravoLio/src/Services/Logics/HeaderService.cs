@@ -1,7 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Xml.Linq;
-using DravoLio.Managers;
 using DravoLio.Utilities.Commons;
 using DravoLio.Views.Pojo;
 using NLog;
@@ -45,7 +44,7 @@ namespace DravoLio.Services.Logics
             {
                 string name = element.Attribute("name").Value;
                 string key = element.Attribute("key").Value;
-                ModuleHeadPojo pojo = new ModuleHeadPojo(name, key);
+                ModuleHeadPojo pojo = new ModuleHeadPojo(name, key, null);
                 headerCollection.Add(pojo);
                 CreateModuleHeadPojoChild(element, pojo);
             }

@@ -1,5 +1,3 @@
-using DravoLio.Utilities.Commons;
-using DravoLio.Utilities.Helpers;
 using NLog;
 
 namespace DravoLio.Services.Logics

@@ -1,6 +1,3 @@
-using System.Windows;
-using DravoLio.Fonts;
-
 namespace DravoLio.Services.Logics
 {
     public class InputService : IInputService

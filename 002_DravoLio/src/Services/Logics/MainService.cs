@@ -2,26 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
-using System.Windows;
 using System.IO;
-using DravoLio.Commons;
-using DravoLio.Commons.Logics;
-using DravoLio.Utilities.Grides;
 using System.Xml;
 using DravoLio.Utilities.Helpers;
-using DravoLio.Commons.Logics.DataSets;
 using DravoLio.Models.EnvironmentService;
-using DravoLio.Utilities.Forms;
 using DravoLio.Managers;
-using DravoLio.Fonts;
-using DravoLio.Utilities.Grid.NonmemGrid;
-using DravoLio.Models.DataSetComparisonService;
-using DravoLio.Models.DataSetComparisonService.Objects;
-using DravoLio.Utilities.BaseClass;
-using DravoLio.Models.Dialog;
-using DravoLio.Models.TemplateEditorService;
 using System.IO.Compression;
-using DravoLio.Commons.Resources;
 
 namespace DravoLio.Services.Logics
 {

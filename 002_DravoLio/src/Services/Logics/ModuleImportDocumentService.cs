@@ -4,7 +4,6 @@ using DravoLio.Utilities.Handlers;
 using DravoLio.Utilities.Helpers;
 using DravoLio.ViewModels;
 using Newtonsoft.Json.Linq;
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

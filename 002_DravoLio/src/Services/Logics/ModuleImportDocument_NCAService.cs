@@ -12,7 +12,6 @@ using System.Collections;
 using System.Collections.ObjectModel;
 using System.Data;
 using System.Threading;
-using Telerik.Windows.Controls;
 
 namespace DravoLio.Services.Logics
 {

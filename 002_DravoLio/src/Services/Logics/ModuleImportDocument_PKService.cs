@@ -12,7 +12,7 @@ using NGettext.Wpf;
 using Newtonsoft.Json.Linq;
 
 using DravoLio.Managers;
-using DravoLio.Startup.Localization.Languages;
+using MouduleMappingHeader = DravoLio.Startup.Localization.Languages.MouduleMappingHeader;
 
 using DravoLio.Utilities.Commons;
 using DravoLio.Utilities.Helpers;
@@ -144,9 +144,7 @@ namespace DravoLio.Services.Logics
             // Row 0 is the header row and is checked for blanks too.
             for (int i = 0; i <= rowCount; i++)
             {
-                // The last used column is never checked, because the bound stops one short of
-                // columnCount.
-                for (int j = 0; j <= columnCount - 1; j++)
+                for (int j = 0; j <= columnCount; j++)
                 {
                     ICellValue x = doseSpreadsheet.Spreadsheet.ActiveWorksheet.Cells[i, j].GetValue().Value;
                     // The header in row 0 of each column decides the rule: a column headed "tau"

@@ -4,10 +4,7 @@ using System.Threading;
 
 using CookComputing.XmlRpc;
 
-using NGettext.Wpf;
-
 using Newtonsoft.Json.Linq;
-using DravoLio.Managers;
 using DravoLio.Utilities.Commons;
 using DravoLio.Utilities.Helpers;
 using DravoLio.Utilities.Handlers;

@@ -1,8 +1,3 @@
-using CookComputing.XmlRpc;
-using DravoLio.Services.Contracts;
-using DravoLio.Utilities.Handlers;
-using static DravoLio.Utilities.Handlers.XmlRpcHandler;
-
 namespace DravoLio.Services.Logics
 {
     /// <summary>

@@ -1,5 +1,4 @@
 using CookComputing.XmlRpc;
-using DravoLio.Services.Contracts;
 using DravoLio.Utilities.Handlers;
 using static DravoLio.Utilities.Handlers.XmlRpcHandler;
 
@@ -65,7 +64,7 @@ namespace DravoLio.Services.Logics
             // Slope selector figures use the /nca path and carry no workflow id, so they are
             // addressed by the project path and graph id alone.
             _moduleProxy.Url = "http://127.0.0.1:" + Utilities.Commons.Common.EbtPort + "/nca";
-            return _moduleProxy.SlopeSelectorFigure(path_masproj, data_id, graph_id, id_var_name, time_var_name, dv_var_name);
+            return _moduleProxy.SlopeSelectorFigure(path_masproj, data_id, graph_id, new[] { id_var_name }, time_var_name, dv_var_name);
         }
 
         public XmlRpcStruct UpdateSlopeSelectorFigureBySlopeData(string slope_graph_id, string slope_file_path)
@@ -83,13 +82,14 @@ namespace DravoLio.Services.Logics
         public XmlRpcStruct NewFileDose(string path_csv, string path_masproj, string data_id, string admin_type, string id_var_name)
         {
             _moduleProxy.Url = "http://127.0.0.1:" + Utilities.Commons.Common.EbtPort + "/nca";
-            return _moduleProxy.NewFileDose(path_csv, path_masproj, data_id, admin_type, id_var_name);
+            // The subject column goes as the sort list; no stratification, and the file is created.
+            return _moduleProxy.NewFileDose(path_csv, path_masproj, data_id, admin_type, new[] { id_var_name }, new string[0], "create");
         }
 
         public XmlRpcStruct NewFileSlope(string path_csv, string path_masproj, string data_id, string slope_graph_id, string id_var_name, string time_var_name)
         {
             _moduleProxy.Url = "http://127.0.0.1:" + Utilities.Commons.Common.EbtPort + "/nca";
-            return _moduleProxy.NewFileSlope(path_csv, path_masproj, data_id, slope_graph_id, id_var_name, time_var_name);
+            return _moduleProxy.NewFileSlope(path_csv, path_masproj, data_id, slope_graph_id, new[] { id_var_name }, time_var_name);
         }
 
         /// <summary>

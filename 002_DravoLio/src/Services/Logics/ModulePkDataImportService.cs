@@ -1,5 +1,4 @@
 using CookComputing.XmlRpc;
-using DravoLio.Services.Contracts;
 using DravoLio.Utilities.Handlers;
 using static DravoLio.Utilities.Handlers.XmlRpcHandler;
 
@@ -69,13 +68,15 @@ namespace DravoLio.Services.Logics
             // Start-value and dose files from a model go to the /pk path with no workflow id,
             // keyed by project path, data id and model.
             _moduleProxy.Url = "http://127.0.0.1:" + Utilities.Commons.Common.EbtPort + "/pk";
-            return _moduleProxy.NewFileStartValue(path_csv, path_masproj, data_id, id_var_name, model);
+            // The subject column goes as the sort list; no stratification, and the file is created.
+            return _moduleProxy.NewFileStartValue(path_csv, path_masproj, data_id, new[] { id_var_name }, model, new string[0], "create");
         }
 
         public XmlRpcStruct NewFileDoseFromModel(string path_csv, string path_masproj, string data_id, string id_var_name, string model)
         {
             _moduleProxy.Url = "http://127.0.0.1:" + Utilities.Commons.Common.EbtPort + "/pk";
-            return _moduleProxy.NewFileDoseFromModel(path_csv, path_masproj, data_id, id_var_name, model);
+            // One administration, as the wizard has no dose count.
+            return _moduleProxy.NewFileDoseFromModel(path_csv, path_masproj, data_id, new[] { id_var_name }, model, 1, new string[0], "create");
         }
 
         public string New_obj(string api_name, string model_name, string path_masproj, XmlRpcStruct dict_data, XmlRpcStruct dict_start_values, XmlRpcStruct dict_optim_params, XmlRpcStruct dict_unit_output, XmlRpcStruct dict_data_dose)

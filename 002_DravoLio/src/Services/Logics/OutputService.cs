@@ -1,5 +1,3 @@
-using System.Windows;
-
 namespace DravoLio.Services.Logics
 {
     public class OutputService : IOutputService

@@ -1,8 +1,6 @@
 using System;
-using System.CodeDom;
 using System.Collections;
 using System.Collections.Generic;
-using System.Data;
 using System.IO;
 using System.Net;
 using System.Text;
@@ -23,7 +21,6 @@ using DravoLio.Views.Pojo;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using NLog;
-using NGettext.Wpf;
 using static NGettext.Wpf.Translation;
 
 namespace DravoLio.Services.Logics
@@ -1108,12 +1105,12 @@ namespace DravoLio.Services.Logics
             string rows = "3";
             if (RegexHelper.IsMatch(indFitStr, COLS_PLOT_PATTERN))
             {
-                cols = RegexHelper.GetMatchValue(modelFileContent, COLS_PLOT_PATTERN);
+                cols = RegexHelper.GetMatchValue(indFitStr, COLS_PLOT_PATTERN);
             }
             if (RegexHelper.IsMatch(indFitStr, ROWS_PLOT_PATTERN))
             {
                 bool_split = true;
-                rows = RegexHelper.GetMatchValue(modelFileContent, ROWS_PLOT_PATTERN);
+                rows = RegexHelper.GetMatchValue(indFitStr, ROWS_PLOT_PATTERN);
             }
 
             argument.Add("str_data_path", dataFIlePath);

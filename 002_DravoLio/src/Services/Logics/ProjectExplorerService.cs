@@ -384,9 +384,6 @@ namespace DravoLio.Services.Logics
                             extWorkflow.AbsPath = item.Attribute("abs-path").Value;
                             extWorkflow.RelPath = item.Attribute("rel-path").Value;
 
-                            extWorkflow.CreateTime = item.Attribute("create-time").Value;
-                            extWorkflow.ModifyTime = item.Attribute("modify-time").Value;
-
                             if (item.Attribute("create-time") != null)
                             {
                                 extWorkflow.CreateTime = item.Attribute("create-time").Value;
@@ -1241,7 +1238,7 @@ namespace DravoLio.Services.Logics
 
                 foreach (var plot in assets.Plots)
                 {
-                    foreach (var attach in plot.Child)
+                    foreach (AttachPojo attach in plot.Child)
                     {
                         // The attach attribute is not compared, so a plot matches whichever
                         // attribute it was saved with. GetAssets keeps at most the first attach of
@@ -1318,7 +1315,7 @@ namespace DravoLio.Services.Logics
 
                 foreach (var plot in assets.Plots)
                 {
-                    foreach (var attach in plot.Child)
+                    foreach (AttachPojo attach in plot.Child)
                     {
                         // Unlike GetAssetPlotList, the attribute must match as well, so a
                         // "rel-dir" key never matches an "abs-dir" attach.
@@ -1359,7 +1356,7 @@ namespace DravoLio.Services.Logics
 
                 foreach (var tbl in assets.Tbls)
                 {
-                    foreach (var attach in tbl.Child)
+                    foreach (AttachPojo attach in tbl.Child)
                     {
                         if (attach.Type == type && attach.Attribute == attribute && attach.Key == key)
                         {
@@ -1439,7 +1436,7 @@ namespace DravoLio.Services.Logics
                     // appear in TblList and still enable the plot menu.
                     if (tbl.Type == "sdtab" || tbl.Type == "patab" || tbl.Type == "catab" || tbl.Type == "cotab")
                     {
-                        foreach (var attach in tbl.Child)
+                        foreach (AttachPojo attach in tbl.Child)
                         {
                             if (attach.Type == type && attach.Attribute == attr && attach.Key == key)
                             {
@@ -1480,7 +1477,7 @@ namespace DravoLio.Services.Logics
 
                 foreach (var item in assets.Webpages)
                 {
-                    foreach (var attach in item.Child)
+                    foreach (AttachPojo attach in item.Child)
                     {
                         if (attach.Type == type && attach.Attribute == attr && attach.Key == key)
                         {

@@ -3,12 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using DravoLio.Views.Pojo;
 using System.Xml.Linq;
-using System.Windows;
 using System.IO;
-using System.Collections;
-using System.Windows.Documents;
 using NLog;
-using DravoLio.Utilities.Attributes;
 using DravoLio.Managers;
 using DravoLio.Utilities.Helpers;
 using DravoLio.Utilities.Commons;
@@ -225,9 +221,8 @@ namespace DravoLio.Services.Logics
                         }
                     }
                 }
-                // UpdateConfigFile clears the models node first, so the saved file afterwards
-                // holds only this one model.
-                UpdateConfigFile(modelDataPojoList);
+                // The copy is appended to the stored models.
+                UpdateConfigFile(modelDataPojoList, false);
             }
             catch (Exception ex)
             {
@@ -264,8 +259,8 @@ namespace DravoLio.Services.Logics
                 dataRowPojo.RelPath = newModelFileName;
                 dataRowPojo.SapceCount = 0;
                 modelDataPojoList.Add(dataRowPojo);
-                // This also replaces the stored models list with only this new model.
-                UpdateConfigFile(modelDataPojoList);
+                // The new model is appended to the stored models.
+                UpdateConfigFile(modelDataPojoList, false);
             }
             catch (Exception ex)
             {
@@ -340,7 +335,11 @@ namespace DravoLio.Services.Logics
             return lstPath;
         }
 
-        private void UpdateConfigFile(List<RunRecordsDataPojo> modelDataRowList)
+        /// <summary>
+        /// Writes the rows as model nodes of psn-runrecord.xml; with replaceModels they replace
+        /// the stored ones, otherwise they are appended.
+        /// </summary>
+        private void UpdateConfigFile(List<RunRecordsDataPojo> modelDataRowList, bool replaceModels = true)
         {
             try
             {
@@ -348,9 +347,9 @@ namespace DravoLio.Services.Logics
                 XDocument assetDocumment = ProjectHelper.GetInstance().OpenFile(EnvironmentManager.ZipFilePath, "assets.xml");
 
                 XElement modelsElement = psnRunrecordDocument.Root.Element("models");
-                // All model nodes are removed before the rows are inserted. The list passed in
-                // therefore becomes the complete stored set.
-                if (modelsElement.HasElements)
+                // When replacing, all model nodes are removed before the rows are inserted, so
+                // the list passed in becomes the complete stored set.
+                if (replaceModels && modelsElement.HasElements)
                 {
                     modelsElement.RemoveNodes();
                 }
@@ -691,12 +690,12 @@ namespace DravoLio.Services.Logics
         {
             RunRecordsDataPojo dataRowPojo = new RunRecordsDataPojo();
             DirectoryInfo[] subDirectory = FileHelper.GetSubDirectorys(projectDirectory);
-            // The flag is never reset inside the loop. After the first PsN folder is found, every
-            // later subdirectory is also treated as one and read for version_and_option_info.txt.
+            // The flag marks a PsN run folder, one holding version_and_option_info.txt.
             bool isPsNDirectoryTemp = false;
             DateTime psnTempTime = DateTime.Now;
             foreach (DirectoryInfo directoryItem in subDirectory)
             {
+                isPsNDirectoryTemp = false;
                 foreach (FileInfo fileItem in directoryItem.GetFiles())
                 {
                     if (fileItem.Name.Equals("version_and_option_info.txt"))

@@ -1,11 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
-using DravoLio.Managers;
-using DravoLio.Utilities.Commons;
 using DravoLio.Views.Pojo;
 using NLog;
-using static System.Globalization.NumberStyles;
-using static System.Int32;
 using Translation = NGettext.Wpf.Translation;
 
 namespace DravoLio.Services.Logics

@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Reflection;
-using DravoLio.Managers;
-using DravoLio.Utilities.Commons;
 using DravoLio.Utilities.Helpers;
 using NLog;
 

@@ -742,7 +742,7 @@ namespace DravoLio.Utilities.Helpers
             else
             {
                 int i; int.TryParse(fs.Length.ToString(), out i);
-                ss = r.ReadBytes(i);
+                ss = ss.Concat(r.ReadBytes(i)).ToArray();
 
                 if (IsUTF8Bytes(ss))
                 {

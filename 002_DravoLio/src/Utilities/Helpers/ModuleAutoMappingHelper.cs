@@ -122,7 +122,7 @@ namespace DravoLio.Utilities.Helpers
         /// For each column and each role whose alias matches, selects the role unless another
         /// column already holds it with an equal or better alias rank.
         /// </summary>
-        public static void AutoMapMappingItemPanes(System.Collections.ObjectModel.ObservableCollection<MappingItemObject> targetMappingItemPanes, MapKey mapKey)
+        public static void AutoMapMappingItemPanes(System.Collections.ObjectModel.ObservableCollection<MappingItemObject> targetMappingItemPanes, MapKey mapKey = MapKey.Default)
         {
             // Any exception ends the whole pass; selections made before it stay.
             try

@@ -111,9 +111,8 @@ namespace DravoLio.Utilities.Helpers
 
                 using (ZipArchive archive = GetZipArchive(projectPath, ZipArchiveMode.Update))
                 {
-                    // The lookup uses the bare entryName, but the write goes under extensions/. An
-                    // existing entry is only replaced when entryName already includes that prefix.
-                    ZipArchiveEntry entry = archive.GetEntry(entryName);
+                    // The entry lives under extensions/, so the old one is looked up there and replaced.
+                    ZipArchiveEntry entry = archive.GetEntry(EXTENSIONS_DIRECTORY_NAME + entryName);
                     if (entry != null)
                     {
                         entry.Delete();

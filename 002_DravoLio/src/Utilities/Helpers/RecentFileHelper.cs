@@ -23,8 +23,8 @@ namespace DravoLio.Utilities.Helpers
         /// </summary>
         private const int MAX_RECENT_COUNT = 10;
 
-        private static string _recentFilePath = EnvironmentConstants.USER_APP_DATA_DIC + "\\DravoLio-Studio\\" + Common.RECENT_GLOABL_FILENAME;
-        private static string _recentProjectFilePath = EnvironmentConstants.USER_APP_DATA_DIC + "\\DravoLio-Studio\\" + Common.RECENT_GLOABL_PROJ_FILENAME;
+        private static string _recentFilePath = EnvironmentConstants.USER_APP_DATA_DIC + "\\DravoLio-Studio\\" + Constants.RECENT_GLOABL_FILENAME;
+        private static string _recentProjectFilePath = EnvironmentConstants.USER_APP_DATA_DIC + "\\DravoLio-Studio\\" + Constants.RECENT_GLOABL_PROJ_FILENAME;
 
         /// <summary>
         /// One lock for both files, so a read never sees a list that is half written.
@@ -32,7 +32,7 @@ namespace DravoLio.Utilities.Helpers
         private static readonly object _lock = new object();
 
         /// <summary>
-        /// 获取最近打开的文件列表（最新的在前）
+        /// Recently opened files, newest first.
         /// </summary>
         public static ObservableCollection<string> GetRecentFileLines()
         {
@@ -43,7 +43,7 @@ namespace DravoLio.Utilities.Helpers
         }
 
         /// <summary>
-        /// 获取最近打开的项目列表（最新的在前）
+        /// Recently opened projects, newest first.
         /// </summary>
         public static ObservableCollection<string> GetRecentProjFileLines()
         {

@@ -1,6 +1,7 @@
 using DravoLio.Utilities.Helpers;
 using DravoLio.ViewModels;
 using System;
+using System.Text.RegularExpressions;
 using System.Windows.Data;
 
 namespace DravoLio.Views.Converters
@@ -48,14 +49,8 @@ namespace DravoLio.Views.Converters
             } else if (parameter is LinearizeArgumentsViewModel) {
                 LinearizeArgumentsViewModel argument = parameter as LinearizeArgumentsViewModel;
                 string keepCovarianceStr = "-keep_covariance";
-                // In this branch a flag that is already present is removed while the option is on.
-                // The check and the else branch decide the result, so keep that in mind before
-                // changing it.
                 if (argument.PsnKeepCovariance) {
-                    if (argument.PsnPreviewArguments.Contains(keepCovarianceStr)) {
-                        int cvIndex = argument.PsnPreviewArguments.IndexOf(keepCovarianceStr);
-                        argument.PsnPreviewArguments = argument.PsnPreviewArguments.Remove(cvIndex - 1, keepCovarianceStr.Length + 1);
-                    } else {
+                    if (!argument.PsnPreviewArguments.Contains(keepCovarianceStr)) {
                         argument.PsnPreviewArguments = argument.PsnPreviewArguments + " " + keepCovarianceStr;
                     }
                 } else {
@@ -82,10 +77,10 @@ namespace DravoLio.Views.Converters
                     }
                 } else {
                     string xvStr = "-xv";
-                    // The "\s-xv" pattern also matches " -xv" within " -no-xv". In that case
-                    // IndexOf finds the "-xv" inside "-no-xv" and removes the wrong span.
+                    // The position comes from the same "\s-xv" match, so the "-xv" inside a
+                    // "-no-xv" is never the one removed.
                     if (RegexHelper.IsMatch(argument.PsnPreviewArguments, "\\s-xv")) {
-                        int xvIndex = argument.PsnPreviewArguments.IndexOf(xvStr);
+                        int xvIndex = Regex.Match(argument.PsnPreviewArguments, "\\s-xv").Index + 1;
                         argument.PsnPreviewArguments = argument.PsnPreviewArguments.Remove(xvIndex - 1, xvStr.Length + 1);
                     }
 

@@ -3,8 +3,6 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Telerik.Windows.Controls;
-using Telerik.Windows.Documents.Spreadsheet.Model.Drawing;
 
 namespace DravoLio.Views.CustomControl
 {

@@ -1,0 +1,98 @@
+using DravoLio.Managers;
+using DravoLio.Models.EnvironmentService;
+using DravoLio.Utilities.Helpers;
+using NUnit.Framework;
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Xml.Linq;
+
+namespace DravoLio.Tests
+{
+    /// <summary>
+    /// The .masproj archive: created by the environment set-up, validated, backed up and
+    /// recovered at start-up, and updated entry by entry.
+    /// </summary>
+    [TestFixture]
+    public class ProjectFileTests
+    {
+        private string _directory;
+        private string _projectPath;
+
+        [SetUp]
+        public void SetUp()
+        {
+            _directory = Path.Combine(Path.GetTempPath(), "dravolio-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(_directory);
+            _projectPath = Path.Combine(_directory, "study.masproj");
+        }
+
+        [TearDown]
+        public void TearDown()
+        {
+            Directory.Delete(_directory, true);
+        }
+
+        private string[] EntryNames(string path)
+        {
+            using (ZipArchive archive = ZipFile.OpenRead(path))
+            {
+                return archive.Entries.Select(e => e.FullName).ToArray();
+            }
+        }
+
+        [Test]
+        public void NewProjectArchiveHoldsTheProjectFilesAndValidates()
+        {
+            new ProjectEnvironment().Init(_projectPath);
+
+            CollectionAssert.IsSubsetOf(new[] { "manifest.xml", "assets.xml", "workspace.xml", "extensions/psn-runrecord.xml", "config/", "data/" }, EntryNames(_projectPath));
+            // The scaffold is removed; export and report stay beside the archive.
+            CollectionAssert.AreEquivalent(new[] { "study.masproj", "export", "report" },
+                Directory.GetFileSystemEntries(_directory).Select(Path.GetFileName));
+            XDocument manifest = ProjectHelper.GetInstance().OpenFile(_projectPath, "manifest.xml");
+            Assert.AreEqual(EnvironmentManager.ProjectVersion.ToString(), manifest.Root.Attribute("version").Value);
+            Assert.IsTrue(ProjectFileRecoveryHelper.ValidateMasproj(_projectPath, null, EnvironmentMode.Project));
+            Assert.IsTrue(ProjectFileRecoveryHelper.ValidateXmlInMasproj(_projectPath, EnvironmentMode.Project));
+        }
+
+        [Test]
+        public void GlobalArchiveHasNoRunRecordSoItIsNoValidProject()
+        {
+            new GlobalEnvironment().Init(_projectPath);
+
+            CollectionAssert.DoesNotContain(EntryNames(_projectPath), "extensions/psn-runrecord.xml");
+            Assert.IsTrue(ProjectFileRecoveryHelper.ValidateMasproj(_projectPath, null, EnvironmentMode.Global));
+            Assert.IsFalse(ProjectFileRecoveryHelper.ValidateMasproj(_projectPath, null, EnvironmentMode.Project));
+        }
+
+        [Test]
+        public void ABrokenArchiveIsRecoveredFromItsBackup()
+        {
+            new ProjectEnvironment().Init(_projectPath);
+            Assert.IsTrue(ProjectFileRecoveryHelper.BackUpMasproj(_projectPath));
+
+            File.WriteAllText(_projectPath, "not a zip");
+            // At the first start an archive that cannot be opened fails the check.
+            Assert.IsFalse(ProjectFileRecoveryHelper.ValidateMasproj(_projectPath, null, EnvironmentMode.Project, true));
+
+            Assert.IsTrue(ProjectFileRecoveryHelper.RecoveryMasproj(_projectPath));
+            Assert.IsTrue(ProjectFileRecoveryHelper.ValidateXmlInMasproj(_projectPath, EnvironmentMode.Project));
+        }
+
+        [Test]
+        public void SavingTheRunRecordReplacesTheOldEntry()
+        {
+            new ProjectEnvironment().Init(_projectPath);
+            string runRecord = Path.Combine(_directory, "psn-runrecord.xml");
+            File.WriteAllText(runRecord, "<extension name=\"psn-runrecord\"><models><model abs-path=\"a.mod\"/></models></extension>");
+
+            ProjectHelper.GetInstance().SavePsNRunrecordFile(_projectPath, runRecord, "psn-runrecord.xml");
+
+            Assert.AreEqual(1, EntryNames(_projectPath).Count(n => n == "extensions/psn-runrecord.xml"));
+            XDocument saved = ProjectHelper.GetInstance().OpenFile(_projectPath, "extensions/psn-runrecord.xml");
+            Assert.AreEqual("a.mod", saved.Root.Element("models").Element("model").Attribute("abs-path").Value);
+        }
+    }
+}
