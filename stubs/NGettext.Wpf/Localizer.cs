@@ -61,28 +61,15 @@ namespace NGettext.Wpf
         }
 
         // Looks for <folder>/<name>/LC_MESSAGES/<domain>.mo with name = en_US, en-US, then en.
-        // Without a composed domain, a lone .mo file in that folder is taken.
         private static ICatalog LoadCatalog(CultureInfo culture)
         {
             try
             {
-                string folder = LocaleFolder();
                 string[] names = { culture.Name.Replace('-', '_'), culture.Name, culture.TwoLetterISOLanguageName };
                 foreach (string name in names.Where(n => !string.IsNullOrEmpty(n)).Distinct())
                 {
-                    string dir = Path.Combine(Path.Combine(folder, name), "LC_MESSAGES");
-                    string path = null;
-                    if (!string.IsNullOrEmpty(_domain))
-                    {
-                        string candidate = Path.Combine(dir, _domain + ".mo");
-                        if (File.Exists(candidate)) path = candidate;
-                    }
-                    else if (Directory.Exists(dir))
-                    {
-                        string[] found = Directory.GetFiles(dir, "*.mo");
-                        if (found.Length == 1) path = found[0];
-                    }
-                    if (path == null) continue;
+                    string path = Path.Combine(Path.Combine(Path.Combine(LocaleFolder(), name), "LC_MESSAGES"), _domain + ".mo");
+                    if (string.IsNullOrEmpty(_domain) || !File.Exists(path)) continue;
                     using (FileStream stream = File.OpenRead(path))
                         return new Catalog(stream, culture);
                 }

@@ -560,37 +560,43 @@ namespace Telerik.Windows.Controls
     public class RadWizard : ContentControl
     {
         private readonly ContentControl pageHost = new ContentControl();
+        private readonly ContentControl headerHost = new ContentControl { Margin = new Thickness(8), FontWeight = FontWeights.Bold };
         private readonly ObservableCollection<WizardPage> wizardPages = new ObservableCollection<WizardPage>();
+        private readonly Button back, next, finish, cancel;
 
         public RadWizard()
         {
-            var back = new Button { Content = "< Back", Command = Wizard.RadWizardCommands.MoveCurrentToPrevious, MinWidth = 75, Margin = new Thickness(4) };
-            var next = new Button { Content = "Next >", Command = Wizard.RadWizardCommands.MoveCurrentToNext, MinWidth = 75, Margin = new Thickness(4) };
-            var finish = new Button { Content = "Finish", Command = Wizard.RadWizardCommands.Finish, MinWidth = 75, Margin = new Thickness(4) };
-            var cancel = new Button { Content = "Cancel", Command = Wizard.RadWizardCommands.Cancel, MinWidth = 75, Margin = new Thickness(4) };
+            back = new Button { Content = "< Back", Command = Wizard.RadWizardCommands.MoveCurrentToPrevious, MinWidth = 75, Margin = new Thickness(4) };
+            next = new Button { Content = "Next >", Command = Wizard.RadWizardCommands.MoveCurrentToNext, MinWidth = 75, Margin = new Thickness(4) };
+            finish = new Button { Content = "Finish", Command = Wizard.RadWizardCommands.Finish, MinWidth = 75, Margin = new Thickness(4) };
+            cancel = new Button { Content = "Cancel", Command = Wizard.RadWizardCommands.Cancel, MinWidth = 75, Margin = new Thickness(4) };
             var bar = new StackPanel { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Right };
             bar.Children.Add(back);
             bar.Children.Add(next);
             bar.Children.Add(finish);
             bar.Children.Add(cancel);
             var layout = new DockPanel();
+            DockPanel.SetDock(headerHost, Dock.Top);
             DockPanel.SetDock(bar, Dock.Bottom);
+            layout.Children.Add(headerHost);
             layout.Children.Add(bar);
             layout.Children.Add(pageHost);
             Content = layout;
 
+            // The commands move whatever the page's Allow* flags say (callers run them after their own
+            // checks); the flags only enable or disable the wizard's own buttons.
             CommandBindings.Add(new CommandBinding(Wizard.RadWizardCommands.MoveCurrentToNext,
                 (s, e) => { SelectedPageIndex++; e.Handled = true; },
-                (s, e) => { e.CanExecute = SelectedPage?.AllowNext != false && SelectedPageIndex < wizardPages.Count - 1; e.Handled = true; }));
+                (s, e) => { e.CanExecute = SelectedPageIndex < wizardPages.Count - 1; e.Handled = true; }));
             CommandBindings.Add(new CommandBinding(Wizard.RadWizardCommands.MoveCurrentToPrevious,
                 (s, e) => { SelectedPageIndex--; e.Handled = true; },
-                (s, e) => { e.CanExecute = SelectedPage?.AllowPrevious != false && SelectedPageIndex > 0; e.Handled = true; }));
+                (s, e) => { e.CanExecute = SelectedPageIndex > 0; e.Handled = true; }));
             CommandBindings.Add(new CommandBinding(Wizard.RadWizardCommands.Finish,
-                (s, e) => { Finish?.Invoke(this, new NavigationButtonsEventArgs(SelectedPageIndex)); e.Handled = true; },
-                (s, e) => { e.CanExecute = SelectedPage?.AllowFinish != false; e.Handled = true; }));
+                (s, e) => { Finish?.Invoke(this, new NavigationButtonsEventArgs(SelectedPageIndex) { Source = this }); e.Handled = true; },
+                (s, e) => { e.CanExecute = true; e.Handled = true; }));
             CommandBindings.Add(new CommandBinding(Wizard.RadWizardCommands.Cancel,
-                (s, e) => { Cancel?.Invoke(this, new NavigationButtonsEventArgs(SelectedPageIndex)); e.Handled = true; },
-                (s, e) => { e.CanExecute = SelectedPage?.AllowCancel != false; e.Handled = true; }));
+                (s, e) => { Cancel?.Invoke(this, new NavigationButtonsEventArgs(SelectedPageIndex) { Source = this }); e.Handled = true; },
+                (s, e) => { e.CanExecute = true; e.Handled = true; }));
 
             wizardPages.CollectionChanged += (s, e) =>
             {
@@ -633,7 +639,18 @@ namespace Telerik.Windows.Controls
 
         private void ShowSelected()
         {
-            pageHost.Content = SelectedPage;
+            var page = SelectedPage;
+            pageHost.Content = page;
+            if (page != null) headerHost.SetBinding(ContentProperty, new System.Windows.Data.Binding(nameof(WizardPage.Header)) { Source = page });
+            else headerHost.ClearValue(ContentProperty);
+            bool last = SelectedPageIndex >= wizardPages.Count - 1;
+            back.IsEnabled = page?.AllowPrevious != false;
+            next.IsEnabled = page?.AllowNext != false;
+            finish.IsEnabled = page?.AllowFinish != false;
+            cancel.IsEnabled = page?.AllowCancel != false;
+            back.Visibility = page is WelcomeWizardPage ? Visibility.Collapsed : Visibility.Visible;
+            next.Visibility = last ? Visibility.Collapsed : Visibility.Visible;
+            finish.Visibility = last || page is CompletionWizardPage ? Visibility.Visible : Visibility.Collapsed;
         }
     }
 

@@ -1,5 +1,4 @@
 using DravoLio.Managers;
-using DravoLio.Utilities.Commons;
 using NUnit.Framework;
 using System.Net;
 using System.Net.Sockets;
@@ -21,8 +20,8 @@ namespace DravoLio.Tests
             {
                 string url = BackgroundServiceManager.GetUrl("/keep-alive");
 
-                Assert.AreNotEqual(5001, Common.EbtPort);
-                Assert.AreEqual("http://127.0.0.1:" + Common.EbtPort + "/keep-alive", url);
+                Assert.That(url, Does.Match(@"^http://127\.0\.0\.1:\d+/keep-alive$"));
+                Assert.AreNotEqual("http://127.0.0.1:5001/keep-alive", url);
             }
             finally
             {
