@@ -146,9 +146,9 @@ namespace DravoLio
                 loadModel.LoadMessage = "";
 
                 if (Common.PkEnabled)
-                    loadModel.LoadMessage += NGettext.Wpf.Translation._(string.Format("{0} 算法加载成功...{1}", "PK", Environment.NewLine));
+                    loadModel.LoadMessage += string.Format(NGettext.Wpf.Translation._("{0} 算法加载成功...{1}"), "PK", Environment.NewLine);
                 if (Common.BeEnabled)
-                    loadModel.LoadMessage += NGettext.Wpf.Translation._(string.Format("{0} 算法加载成功...{1}", "BE", Environment.NewLine));
+                    loadModel.LoadMessage += string.Format(NGettext.Wpf.Translation._("{0} 算法加载成功...{1}"), "BE", Environment.NewLine);
 
                 if (EnvironmentManager.State == EnvironmentManager.EnvironmentState.Complete)
                 {

@@ -135,6 +135,8 @@ namespace Telerik.Windows.Controls
     /// <summary>Menu item whose Click and SubmenuOpened/Closed events carry RadRoutedEventArgs.</summary>
     public class RadMenuItem : MenuItem
     {
+        protected override DependencyObject GetContainerForItemOverride() => new RadMenuItem();
+
         protected override void OnClick()
         {
             if (IsCheckable) SetCurrentValue(IsCheckedProperty, !IsChecked);
@@ -180,6 +182,7 @@ namespace Telerik.Windows.Controls
 
     public class RadMenu : Menu
     {
+        protected override DependencyObject GetContainerForItemOverride() => new RadMenuItem();
     }
 
     public class RadContextMenu : ContextMenu
@@ -232,8 +235,25 @@ namespace Telerik.Windows.Controls
             set { SetValue(SelectedItemProperty, value); }
         }
 
+        /// <summary>Raised before a new selection is taken over; Handled = true keeps the previous selection.</summary>
+        public event SelectionChangedEventHandler PreviewSelectionChanged;
+
         protected override void OnSelectedItemChanged(RoutedPropertyChangedEventArgs<object> e)
         {
+            if (!syncingSelection && e.NewValue != null && PreviewSelectionChanged != null)
+            {
+                var args = new SelectionChangedEventArgs(Selector.SelectionChangedEvent,
+                    e.OldValue == null ? new object[0] : new[] { e.OldValue }, new[] { e.NewValue });
+                PreviewSelectionChanged(this, args);
+                if (args.Handled)
+                {
+                    syncingSelection = true;
+                    if (ContainerFor(this, e.NewValue) is TreeViewItem added) added.IsSelected = false;
+                    if (ContainerFor(this, e.OldValue) is TreeViewItem removed) removed.IsSelected = true;
+                    syncingSelection = false;
+                    return;
+                }
+            }
             base.OnSelectedItemChanged(e);
             if (syncingSelection) return;
             syncingSelection = true;

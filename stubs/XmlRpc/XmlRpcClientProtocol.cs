@@ -57,7 +57,22 @@ namespace CookComputing.XmlRpc
             request.ServicePoint.Expect100Continue = false;
             using (var body = request.GetRequestStream())
                 XmlRpcSerializer.WriteRequest(body, methodName, args);
-            using (var response = request.GetResponse())
+            WebResponse response;
+            try
+            {
+                response = request.GetResponse();
+            }
+            catch (WebException e) when (e.Response is HttpWebResponse http)
+            {
+                // Like the library: a status other than 200 is raised with its description as
+                // the message (400 as XmlRpcException, any other as XmlRpcServerException).
+                var description = http.StatusDescription;
+                var status = http.StatusCode;
+                http.Close();
+                if (status == HttpStatusCode.BadRequest) throw new XmlRpcException(description);
+                throw new XmlRpcServerException(description);
+            }
+            using (response)
             using (var stream = response.GetResponseStream())
                 return XmlRpcSerializer.ReadResponse(stream);
         }

@@ -11,6 +11,12 @@ namespace CookComputing.XmlRpc
         public XmlRpcException(string message, Exception inner) : base(message, inner) { }
     }
 
+    /// <summary>The server answered with an HTTP status other than 200 (and 400).</summary>
+    public class XmlRpcServerException : XmlRpcException
+    {
+        public XmlRpcServerException(string message) : base(message) { }
+    }
+
     /// <summary>The server answered with a fault response.</summary>
     public class XmlRpcFaultException : XmlRpcException
     {

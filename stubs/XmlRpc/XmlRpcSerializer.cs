@@ -162,7 +162,12 @@ namespace CookComputing.XmlRpc
                 case "array":
                     var items = new ArrayList();
                     foreach (var v in Children(Single(typed, "data"))) items.Add(ReadValue(v));
-                    return items.ToArray();
+                    // Like the library: an array whose items all have one type comes back as an
+                    // array of that type (string[], int[], ...), any other as object[].
+                    var itemType = items.Count > 0 && items[0] != null ? items[0].GetType() : null;
+                    foreach (var item in items)
+                        if (item == null || item.GetType() != itemType) itemType = null;
+                    return itemType == null ? items.ToArray() : items.ToArray(itemType);
                 case "struct":
                     var result = new XmlRpcStruct();
                     foreach (var member in Children(typed))

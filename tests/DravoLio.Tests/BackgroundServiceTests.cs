@@ -1,17 +1,24 @@
 using DravoLio.Managers;
+using DravoLio.Models.BackgroundService;
+using DravoLio.Utilities.Commons;
+using DravoLio.Utilities.Handlers;
+using DravoLio.Utilities.Helpers;
 using NUnit.Framework;
+using System;
 using System.Net;
 using System.Net.Sockets;
 
 namespace DravoLio.Tests
 {
     /// <summary>
-    /// The backend's address: the first port from 5001 that no listener holds.
+    /// The backend's address (the first port from 5001 that no listener holds, chosen once per
+    /// process, hence the order) and the studio's start-up steps against the stand-in backend
+    /// built into ebt\ beside the studio.
     /// </summary>
     [TestFixture]
     public class BackgroundServiceTests
     {
-        [Test]
+        [Test, Order(1)]
         public void BackendUrlSkipsABusyPort()
         {
             TcpListener busy = new TcpListener(IPAddress.Loopback, 5001);
@@ -26,6 +33,59 @@ namespace DravoLio.Tests
             finally
             {
                 busy.Stop();
+            }
+        }
+
+        /// <summary>
+        /// What StartEbt, InitAlgorithm (LoadAlgorithmModule), the keep-alive timer, the version
+        /// check of the main window and the shutdown do, in that order.
+        /// </summary>
+        [Test, Order(2)]
+        public void StudioStartsTalksToAndStopsTheBackend()
+        {
+            System.IO.File.AppendAllText("/tmp/ebt_timing.txt", DateTime.Now.ToString("HH:mm:ss.fff")+" step1\n");
+            BackgroundServiceManager.Start("ebt");
+            try
+            {
+                // The singleton publishes its port to Common.EbtPort only once; other tests move it.
+                Common.EbtPort = EbtSingleton.Instance().Port();
+                string keepAlive = BackgroundServiceManager.GetUrl("/keep-alive");
+
+                // InitAlgorithm (LoadAlgorithmModule) waits for check_env_is_active at /env, then
+                // sets the studio's version at /utils. Its module part reads the entry assembly's
+                // file version, which a test host lacks.
+                XmlRpcHandler.IImportModuleRpcProxy proxy = XmlRpcHandler.GetImportModuleProxy();
+                proxy.Url = $"http://127.0.0.1:{Common.EbtPort}/env";
+                System.IO.File.AppendAllText("/tmp/ebt_timing.txt", DateTime.Now.ToString("HH:mm:ss.fff")+" step2\n");
+                Assert.That(() =>
+                {
+                    try { return proxy.CheckEnvIsActive(); }
+                    catch (Exception) { return false; }
+                }, Is.True.After(30000, 300));
+                proxy.Url = $"http://127.0.0.1:{Common.EbtPort}/utils";
+                System.IO.File.AppendAllText("/tmp/ebt_timing.txt", DateTime.Now.ToString("HH:mm:ss.fff")+" step3\n");
+                proxy.SetDravolioVersion(Common.DravolioVersion);
+
+                System.IO.File.AppendAllText("/tmp/ebt_timing.txt", DateTime.Now.ToString("HH:mm:ss.fff")+" step4\n");
+
+                Assert.AreEqual(HttpStatusCode.OK, HttpWebHelper.GetRequest(keepAlive));
+                // The main window's check: ebt\version.ini against Constants.LOCAL_EBT_VERSION, the
+                // AssemblyConfiguration in Properties/AssemblyInfo.cs (not readable here, as Mono
+                // then loads the WPF assembly of ThemeInfo).
+                System.IO.File.AppendAllText("/tmp/ebt_timing.txt", DateTime.Now.ToString("HH:mm:ss.fff")+" step5\n");
+                Assert.AreEqual("1.0.0", FileHelper.GetEbtVersion());
+
+                System.IO.File.AppendAllText("/tmp/ebt_timing.txt", DateTime.Now.ToString("HH:mm:ss.fff")+" step6\n");
+
+                BackgroundServiceManager.Dispose("ebt");
+                System.IO.File.AppendAllText("/tmp/ebt_timing.txt", DateTime.Now.ToString("HH:mm:ss.fff")+" step7\n");
+                Assert.That(() => HttpWebHelper.GetRequest(keepAlive), Is.Not.EqualTo(HttpStatusCode.OK).After(5000, 100));
+            }
+            finally
+            {
+                // Stops the backend if a step above failed; after a shutdown it only logs.
+                System.IO.File.AppendAllText("/tmp/ebt_timing.txt", DateTime.Now.ToString("HH:mm:ss.fff")+" step8\n");
+                BackgroundServiceManager.Dispose("ebt");
             }
         }
     }

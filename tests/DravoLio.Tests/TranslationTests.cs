@@ -4,90 +4,88 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text;
+using System.Text.RegularExpressions;
 
 namespace DravoLio.Tests
 {
     /// <summary>
-    /// The language switch the studio makes at start-up for any saved language but zh-CN.
+    /// The language switch the studio makes at start-up for any saved language but zh-CN, against
+    /// the en-US catalog the studio ships (Locale\en-US\LC_MESSAGES beside the program).
     /// </summary>
     [TestFixture]
     public class TranslationTests
     {
-        private string _catalogDirectory;
-
         [SetUp]
         public void SetUp()
         {
-            _catalogDirectory = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Locale", "en-US", "LC_MESSAGES");
-            Directory.CreateDirectory(_catalogDirectory);
-            WriteCatalog(Path.Combine(_catalogDirectory, "dravolio-studio.mo"), new Dictionary<string, string>
-            {
-                { "", "Content-Type: text/plain; charset=UTF-8\n" },
-                { "警告", "Warning" },
-            });
-        }
-
-        [TearDown]
-        public void TearDown()
-        {
-            Directory.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Locale"), true);
+            CompositionRoot.Compose("dravolio-studio", null);
         }
 
         [Test]
         public void SwitchingToEnglishAnswersFromTheCatalog()
         {
-            CompositionRoot.Compose("dravolio-studio", null);
             ChangeCultureCommand setCulture = new ChangeCultureCommand();
 
             setCulture.Execute("en-US");
             Assert.AreEqual("Warning", Translation._("警告"));
             Assert.AreEqual("未知", Translation._("未知"));
+            // The start-up message: the format string is translated, then filled (App.xaml.cs).
+            Assert.AreEqual("PK algorithms loaded...\n", string.Format(Translation._("{0} 算法加载成功...{1}"), "PK", "\n"));
 
             setCulture.Execute("zh-CN");
             Assert.AreEqual("警告", Translation._("警告"));
         }
 
         /// <summary>
-        /// A gettext .mo file: header, the two tables of (length, offset), then the strings.
+        /// The built .mo must answer every entry of its .po source, with the same placeholders,
+        /// so that a .po edited without rebuilding the .mo, or a translation that drops or adds a
+        /// {n}, shows up here and not as Chinese text or a FormatException in the studio.
         /// </summary>
-        private static void WriteCatalog(string path, Dictionary<string, string> entries)
+        [Test]
+        public void EveryCatalogEntryIsBuiltAndKeepsItsPlaceholders()
         {
-            var keys = entries.Keys.OrderBy(k => Encoding.UTF8.GetBytes(k), Comparer<byte[]>.Create((a, b) =>
+            new ChangeCultureCommand().Execute("en-US");
+            string po = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Locale", "en-US", "LC_MESSAGES", "dravolio-studio.po");
+            var entries = ReadPo(po);
+
+            Assert.That(entries.Count, Is.GreaterThan(300));
+            foreach (var entry in entries)
             {
-                for (int i = 0; i < Math.Min(a.Length, b.Length); i++)
+                Assert.AreEqual(entry.Value, Translation._(entry.Key), entry.Key);
+                CollectionAssert.AreEquivalent(Placeholders(entry.Key), Placeholders(entry.Value), entry.Key);
+            }
+        }
+
+        private static List<string> Placeholders(string text)
+        {
+            return Regex.Matches(text, @"\{\d+\}").Cast<Match>().Select(m => m.Value).Distinct().ToList();
+        }
+
+        /// <summary>
+        /// msgid/msgstr pairs of a .po file whose strings each sit on one line (the header,
+        /// msgid "", is skipped).
+        /// </summary>
+        private static Dictionary<string, string> ReadPo(string path)
+        {
+            var entries = new Dictionary<string, string>();
+            string msgid = null;
+            foreach (string line in File.ReadAllLines(path))
+            {
+                if (line.StartsWith("msgid \""))
                 {
-                    if (a[i] != b[i]) return a[i].CompareTo(b[i]);
+                    msgid = Unquote(line.Substring(6));
                 }
-                return a.Length.CompareTo(b.Length);
-            })).ToList();
-            var strings = new MemoryStream();
-            int stringsStart = 28 + 16 * keys.Count;
-            var originals = new List<int[]>();
-            var translations = new List<int[]>();
-            foreach (var list in new[] { keys, keys.Select(k => entries[k]).ToList() })
-            {
-                foreach (var text in list)
+                else if (line.StartsWith("msgstr \"") && !string.IsNullOrEmpty(msgid))
                 {
-                    byte[] bytes = Encoding.UTF8.GetBytes(text);
-                    (list == keys ? originals : translations).Add(new[] { bytes.Length, stringsStart + (int)strings.Length });
-                    strings.Write(bytes, 0, bytes.Length);
-                    strings.WriteByte(0);
+                    entries.Add(msgid, Unquote(line.Substring(7)));
                 }
             }
-            using (var writer = new BinaryWriter(File.Create(path)))
-            {
-                foreach (int value in new[] { unchecked((int)0x950412de), 0, keys.Count, 28, 28 + 8 * keys.Count, 0, stringsStart })
-                {
-                    writer.Write(value);
-                }
-                foreach (var pair in originals.Concat(translations))
-                {
-                    writer.Write(pair[0]);
-                    writer.Write(pair[1]);
-                }
-                writer.Write(strings.ToArray());
-            }
+            return entries;
+        }
+
+        private static string Unquote(string quoted)
+        {
+            return Regex.Replace(quoted.Substring(1, quoted.Length - 2), @"\\(.)", m => m.Groups[1].Value == "n" ? "\n" : m.Groups[1].Value);
         }
     }
 }

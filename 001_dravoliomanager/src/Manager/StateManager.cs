@@ -7,7 +7,6 @@ using System.Windows;
 using System.IO;
 using dravolio_manager.Utility;
 using Newtonsoft.Json.Linq;
-using dravolio_manager.Model;
 using Newtonsoft.Json;
 using GalaSoft.MvvmLight.Ioc;
 using dravolio_manager.Service;
@@ -208,9 +207,9 @@ namespace dravolio_manager.Manager
                 ViewModelLocator.GetInstance().Modules.Initialize();
                 ViewModelLocator.GetInstance().Update.Initialize();
 
-                if (Commons.StartupArgs.Args.Count() > 0)
+                if (Commons.StartupArgs.Count() > 0)
                 {
-                    switch (Commons.StartupArgs.Args[0])
+                    switch (Commons.StartupArgs[0])
                     {
                         case "ReadyToModule":
                             ViewModelLocator.GetInstance().Main.SelectedIndex = 1;

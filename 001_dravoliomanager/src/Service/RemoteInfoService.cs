@@ -22,7 +22,7 @@ namespace dravolio_manager.Service
         private String updateInfoJson = null;
         private String userAgreement = null;
 
-        public static string DefaultUrl = "https://www.vendor.example/dravolio-request";
+        public static string DefaultUrl = System.Configuration.ConfigurationManager.AppSettings["ServerUrl"] ?? "https://www.vendor.example/dravolio-request";
         public static string PostKey = "YOUR_POST_KEY";
 
         public static string get_module_info = "get_module_info";
@@ -51,8 +51,8 @@ namespace dravolio_manager.Service
 
             JObject paramsObj = new JObject();
             paramsObj["request_method"] = check_manager_version;
-            paramsObj["manager_releaseLine"] = Assembly.GetExecutingAssembly().GetName().Version.ToString();
-            paramsObj["manager_version"] = FileVersionInfo.GetVersionInfo(Assembly.GetEntryAssembly().Location).FileVersion;
+            paramsObj["manager_version"] = Assembly.GetExecutingAssembly().GetName().Version.ToString();
+            paramsObj["manager_releaseLine"] = FileVersionInfo.GetVersionInfo(Assembly.GetEntryAssembly().Location).FileVersion;
 
             requestObj.Add("params", paramsObj);
 
@@ -98,8 +98,8 @@ namespace dravolio_manager.Service
             paramsObj["dravolio_version"] = VersionHelper.GetAppVersion();
             paramsObj["dravolio_releaseLine"] = VersionHelper.GetAppReleaseLine();
 
-            paramsObj["manager_releaseLine"] = Assembly.GetExecutingAssembly().GetName().Version.ToString();
-            paramsObj["manager_version"] = FileVersionInfo.GetVersionInfo(Assembly.GetEntryAssembly().Location).FileVersion;
+            paramsObj["manager_version"] = Assembly.GetExecutingAssembly().GetName().Version.ToString();
+            paramsObj["manager_releaseLine"] = FileVersionInfo.GetVersionInfo(Assembly.GetEntryAssembly().Location).FileVersion;
 
             requestObj.Add("params", paramsObj);
 

@@ -1,5 +1,4 @@
 using System;
-using System.Windows;
 
 namespace dravolio_manager.Utility
 {
@@ -13,7 +12,7 @@ namespace dravolio_manager.Utility
         /// <summary>
         /// 用于保存启动参数
         /// </summary>
-        public static StartupEventArgs StartupArgs;
+        public static string[] StartupArgs;
 
         [System.Runtime.InteropServices.DllImport("Wtsapi32.dll")]
         private static extern void WTSFreeMemory(IntPtr pointer);

@@ -135,7 +135,7 @@ namespace dravolio_manager.Utility
         {
             string result = version1;
 
-            Regex versionFormat = new Regex(@"(\d)+.(\d)+.(\d)+.(\d)+");
+            Regex versionFormat = new Regex(@"(\d)+.(\d)+.(\d)+(.(\d)+)?");
             if (versionFormat.Match(version1).Success && !versionFormat.Match(version2).Success)
             {
                 result = version1;

@@ -12,7 +12,6 @@ using System.Windows.Controls;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using dravolio_manager.Manager;
-using dravolio_manager.Resources;
 using dravolio_manager.Service;
 using dravolio_manager.Utility;
 using dravolio_manager.View;

@@ -6,16 +6,11 @@ using GalaSoft.MvvmLight.Command;//依赖包中的使用
 using System.Windows;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using dravolio_manager.Model;
 using dravolio_manager.Manager;
 using System.ComponentModel;
 using System.Collections.ObjectModel;
-using dravolio_manager.Model.Module;
-using dravolio_manager.Views;
 using dravolio_manager.Utility;
-using dravolio_manager.Resources;
 using Telerik.Windows.Controls;
-using dravolio_manager.View;
 using NGettext.Wpf;
 
 namespace dravolio_manager.ViewModel

@@ -2,16 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using Newtonsoft.Json;
-using dravolio_manager.Views;
 using GalaSoft.MvvmLight.Command;
 using Newtonsoft.Json.Linq;
 using Telerik.Windows.Controls;
 using dravolio_manager.Utility;
 using System.Windows;
 using dravolio_manager.Manager;
-using dravolio_manager.View;
-using dravolio_manager.Model.Update;
-using dravolio_manager.Resources;
 using NGettext.Wpf;
 
 namespace dravolio_manager.ViewModel

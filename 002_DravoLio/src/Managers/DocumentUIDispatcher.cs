@@ -287,9 +287,9 @@ namespace DravoLio.Managers
             if (!File.Exists(extractedFile)) { return false; }
             if (pojo.NodeType == ProjectPojo.ProjectNodeType.Dataset)
             {
-                // Args are {result index, display name, reload}; datasets and whole-workflow
-                // results always use index 0.
-                return OpenDocument(DocumentType.CustomCsvSpreadsheet, "InputGroupArea", extractedFile, new object[] { 0, pojo.Name, reload });
+                // A dataset document takes {dataset id, display name}, as in OpenDatasetFile, so
+                // that saving writes back to data/<id>.csv.
+                return OpenDocument(DocumentType.CustomCsvSpreadsheet, "InputGroupArea", extractedFile, new object[] { pojo.ID, pojo.Name, reload });
             }
             if (pojo.NodeType == ProjectPojo.ProjectNodeType.Workflow)
             {

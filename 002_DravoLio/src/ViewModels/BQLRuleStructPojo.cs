@@ -338,13 +338,12 @@ namespace DravoLio.ViewModels
             {
                 return;
             }
-            // The new rule is shown right after this one, but it is added to the end of the JSON
-            // array. Pane order and array order can therefore differ.
+            // The new rule goes right after this one, in the panes and in the JSON array alike.
             int index = _parent.BqlRuleStructurePanes.IndexOf(this);
             JObject jObject = new JObject();
             BqlRuleStructPojo pojo = new BqlRuleStructPojo(jObject);
             pojo.SetBqlRuleStructParent(_parent);
-            _parent.RuleArray.Add(jObject);
+            _parent.RuleArray.Insert(index + 1, jObject);
             _parent.BqlRuleStructurePanes.Insert(index + 1, pojo);
         }
         private void DeleteStructHandler()

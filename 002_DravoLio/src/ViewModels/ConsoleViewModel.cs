@@ -31,8 +31,8 @@ namespace DravoLio.ViewModels
             if (item.NewPane != null && item.NewPane.Header != null && item.NewPane.Header.ToString() == Translation._("PsN: 模型记录"))
             {
                 string directory = Path.GetDirectoryName(EnvironmentManager.ZipFilePath);
-                // Switching to the PsN run record pane points its table at the folder that holds
-                // the project archive.
+                // Switching to the PsN run record pane makes the folder that holds the project
+                // archive the working directory (handled by PsNRunRecordsViewModel).
                 Messenger.Default.Send(new NotificationMessage<string>(this, directory, "SetPsNRunTableDirectory"));
             }
         }

@@ -333,13 +333,13 @@ namespace DravoLio.ViewModels
             {
                 if (_includeUnitRow != value)
                 {
-                    // GetUnitRow runs before _includeUnitRow is set, so its ValidateUnitRow call
-                    // still sees IncludeUnitRow as false and gets false back.
+                    // _includeUnitRow is set first, so the ValidateUnitRow call in GetUnitRow sees
+                    // the unit row switched on.
+                    _includeUnitRow = value;
                     if(value)
                     {
                         GetUnitRow();
                     }
-                    _includeUnitRow = value;
                     OnPropertyChanged("IncludeUnitRow");
                     if(!_includeUnitRow)
                     {
@@ -1133,9 +1133,8 @@ namespace DravoLio.ViewModels
                     header = "none";
                 }
 
-                // This call passes the raw separator field, so with "Custom" chosen it sends the
-                // word "Custom" and not the CustomSeparator text that ReceiveData sends.
-                var rpcStruct = _dataImporterProxy.ValidateUnitRow(_filePath, unitRowIndex, _separator, header);
+                // As in ReceiveData, "Custom" stands for the CustomSeparator text.
+                var rpcStruct = _dataImporterProxy.ValidateUnitRow(_filePath, unitRowIndex, _separator == "Custom" ? CustomSeparator : _separator, header);
 
                 if(rpcStruct!=null && rpcStruct.ContainsKey("status"))
                 {

@@ -671,8 +671,9 @@ namespace DravoLio.ViewModels
 
                 // Puts site\bin and the install folder ahead of the existing PATH, e.g. "path
                 // C:\PsN\site\bin;C:\PsN\bin;%path%;".
+                // Backslashes are doubled for the terminal's JavaScript string, as for the WFN commands.
                 string path = @"path " + psnBinPath + psnInstallDirectory + ";%path%;";
-                Messenger.Default.Send(new NotificationMessage<string>(this, path, "SetEnvironmentVariable"));
+                Messenger.Default.Send(new NotificationMessage<string>(this, path.Replace(@"\", @"\\"), "SetEnvironmentVariable"));
             }
 
             EnvironmentManager.DravolioEnvironment.WfnEnabled = WfnEnabled;
@@ -774,8 +775,13 @@ namespace DravoLio.ViewModels
             }
 
 
-            // The language is always stored as "zh-CN", whatever was picked in the dialog.
-            EnvironmentManager.DravolioEnvironment.CurrrentLanguage = "zh-CN";
+            // 语言: index "1" is English, any other the Chinese entry (the order of LanguageItems).
+            string selectedLanguage = SelectedLanguageIndex == "1" ? EnvironmentManager.EnglishCultureName : EnvironmentManager.ChinaCultureName;
+            if (!selectedLanguage.Equals(EnvironmentManager.DravolioEnvironment.CurrrentLanguage))
+            {
+                unAffectedItem += string.IsNullOrEmpty(unAffectedItem) ? _("语言") : ", " + _("语言");
+                EnvironmentManager.DravolioEnvironment.CurrrentLanguage = selectedLanguage;
+            }
 
             // The restart notice shows only when a restart-only item actually changed.
             if (!string.IsNullOrEmpty(unAffectedItem))

@@ -171,7 +171,9 @@ namespace DravoLio.ViewModels
         /// Called on the worker thread after a run. The result tables named in the reply become
         /// the result nodes of the workflow ("results ID@index"), the results take the workflow's
         /// verification, and the result is shown as the global options ask (html in the output
-        /// pane, xlsx as a document). PK and NCA runs also get their diagnostic plots.
+        /// pane, xlsx as a document). PK and NCA runs also get their diagnostic plots. A reply
+        /// without results is thrown, so the module's MakeModel shows it and reports the run as
+        /// failed.
         /// </summary>
         public static void UpdateUIAfterMakeModel(WorkflowPojo pojo, XmlRpcStruct result, IModuleImportDocument_Module module, ModuleType type)
         {
@@ -179,8 +181,7 @@ namespace DravoLio.ViewModels
             {
                 Hashtable message = result == null ? null : result["message"] as Hashtable;
                 string msg = message == null ? null : message[Thread.CurrentThread.CurrentUICulture.Name.Replace("-", "_")] as string;
-                ViewModelBase.ThrowExceptionDialog(string.IsNullOrEmpty(msg) ? "Fail to validate XmlRpcResult" : msg);
-                return;
+                throw new Exception(string.IsNullOrEmpty(msg) ? "Fail to validate XmlRpcResult" : msg);
             }
             string[] tables = result.ContainsKey("tables") ? result["tables"] as string[] : null;
             ProjectExplorerViewModel projectExplorer = ServiceLocator.Current.GetInstance<ProjectExplorerViewModel>();

@@ -719,7 +719,8 @@ namespace DravoLio.ViewModels
             if (moduleService != null && moduleService.ValidateParamsBeforeMakeModel())
             {
                 // Run stays disabled while MakeModel runs on a worker thread. It is re-enabled on
-                // the UI thread, where the document is also closed by its masjson path.
+                // the UI thread, where the document is also closed by its masjson path after a
+                // successful run; a failed run leaves it open for correction.
                 RunButtonEnabled = false;
                 WorkflowPojo pojo = moduleService.GetWorkflowPojo();
                 if (pojo != null)
@@ -731,12 +732,15 @@ namespace DravoLio.ViewModels
                 DocumentState = DocumentState | DocumentPaneState.Fixed_UnSaved;
                 Task.Run(() =>
                 {
-                    moduleService.MakeModel();
+                    bool succeeded = moduleService.MakeModel();
                     DispatcherHelper.CheckBeginInvokeOnUI(() =>
                     {
                         RunButtonEnabled = true;
                         //点击运行后保存并关闭
-                        DocumentDispatcher.CloseDocument(AbsoluteFilePath);
+                        if (succeeded)
+                        {
+                            DocumentDispatcher.CloseDocument(AbsoluteFilePath);
+                        }
                     });
                 });
             }

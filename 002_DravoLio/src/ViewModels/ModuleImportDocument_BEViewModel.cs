@@ -1432,6 +1432,7 @@ namespace DravoLio.ViewModels
             if (!FormulaHelper.CheckInput(Formula, "formula", _columnsNames.ToArray(), ref errmsg))
             {
                 ThrowExceptionDialog(_("固定效应校验未通过"));
+                return false;
             }
             return true;
         }

@@ -1385,9 +1385,9 @@ namespace DravoLio.ViewModels {
             string message = string.Empty;
             if (DoseMode == DoseImportMode.InputMode)
             {
-                if (DoseCsvGridView == null && string.IsNullOrEmpty(_doseCsvFile))
+                if (DoseCsvGridView == null || string.IsNullOrEmpty(_doseCsvFile))
                 {
-                    message = _("请确保 \"初值表格\" 填写完整");
+                    message = _("请保证 \"剂量表格\" 填写完整");
                 }
                 else if (this.service.ValidateNewFileDoseInInputMode(DoseCsvGridView.Data, this._moduleDoseMapParam, this.SelectedDoseType, ref message))
                 {
@@ -1439,7 +1439,7 @@ namespace DravoLio.ViewModels {
                 if (this._slopeMode != value)
                 {
                     this._slopeMode = value;
-                    // Import mode rebuilds the table from the chart, and graph mode redraws the
+                    // Form mode rebuilds the table from the chart, and graph mode redraws the
                     // chart from the table, so both views show the same ranges after a switch.
                     if (this._slopeMode == SlopeMode.FormMode)
                     {

@@ -168,7 +168,7 @@ namespace DravoLio.ViewModels
                         {
                             SetInitial();
                             MakeNewFileInitial();
-                            HasSetInitial = false;
+                            HasSetInitial = true;
                         }
                         ++currentIndex;
                     }
@@ -181,7 +181,7 @@ namespace DravoLio.ViewModels
                         {
                             SetSettings();
                             SetUnitOutput();
-                            HasSetSettings = false;
+                            HasSetSettings = true;
                         }
                         ++currentIndex;
                     }
@@ -603,7 +603,7 @@ namespace DravoLio.ViewModels
                 if (JWorkflowData.ContainsKey(DICT_START_VALUES))
                 {
                     JWorkflowData.Remove(DICT_START_VALUES);
-                    HasSetSettings = false;
+                    HasSetInitial = false;
                     if (!string.IsNullOrEmpty(InitialCsvFile) && File.Exists(InitialCsvFile))
                     {
                         _deleteFiles.Add("data/" + Path.GetFileName(InitialCsvFile));
@@ -619,7 +619,7 @@ namespace DravoLio.ViewModels
                 {
                     JWorkflowData.Remove(DICT_OPTIM_PARAMS);
                     JWorkflowData.Remove(DICT_UNIT_OUTPUT);
-                    HasSetInitial = false;
+                    HasSetSettings = false;
                 }
 
                 OnPropertyChanged("JWorkflowData");
@@ -1501,13 +1501,13 @@ namespace DravoLio.ViewModels
                 projectPojo = newDatasetPojo;
             }
             else if (_selectedWorkflowPojo != null && _selectedWorkflowPojo.ResourcesDic != null
-                && _selectedWorkflowPojo.ResourcesDic.ContainsKey("start-value") && ((JObject)JWorkflowData[DICT_START_VALUES]).ContainsKey("data_id")
-                && _selectedWorkflowPojo.ResourcesDic["start-value"] != JWorkflowData[DICT_START_VALUES]["data_id"].ToString())
+                && _selectedWorkflowPojo.ResourcesDic.ContainsKey("start-value") && ((JObject)JWorkflowData[DICT_START_VALUES]["dict_data_customized_start_values"]).ContainsKey("data_id")
+                && _selectedWorkflowPojo.ResourcesDic["start-value"] != JWorkflowData[DICT_START_VALUES]["dict_data_customized_start_values"]["data_id"].ToString())
             {
                 projectPojo = ProjectExplorer.FindProjectPojoById(_selectedWorkflowPojo.ResourcesDic["start-value"]);
                 if (projectPojo != null)
                 {
-                    JWorkflowData[DICT_START_VALUES]["data_id"] = projectPojo.ID;
+                    JWorkflowData[DICT_START_VALUES]["dict_data_customized_start_values"]["data_id"] = projectPojo.ID;
                 }
             }
             else if (((JObject)JWorkflowData[DICT_START_VALUES]).ContainsKey("dict_data_customized_start_values") && ((JObject)JWorkflowData[DICT_START_VALUES]["dict_data_customized_start_values"]).ContainsKey("data_id"))
@@ -1631,7 +1631,7 @@ namespace DravoLio.ViewModels
                         if (item.Key != "none" && !item.HasSet)
                         {
                             ThrowExceptionDialog(
-                                string.Format(Translation._("{0} 的单位缺失"),
+                                string.Format(Translation._("请设定 \"{0}\""),
                                 DravoLio.Startup.Localization.Languages.MouduleMappingHeader.Resources.GetResourceByKey(item.Name)));
                             return false;
                         }

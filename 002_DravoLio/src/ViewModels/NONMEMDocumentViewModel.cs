@@ -1669,7 +1669,7 @@ namespace DravoLio.ViewModels
 
                 case NONMEMRunMode.PsN_Runrecord:
                     Modules.OutputRunrecordMode = 1;
-                    Modules.SelectedSubModuleIndex = "12";
+                    Modules.SelectedSubModuleIndex = "13";
                     if (EnvironmentManager.DravolioEnvironment.WfnEnabled)
                         Modules.SelectedModuleIndex = "1";
                     else

@@ -52,6 +52,7 @@ namespace DravoLio.ViewModels {
             _psnItems.Add(CreateItem("MIMP", "/Views/Images/Icons/" + EnvironmentManager.DravolioEnvironment.CurrrentTheme + "/VPC.png", "PsNMimp"));
             _psnItems.Add(CreateItem("RESMOD", "/Views/Images/Icons/" + EnvironmentManager.DravolioEnvironment.CurrrentTheme + "/VPC.png", "PsNResmod"));
             _psnItems.Add(CreateItem("CDD", "/Views/Images/Icons/" + EnvironmentManager.DravolioEnvironment.CurrrentTheme + "/VPC.png", "PsNCdd"));
+            _psnItems.Add(CreateItem("QA", "/Views/Images/Icons/" + EnvironmentManager.DravolioEnvironment.CurrrentTheme + "/VPC.png", "PsNQa"));
             _psnItems.Add(CreateItem("RUNRECORD", "/Views/Images/Icons/" + EnvironmentManager.DravolioEnvironment.CurrrentTheme + "/PsN.png", "PsNRunrecord"));
         }
 

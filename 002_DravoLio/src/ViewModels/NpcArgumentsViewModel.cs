@@ -115,9 +115,9 @@ namespace DravoLio.ViewModels
 
             // Sets the value of the PsnDirectory field.
             var workDir = Path.GetDirectoryName(Modules.SelectedFilePath);
-            // Checks for a folder named "npc", but then counts the "npc_dir" subfolders; if "npc"
-            // is absent the name is always "npc_dir".
-            if (!Utilities.Helpers.FileHelper.ExistsDirectory(workDir + "/npc"))
+            // The first run uses "npc_dir"; once it exists the next numbered name is taken, as
+            // for VPC.
+            if (!Utilities.Helpers.FileHelper.ExistsDirectory(workDir + "/npc_dir"))
             {
                 _psnDirectory = "npc_dir";
             }

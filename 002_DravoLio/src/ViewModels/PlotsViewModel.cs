@@ -1204,12 +1204,9 @@ namespace DravoLio.ViewModels
                                 foreach (ProjectPojo extWorkflow in extWorkflowNode)
                                 {
                                     ExtWorkflowPojo nodeEW = extWorkflow as ExtWorkflowPojo;
-                                    nodeEW.Selected = true;
-                                    // Every ExtWorkflow node is marked Selected, not only the one
-                                    // whose model path matches; only the matching node gets the
-                                    // new asset child.
                                     if (LinqToXmlHelper.GetFileFullPath(nodeEW.AbsPath, nodeEW.RelPath) == modelFilePath)
                                     {
+                                        nodeEW.Selected = true;
                                         nodeEW.ModifyTime = LinqToXmlHelper.GetCurrentTime();
                                         AssetPojo nodeA = new AssetPojo();
                                         nodeA.ID = uuid;
@@ -1487,11 +1484,10 @@ namespace DravoLio.ViewModels
                 vpcTabFilePath = psnVpcOutputDirectory + @"\vpctab";
             }
 
-            // If any one of the three VPC output files already exists, the table list is left as
-            // it is. Table entries are added or updated only when none of the files is on disk.
-            if (FileHelper.FileExists(vpcResultsFilePath) || FileHelper.FileExists(vpcBinsFilePath) || FileHelper.FileExists(vpcTabFilePath))
+            // If none of the three VPC output files is on disk (the run wrote nothing), the table
+            // list is left as it is.
+            if (!FileHelper.FileExists(vpcResultsFilePath) && !FileHelper.FileExists(vpcBinsFilePath) && !FileHelper.FileExists(vpcTabFilePath))
             {
-                //更新VPC的时候不刷新VPC的绘图表格
                 return;
             }
 
@@ -1645,9 +1641,7 @@ namespace DravoLio.ViewModels
                 }
 
 
-                // This branch checks the results file, not the bins file, so a bins entry is added
-                // only when vpc_results.csv exists.
-                if (FileHelper.FileExists(vpcResultsFilePath))
+                if (FileHelper.FileExists(vpcBinsFilePath))
                 {
                     TablePojo vpc_bins_file = new TablePojo();
                     vpc_bins_file.ID = LinqToXmlHelper.GetNewUuid();

@@ -579,8 +579,10 @@ namespace DravoLio.ViewModels
                 Closed = OnPromptClosed,
                 Owner = Application.Current.MainWindow
             };
-            // The prompt result arrives through OnPromptClosed into CurrentJsonNewName. The
-            // manifest is touched only in project mode and only when the archive exists on disk.
+            // The prompt result arrives through OnPromptClosed into CurrentJsonNewName, cleared
+            // first so a cancelled prompt does not reuse an earlier name. The manifest is
+            // touched only in project mode and only when the archive exists on disk.
+            CurrentJsonNewName = string.Empty;
             OpenPromptDialog(dialog);
             if (!string.IsNullOrEmpty(CurrentJsonNewName)
                 && EnvironmentManager.CurrentEnvironmentMode == EnvironmentMode.Project
@@ -988,6 +990,7 @@ namespace DravoLio.ViewModels
                 Closed = OnPromptClosed,
                 Owner = Application.Current.MainWindow
             };
+            CurrentJsonNewName = string.Empty;
             OpenPromptDialog(dialog);
             // An empty or cancelled prompt leaves the name unchanged and nothing is saved.
             if (!string.IsNullOrEmpty(CurrentJsonNewName))

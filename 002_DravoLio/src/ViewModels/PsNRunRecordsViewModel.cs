@@ -252,6 +252,13 @@ namespace DravoLio.ViewModels
                     AutoRefreshRecordsHandler();
                 });
             }
+            // Sent by ConsoleViewModel when the run record pane is activated: the folder of the
+            // project archive becomes the working directory, as for the runs started from here.
+            if (msg.Notification == "SetPsNRunTableDirectory" && EnvironmentManager.CurrentEnvironmentMode == EnvironmentMode.Project)
+            {
+                Explorer.DefaultWorkingDirectory = msg.Content;
+                GlobalOptions.DefaultWorkingDirectory = msg.Content;
+            }
         }
         #endregion Constructor, Initialization
 
@@ -504,7 +511,7 @@ namespace DravoLio.ViewModels
             Modules.OutputRunrecordMode = 1;
 
             // The bootstrap path uses the same module choice as the predictive check but
-            // sub-module "1". It does not reset the working directories.
+            // sub-module "2" (BOOTSTRAP). It does not reset the working directories.
             if (EnvironmentManager.DravolioEnvironment.WfnEnabled)
             {
                 Modules.SelectedModuleIndex = "1";
@@ -514,7 +521,7 @@ namespace DravoLio.ViewModels
                 Modules.SelectedModuleIndex = "0";
             }
 
-            Modules.SelectedSubModuleIndex = "1";
+            Modules.SelectedSubModuleIndex = "2";
 
             Modules nonmemWindow = new Modules();
 

@@ -680,9 +680,9 @@ namespace DravoLio.ViewModels
                 if (result.Result != null)
                 {
                     var content = Convert.ToString(result.Result);
-                    // The order of the replacements matters. The backslash added before a quote is
-                    // then doubled by the second replace, so a'b is sent as a\\'b.
-                    var command = content.Replace("'", "\\'").Replace("\\", "\\\\");
+                    // Backslashes are doubled first and quotes escaped after, so the text survives
+                    // the single-quoted JavaScript string: a'b is sent as a\'b.
+                    var command = content.Replace("\\", "\\\\").Replace("'", "\\'");
 
                     Messenger.Default.Send(new NotificationMessage<string>(this, command, "RExecute"));
                 }

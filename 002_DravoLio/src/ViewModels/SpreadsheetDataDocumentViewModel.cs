@@ -196,6 +196,7 @@ namespace DravoLio.ViewModels
                         }
                         ColumnSelection cs = worksheet.Columns[ii];
                         double w = cs.GetWidth().Value.Value;
+                        cs.AutoFitWidth();
                         if (cs.GetWidth().Value.Value < w)
                         {
                             cs.SetWidth(new ColumnWidth(w, cs.GetWidth().Value.IsCustom));
@@ -790,8 +791,9 @@ namespace DravoLio.ViewModels
             // 比较列的个数和列的名字
             CellRange cellRange = Spreadsheet.ActiveWorksheet.UsedCellRange.GetFirstRow();
             // Header cells are read only when the first used row has exactly as many cells as
-            // there are described columns.
-            if (cellRange.ColumnCount == columns.Count)
+            // there are described columns; a different count is a change in itself.
+            bool columnsChanged = cellRange.ColumnCount != columns.Count;
+            if (!columnsChanged)
             {
                 int row = cellRange.FromIndex.RowIndex;
                 int column = cellRange.FromIndex.ColumnIndex;
@@ -800,9 +802,14 @@ namespace DravoLio.ViewModels
                     string input = Spreadsheet.ActiveWorksheet.Cells[row, column + j].GetValue().Value.RawValue.ToString();
                     if (!string.IsNullOrEmpty(input) && !columns.Contains(input))
                     {
+                        columnsChanged = true;
                         break;
                     }
                 }
+            }
+            if (!columnsChanged)
+            {
+                return;
             }
             // The alert and the update window are shown synchronously on the UI dispatcher. The
             // update window opens only in project mode, after the alert.

@@ -188,8 +188,8 @@ namespace DravoLio.ViewModels
             RadComboBox comboBoxTerminalList = tBar.FindName("TerminalList") as RadComboBox;
             string key = comboBoxTerminalList.SelectedItem as string;
             var browserEndTerminal = _browserManager.GetBrowser(key);
-            // Only sends the browser out by message; the terminal is ended by whoever handles
-            // "EndTerminalServices".
+            // Sends the browser out by message; NotificationMessageReceived ends its console and
+            // removes the pane as for "DeleteTerminal".
             Messenger.Default.Send(new NotificationMessage<ChromiumWebBrowser>(this, browserEndTerminal, "EndTerminalServices"));
 
             _currentKey = comboBoxTerminalList.SelectedItem as string;
@@ -252,7 +252,7 @@ namespace DravoLio.ViewModels
         {
             // Only these notifications are forwarded as terminal input, always to the currently
             // selected terminal; they are dropped until one is selected.
-            if (msg.Notification == "WfnExecute" || msg.Notification == "PsnExecute" || msg.Notification == "SetCurrentDiretory" || msg.Notification == "CopyModelExecute" || msg.Notification == "SetEnvironmentVariable")
+            if (msg.Notification == "WfnExecute" || msg.Notification == "PsnExecute" || msg.Notification == "SetCurrentDiretory" || msg.Notification == "CopyModelExecute" || msg.Notification == "SetEnvironmentVariable" || msg.Notification == "RExecute")
             {
                 if (_currentKey == null)
                 {
@@ -272,7 +272,7 @@ namespace DravoLio.ViewModels
         }
         private void NotificationMessageReceived(NotificationMessage<ChromiumWebBrowser> msg)
         {
-            if (msg.Notification == "DeleteTerminal")
+            if (msg.Notification == "DeleteTerminal" || msg.Notification == "EndTerminalServices")
             {
                 DispatcherHelper.UIDispatcher.Invoke(() =>
                 {

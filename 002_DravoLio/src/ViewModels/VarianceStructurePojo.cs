@@ -483,13 +483,12 @@ namespace DravoLio.ViewModels
             {
                 return;
             }
-            // The new structure goes right after this one in the view, but it is appended at the
-            // end of the JSON array.
+            // The new structure goes right after this one, in the view and in the JSON array alike.
             int index = _parent.RandomVarianceStructurePanes.IndexOf(this);
             JObject jObject = new JObject();
             VarianceStructurePojo pojo = new VarianceStructurePojo(jObject, this.HeaderParameters.ToArray(), this.Mode);
             pojo.SetRandomVarianceStructureParent(this._parent);
-            this._parent.RandomArray.Add(jObject);
+            this._parent.RandomArray.Insert(index + 1, jObject);
             this._parent.RandomVarianceStructurePanes.Insert(index + 1, pojo);
         }
 

@@ -6,6 +6,8 @@ using Microsoft.WindowsAPICodePack.Dialogs;
 using NGettext.Wpf;
 using Telerik.Windows.Controls.Wizard;
 using DravoLio.Managers;
+using DravoLio.Models.EnvironmentService;
+using DravoLio.Utilities.Commons;
 using DravoLio.Utilities.Helpers;
 using DravoLio.Services;
 using System.Windows;
@@ -547,6 +549,7 @@ namespace DravoLio.ViewModels
 
             EnvironmentManager.DravolioEnvironment.WfnDirectory = this.WfnInstallDirectory;
             EnvironmentManager.DravolioEnvironment.PsnDirectory = this.PsnInstallDirectory;
+            Common.RInstallDirectory = this.RInstallDirectory;
 
 
             #region set psn and wfn enable
@@ -606,6 +609,9 @@ namespace DravoLio.ViewModels
             EnvironmentManager.UpdateDefaultWorkingDirecotry(DefaultWorkingDirectory);
             
             EnvironmentManager.UpdateConfigFile();
+            // UpdateConfigFile rewrites the user settings only when defaults were merged into them,
+            // so the choices made here are written as well.
+            UserEnvironmentSingleton.GetInstance().UpdateGlobalApply();
 
             // The restart comes last so the theme and language saved above are the ones loaded at
             // startup.

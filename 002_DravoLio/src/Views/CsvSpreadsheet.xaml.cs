@@ -198,13 +198,12 @@ namespace DravoLio.Views
                 Telerik.Windows.Documents.Spreadsheet.Model.ThemableColor
                 (Telerik.Windows.Controls.VisualStudio2013Palette.Palette.ReadOnlyBackgroundColor));
 
-                // ColumnCount counts columns, so index right_col is one past the last used column;
-                // the header fill therefore reaches one extra cell.
+                // ColumnCount counts columns, so index right_col is one past the last used column.
                 int right_col = (int)worksheet.UsedCellRange.ColumnCount;
 
                 // 设置列标签样式
-                _spreadsheet.ActiveWorksheet.Cells[new CellIndex(0, 0), new CellIndex(0, right_col)].SetFill(fill);
-                _spreadsheet.ActiveWorksheet.Cells[new CellIndex(0, 0), new CellIndex(0, right_col)].SetIsBold(true);
+                _spreadsheet.ActiveWorksheet.Cells[new CellIndex(0, 0), new CellIndex(0, right_col - 1)].SetFill(fill);
+                _spreadsheet.ActiveWorksheet.Cells[new CellIndex(0, 0), new CellIndex(0, right_col - 1)].SetIsBold(true);
                 autoColorBorder = new CellBorder(CellBorderStyle.Thin, new ThemableColor(Telerik.Windows.Controls.VisualStudio2013Palette.Palette.ReadOnlyBorderColor));
                 transparentBorder = new CellBorder(CellBorderStyle.Thin, new ThemableColor(Colors.Transparent));
                 var borders = new CellBorders(autoColorBorder, autoColorBorder, autoColorBorder, autoColorBorder, autoColorBorder, autoColorBorder, transparentBorder, transparentBorder);

@@ -24,7 +24,11 @@ namespace DravoLio.Views
         {
             this.InitializeComponent();
 
-            this.DataContext = new GraphBuilderViewModel(extWorkflow);
+            // InitSession runs before the view model becomes the DataContext, since it replaces
+            // GraphItems without a change notification.
+            GraphBuilderViewModel viewModel = new GraphBuilderViewModel(extWorkflow);
+            viewModel.InitSession(extWorkflow);
+            this.DataContext = viewModel;
 
             // Registers with the default messenger for graph list notifications; every builder
             // instance receives every message.

@@ -40,18 +40,16 @@ namespace DravoLio.Views
             popupWebBrowser.DownloadHandler = new Utilities.Handlers.DownloadHandler();
             popupWebBrowser.MenuHandler = new Utilities.Handlers.CustomMenuHandler();
 
-            var webSocketPort = Common.Rdevice_webSocketPort;
+            var webSocketPort = Common.Rdevice_webSocketPort + 1;
             var isPortInUse = Utilities.Helpers.CmdHelper.PortInUse(webSocketPort);
-            // Counts up from the configured port until PortInUse reports it free; there is no
-            // upper bound.
+            // Counts up from the port above the main plots page's until PortInUse reports it free;
+            // there is no upper bound.
             while (isPortInUse)
             {
                 webSocketPort++;
                 isPortInUse = Utilities.Helpers.CmdHelper.PortInUse(webSocketPort);
             }
-            // The page gets the port one above the free port found, so that port itself is never
-            // checked.
-            popupWebBrowser.Address = AppDomain.CurrentDomain.BaseDirectory + @"Views\Web\Plots\index.html?port=" + (webSocketPort + 1);
+            popupWebBrowser.Address = AppDomain.CurrentDomain.BaseDirectory + @"Views\Web\Plots\index.html?port=" + webSocketPort;
 
             //注册释放浏览器资源事件，防止GC清理资源时失败
             popupWindow.Unloaded += PopupWindow_Unloaded;

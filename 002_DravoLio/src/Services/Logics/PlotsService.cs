@@ -638,7 +638,7 @@ namespace DravoLio.Services.Logics
                     xmlRpcStruct.Add("str_output_path", EnvironmentManager.ZipFilePath);
                     xmlRpcStruct.Add("str_unit_conc", "");
                     xmlRpcStruct.Add("str_unit_time", "");
-                    xmlRpcStruct.Add("int_outliers_thred", Convert.ToInt32(""));
+                    xmlRpcStruct.Add("int_outliers_thred", 6);
                     xmlRpcStruct.Add("regression_line_type", "");
                     xmlRpcStruct.Add("axis_scale", "");
                     xmlRpcStruct.Add("str_var_name_dv", "");
@@ -647,7 +647,7 @@ namespace DravoLio.Services.Logics
                     xmlRpcStruct.Add("types_of_subplots", "");
                     xmlRpcStruct.Add("stratify_on", "");
                     xmlRpcStruct.Add("auto_bin", "");
-                    xmlRpcStruct.Add("n_bins", Convert.ToInt32(""));
+                    xmlRpcStruct.Add("n_bins", 0);
 
                     result = this.CreatePlotHandler(proxy, "gof", xmlRpcStruct);
                 }
@@ -685,8 +685,8 @@ namespace DravoLio.Services.Logics
                     xmlRpcStruct.Add("str_data_path", "");
                     xmlRpcStruct.Add("str_output_path", EnvironmentManager.ZipFilePath);
                     xmlRpcStruct.Add("bool_split", "");
-                    xmlRpcStruct.Add("int_rows_per_page", Convert.ToInt32(""));
-                    xmlRpcStruct.Add("int_plots_per_row", Convert.ToInt32(""));
+                    xmlRpcStruct.Add("int_rows_per_page", 3);
+                    xmlRpcStruct.Add("int_plots_per_row", 3);
                     xmlRpcStruct.Add("str_unit_conc", "");
                     xmlRpcStruct.Add("str_unit_time", "");
                     xmlRpcStruct.Add("str_var_name_id", "");

@@ -2,11 +2,8 @@ using DravoLio.Utilities.Commons;
 using NLog;
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Net;
 using System.Text.RegularExpressions;
-using System.Xml;
 using System.Xml.Linq;
 
 namespace DravoLio.Utilities.Helpers
@@ -22,19 +19,6 @@ namespace DravoLio.Utilities.Helpers
     public class VersionHelper
     {
         private static Logger _logger = LogManager.GetCurrentClassLogger();
-
-        /// <summary>
-        /// How long a successful answer of the server is reused. The update check reads
-        /// RemoteVersion several times in a row (MainService, then the CheckUpdate window on the
-        /// UI thread), and only the first read should wait for the network.
-        /// </summary>
-        private const int REMOTE_VERSION_CACHE_SECONDS = 60;
-
-        private const int REQUEST_TIMEOUT_MILLISECONDS = 10000;
-
-        private static readonly object _lock = new object();
-        private static RemoteVersionInfo _remoteVersion;
-        private static DateTime _remoteVersionReadTime;
 
         /// <summary>
         /// Version of the server's release and the addresses of its update logs.
@@ -68,30 +52,11 @@ namespace DravoLio.Utilities.Helpers
 
         /// <summary>
         /// Reads the update server's version file. A failure is logged and gives a
-        /// RemoteVersionInfo whose Version is string.Empty; failures are not cached, so the next
-        /// read tries again.
+        /// RemoteVersionInfo whose Version is string.Empty.
         /// </summary>
         public static RemoteVersionInfo RemoteVersion
         {
-            get
-            {
-                lock (_lock)
-                {
-                    if (_remoteVersion != null
-                        && (DateTime.Now - _remoteVersionReadTime).TotalSeconds < REMOTE_VERSION_CACHE_SECONDS)
-                    {
-                        return _remoteVersion;
-                    }
-
-                    RemoteVersionInfo remoteVersion = ReadRemoteVersion(Common.RemoteVersionUrl);
-                    if (remoteVersion.Version != string.Empty)
-                    {
-                        _remoteVersion = remoteVersion;
-                        _remoteVersionReadTime = DateTime.Now;
-                    }
-                    return remoteVersion;
-                }
-            }
+            get { return ReadRemoteVersion(Common.RemoteVersionUrl); }
         }
 
         /// <summary>
@@ -138,7 +103,7 @@ namespace DravoLio.Utilities.Helpers
             RemoteVersionInfo remoteVersion = new RemoteVersionInfo();
             try
             {
-                XDocument document = DownloadXml(url);
+                XDocument document = XDocument.Load(url);
                 XElement versionElement = document.Descendants("version").FirstOrDefault();
                 if (versionElement == null)
                 {
@@ -157,23 +122,6 @@ namespace DravoLio.Utilities.Helpers
                 _logger.Error(e.Message);
             }
             return remoteVersion;
-        }
-
-        /// <summary>
-        /// GET with a timeout; DTDs are refused, as the file comes from the network.
-        /// </summary>
-        private static XDocument DownloadXml(string url)
-        {
-            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
-            request.Method = "GET";
-            request.Timeout = REQUEST_TIMEOUT_MILLISECONDS;
-            request.ReadWriteTimeout = REQUEST_TIMEOUT_MILLISECONDS;
-            using (WebResponse response = request.GetResponse())
-            using (Stream stream = response.GetResponseStream())
-            using (XmlReader reader = XmlReader.Create(stream, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null }))
-            {
-                return XDocument.Load(reader);
-            }
         }
     }
 }

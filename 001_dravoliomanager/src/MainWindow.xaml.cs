@@ -1,0 +1,12 @@
+using System.Windows;
+
+namespace dravolio_manager
+{
+    public partial class MainWindow : Window
+    {
+        public MainWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}
