@@ -43,7 +43,6 @@ namespace DravoLio.Tests
         [Test, Order(2)]
         public void StudioStartsTalksToAndStopsTheBackend()
         {
-            System.IO.File.AppendAllText("/tmp/ebt_timing.txt", DateTime.Now.ToString("HH:mm:ss.fff")+" step1\n");
             BackgroundServiceManager.Start("ebt");
             try
             {
@@ -56,35 +55,28 @@ namespace DravoLio.Tests
                 // file version, which a test host lacks.
                 XmlRpcHandler.IImportModuleRpcProxy proxy = XmlRpcHandler.GetImportModuleProxy();
                 proxy.Url = $"http://127.0.0.1:{Common.EbtPort}/env";
-                System.IO.File.AppendAllText("/tmp/ebt_timing.txt", DateTime.Now.ToString("HH:mm:ss.fff")+" step2\n");
                 Assert.That(() =>
                 {
                     try { return proxy.CheckEnvIsActive(); }
                     catch (Exception) { return false; }
                 }, Is.True.After(30000, 300));
                 proxy.Url = $"http://127.0.0.1:{Common.EbtPort}/utils";
-                System.IO.File.AppendAllText("/tmp/ebt_timing.txt", DateTime.Now.ToString("HH:mm:ss.fff")+" step3\n");
                 proxy.SetDravolioVersion(Common.DravolioVersion);
 
-                System.IO.File.AppendAllText("/tmp/ebt_timing.txt", DateTime.Now.ToString("HH:mm:ss.fff")+" step4\n");
-
-                Assert.AreEqual(HttpStatusCode.OK, HttpWebHelper.GetRequest(keepAlive));
+                // The keep-alive timer, three ticks: a live backend answers 200 every time.
+                for (int tick = 0; tick < 3; tick++)
+                    Assert.AreEqual(HttpStatusCode.OK, HttpWebHelper.GetRequest(keepAlive));
                 // The main window's check: ebt\version.ini against Constants.LOCAL_EBT_VERSION, the
                 // AssemblyConfiguration in Properties/AssemblyInfo.cs (not readable here, as Mono
                 // then loads the WPF assembly of ThemeInfo).
-                System.IO.File.AppendAllText("/tmp/ebt_timing.txt", DateTime.Now.ToString("HH:mm:ss.fff")+" step5\n");
                 Assert.AreEqual("1.0.0", FileHelper.GetEbtVersion());
 
-                System.IO.File.AppendAllText("/tmp/ebt_timing.txt", DateTime.Now.ToString("HH:mm:ss.fff")+" step6\n");
-
                 BackgroundServiceManager.Dispose("ebt");
-                System.IO.File.AppendAllText("/tmp/ebt_timing.txt", DateTime.Now.ToString("HH:mm:ss.fff")+" step7\n");
                 Assert.That(() => HttpWebHelper.GetRequest(keepAlive), Is.Not.EqualTo(HttpStatusCode.OK).After(5000, 100));
             }
             finally
             {
                 // Stops the backend if a step above failed; after a shutdown it only logs.
-                System.IO.File.AppendAllText("/tmp/ebt_timing.txt", DateTime.Now.ToString("HH:mm:ss.fff")+" step8\n");
                 BackgroundServiceManager.Dispose("ebt");
             }
         }

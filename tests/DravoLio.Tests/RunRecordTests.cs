@@ -14,17 +14,17 @@ using System.Xml.Linq;
 namespace DravoLio.Tests
 {
     /// <summary>
-    /// Puts EnvironmentManager into project mode on a given archive, as InitMode does at start-up
+    /// Puts EnvironmentManager into a mode on a given archive, as InitMode does at start-up
     /// (InitMode runs once per process, so the tests set its fields) and restores it afterwards.
     /// </summary>
-    internal sealed class ProjectModeScope : IDisposable
+    internal sealed class EnvironmentScope : IDisposable
     {
         private static readonly string[] FIELDS = { "_zipFilePath", "_currentEnvironmentMode", "_projectWorkingDirectory", "_dravolioEnvironment" };
         private readonly object[] _saved = new object[FIELDS.Length];
 
-        public ProjectModeScope(string projectPath)
+        public EnvironmentScope(string projectPath, EnvironmentMode mode = EnvironmentMode.Project)
         {
-            object[] values = { projectPath, EnvironmentMode.Project, Path.GetDirectoryName(projectPath), DravoLioEnvironment.GetInstance() };
+            object[] values = { projectPath, mode, Path.GetDirectoryName(projectPath), DravoLioEnvironment.GetInstance() };
             for (int i = 0; i < FIELDS.Length; i++)
             {
                 FieldInfo field = typeof(EnvironmentManager).GetField(FIELDS[i], BindingFlags.NonPublic | BindingFlags.Static);
@@ -53,7 +53,7 @@ namespace DravoLio.Tests
     {
         private string _directory;
         private string _projectPath;
-        private ProjectModeScope _scope;
+        private EnvironmentScope _scope;
         private PsNRunRecordsService _service;
 
         [SetUp]
@@ -63,7 +63,7 @@ namespace DravoLio.Tests
             Directory.CreateDirectory(_directory);
             _projectPath = Path.Combine(_directory, "study.masproj");
             new ProjectEnvironment().Init(_projectPath);
-            _scope = new ProjectModeScope(_projectPath);
+            _scope = new EnvironmentScope(_projectPath);
             _service = new PsNRunRecordsService();
         }
 

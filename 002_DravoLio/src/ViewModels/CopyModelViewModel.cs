@@ -182,7 +182,7 @@ namespace DravoLio.ViewModels
             string realDir = workingDirectory.Replace("\\", "\\\\");
 
             //当克隆模型后OpenFiles区域和工作目录不统一的时候，优先把脚本区域和工作目录一致，然后进行克隆  
-            if (Path.GetDirectoryName(workingDirectory) != Path.GetDirectoryName(EnvironmentManager.DravolioEnvironment.DefaultWorkingDirectory))
+            if (workingDirectory != EnvironmentManager.DravolioEnvironment.DefaultWorkingDirectory)
             {
                 // The position of ':' in the install path is used to cut the drive prefix from the
                 // model's folder, e.g. "D:\work" gives "D:;".

@@ -88,6 +88,8 @@ namespace DravoLio.ViewModels
                     _psnResFile = value;
                     OnPropertyChanged("PsnResFile");
                     UpdatePsnPreviewArguments("res_file", value);
+                    // The direct run opens this file afterwards; a bare name lies beside the model.
+                    Modules.PsnRunrecordResFilePath = value != null && value.Contains("\\") ? value : Path.GetDirectoryName(Modules.SelectedFilePath) + "\\" + value;
                 }
             }
         }

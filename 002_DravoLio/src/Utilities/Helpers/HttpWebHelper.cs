@@ -17,7 +17,10 @@ namespace DravoLio.Utilities.Helpers
             {
                 HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(url);
                 httpWebRequest.Method = "GET";
-                httpStatusCode = ((HttpWebResponse)httpWebRequest.GetResponse()).StatusCode;
+                // Closed, so its connection goes back to the pool (two per host); else the third
+                // request waits until it times out.
+                using (HttpWebResponse response = (HttpWebResponse)httpWebRequest.GetResponse())
+                    httpStatusCode = response.StatusCode;
             }
             catch (Exception e)
             {

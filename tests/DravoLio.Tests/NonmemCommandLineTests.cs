@@ -1,0 +1,101 @@
+using DravoLio.ViewModels;
+using NUnit.Framework;
+using System;
+using System.IO;
+
+namespace DravoLio.Tests
+{
+    /// <summary>
+    /// The command lines of the NONMEM tools dialog: each argument view model builds its preview
+    /// from its settings and the selected model, and hands it to ModulesViewModel
+    /// (PsnExecuteArguments / WfnBootstrapArguments), which sends it to the terminal.
+    /// </summary>
+    [TestFixture]
+    public class NonmemCommandLineTests
+    {
+        private string _directory;
+        private ModulesViewModel _modules;
+
+        [SetUp]
+        public void SetUp()
+        {
+            _directory = Path.Combine(Path.GetTempPath(), "dravolio-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(_directory);
+            string model = Path.Combine(_directory, "run1.mod");
+            File.WriteAllText(model, "$PROBLEM pk\n$INPUT ID TIME AMT CONC=DV MDV\n$DATA pk.csv IGNORE=@\n");
+            // The dialog reads the selected model from the shared Modules view model.
+            _modules = new ViewModelLocator().Modules;
+            _modules.SelectedFilePath = model;
+            _modules.SelectedFileName = "run1.mod";
+        }
+
+        [TearDown]
+        public void TearDown()
+        {
+            Directory.Delete(_directory, true);
+        }
+
+        [Test]
+        public void NpcCommandComesFromTheModelAndGoesToTheDialog()
+        {
+            NpcArgumentsViewModel npc = new NpcArgumentsViewModel();
+
+            Assert.AreEqual("npc run1.mod -samples=1000 -dv=CONC -directory=npc_dir -confidence_interval=95", npc.PsnPreviewArguments);
+            Assert.AreEqual(npc.PsnPreviewArguments, _modules.PsnExecuteArguments);
+
+            npc.PsnSamples = "500";
+            Assert.AreEqual("npc run1.mod -samples=500 -dv=CONC -directory=npc_dir -confidence_interval=95", _modules.PsnExecuteArguments);
+        }
+
+        [Test]
+        public void WfnBootstrapCommandFollowsTheSamples()
+        {
+            BootstrapArgumentsViewModel bootstrap = new BootstrapArgumentsViewModel();
+            Assert.AreEqual("nmbs run1.mod -samples=1000", _modules.WfnBootstrapArguments);
+
+            bootstrap.WfnSamples = "200";
+            Assert.AreEqual("nmbs run1.mod -samples=200", _modules.WfnBootstrapArguments);
+
+            // Text typed into the preview flows back into the setting.
+            bootstrap.WfnPreviewArguments = "nmbs run1.mod -samples=50";
+            Assert.AreEqual("50", bootstrap.WfnSamples);
+        }
+
+        [Test]
+        public void ResultFoldersOfEarlierRunsAreNotReused()
+        {
+            Directory.CreateDirectory(Path.Combine(_directory, "vpc_dir"));
+            Directory.CreateDirectory(Path.Combine(_directory, "vpc_dir2"));
+            Directory.CreateDirectory(Path.Combine(_directory, "npc_dir"));
+            Directory.CreateDirectory(Path.Combine(_directory, "npc_dir2"));
+
+            Assert.AreEqual("vpc_dir3", new VpcArgumentsViewModel().PsnDirectory);
+            Assert.AreEqual("npc_dir3", new NpcArgumentsViewModel().PsnDirectory);
+        }
+
+        [Test]
+        public void RunrecordOpensTheResultFileLastChosen()
+        {
+            RunrecordArgumentsViewModel runrecord = new RunrecordArgumentsViewModel();
+            Assert.AreEqual("runrecord  -sep=, -res_file=runrecord.csv", _modules.PsnExecuteArguments);
+            Assert.AreEqual(_directory + "\\runrecord.csv", _modules.PsnRunrecordResFilePath);
+
+            runrecord.PsnResFile = "models.csv";
+
+            Assert.AreEqual("runrecord  -sep=, -res_file=models.csv", _modules.PsnExecuteArguments);
+            Assert.AreEqual(_directory + "\\models.csv", _modules.PsnRunrecordResFilePath);
+        }
+
+        [Test]
+        public void QaCategoricalCovariatesTypedInThePreviewStayCategorical()
+        {
+            QaArgumentsViewModel qa = new QaArgumentsViewModel();
+
+            qa.PsnPreviewArguments = "qa run1.mod -dvid=DVID -categorical_covariates=SEX";
+
+            Assert.AreEqual("SEX", qa.PsnCategoricalCovariates);
+            Assert.IsNull(qa.PsnContinuousCovariates);
+            Assert.AreEqual("qa run1.mod -dvid=DVID -categorical_covariates=SEX", _modules.PsnExecuteArguments);
+        }
+    }
+}
