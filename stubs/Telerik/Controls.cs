@@ -302,12 +302,6 @@ namespace Telerik.Windows.Controls
             foreach (var item in Items) Expand(ItemContainerGenerator.ContainerFromItem(item) as TreeViewItem);
         }
 
-        public void CollapseAll()
-        {
-            foreach (var item in Items)
-                if (ItemContainerGenerator.ContainerFromItem(item) is TreeViewItem tvi) tvi.IsExpanded = false;
-        }
-
         private static void Expand(TreeViewItem item)
         {
             if (item == null) return;
@@ -343,21 +337,8 @@ namespace Telerik.Windows.Controls
         private bool IsHeaderHit(MouseEventArgs e) =>
             e.OriginalSource is DependencyObject source && ReferenceEquals(source as TreeViewItem ?? source.ParentOfType<TreeViewItem>(), this);
 
-        public RadTreeView ParentTreeView => this.ParentOfType<RadTreeView>();
-
         /// <summary>The item that holds this one (null for a root item).</summary>
-        public RadTreeViewItem ParentItem => ItemsControlFromItemContainer(this) as RadTreeViewItem;
-
-        public int Level
-        {
-            get
-            {
-                int level = 0;
-                for (var parent = ParentItem; parent != null; parent = parent.ParentItem) level++;
-                return level;
-            }
-        }
-    }
+        public RadTreeViewItem ParentItem => ItemsControlFromItemContainer(this) as RadTreeViewItem;    }
 
     public class RadToolBar : ToolBar
     {
@@ -555,14 +536,6 @@ namespace Telerik.Windows.Controls
         }
 
         public bool AllowNext { get; set; } = true;
-        public bool AllowPrevious { get; set; } = true;
-        public bool AllowFinish { get; set; } = true;
-        public bool AllowCancel { get; set; } = true;
-        public bool AllowHelp { get; set; }
-        public Visibility ButtonsVisibilityMode { get; set; } = Visibility.Visible;
-        public Visibility HeaderVisibility { get; set; } = Visibility.Visible;
-        public Visibility FooterVisibility { get; set; } = Visibility.Visible;
-        public object FooterTemplate { get; set; }
     }
 
     public class WelcomeWizardPage : WizardPage
@@ -631,7 +604,7 @@ namespace Telerik.Windows.Controls
         public static readonly DependencyProperty SelectedPageIndexProperty = DependencyProperty.Register(
             "SelectedPageIndex", typeof(int), typeof(RadWizard),
             new FrameworkPropertyMetadata(-1, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
-                (d, e) => ((RadWizard)d).OnSelectedPageIndexChanged((int)e.OldValue, (int)e.NewValue),
+                (d, e) => ((RadWizard)d).ShowSelected(),
                 (d, v) => Math.Max(-1, Math.Min((int)v, ((RadWizard)d).wizardPages.Count - 1))));
 
         public int SelectedPageIndex
@@ -640,22 +613,10 @@ namespace Telerik.Windows.Controls
             set { SetValue(SelectedPageIndexProperty, value); }
         }
 
-        public WizardPage SelectedPage
-        {
-            get { return SelectedPageIndex >= 0 && SelectedPageIndex < wizardPages.Count ? wizardPages[SelectedPageIndex] : null; }
-            set { SelectedPageIndex = wizardPages.IndexOf(value); }
-        }
+        private WizardPage SelectedPage => SelectedPageIndex >= 0 && SelectedPageIndex < wizardPages.Count ? wizardPages[SelectedPageIndex] : null;
 
-        public event EventHandler<SelectedPageChangedEventArgs> SelectionChanged;
         public event EventHandler<NavigationButtonsEventArgs> Finish;
         public event EventHandler<NavigationButtonsEventArgs> Cancel;
-
-        private void OnSelectedPageIndexChanged(int oldIndex, int newIndex)
-        {
-            ShowSelected();
-            SelectionChanged?.Invoke(this, new SelectedPageChangedEventArgs(
-                oldIndex >= 0 && oldIndex < wizardPages.Count ? wizardPages[oldIndex] : null, SelectedPage));
-        }
 
         private void ShowSelected()
         {
@@ -664,26 +625,11 @@ namespace Telerik.Windows.Controls
             if (page != null) headerHost.SetBinding(ContentProperty, new System.Windows.Data.Binding(nameof(WizardPage.Header)) { Source = page });
             else headerHost.ClearValue(ContentProperty);
             bool last = SelectedPageIndex >= wizardPages.Count - 1;
-            back.IsEnabled = page?.AllowPrevious != false;
             next.IsEnabled = page?.AllowNext != false;
-            finish.IsEnabled = page?.AllowFinish != false;
-            cancel.IsEnabled = page?.AllowCancel != false;
             back.Visibility = page is WelcomeWizardPage ? Visibility.Collapsed : Visibility.Visible;
             next.Visibility = last ? Visibility.Collapsed : Visibility.Visible;
             finish.Visibility = last || page is CompletionWizardPage ? Visibility.Visible : Visibility.Collapsed;
         }
-    }
-
-    public class SelectedPageChangedEventArgs : RadRoutedEventArgs
-    {
-        public SelectedPageChangedEventArgs(WizardPage oldPage, WizardPage newPage)
-        {
-            OldPage = oldPage;
-            NewPage = newPage;
-        }
-
-        public WizardPage OldPage { get; }
-        public WizardPage NewPage { get; }
     }
 
     public class NavigationButtonsEventArgs : RadRoutedEventArgs
@@ -743,8 +689,6 @@ namespace Telerik.Windows.Controls
             set { SetValue(PassEventArgsToCommandProperty, value); }
         }
 
-        public bool RaiseOnHandledEvents { get; set; }
-
         protected override Freezable CreateInstanceCore() => new EventBinding();
 
         internal void Attach(object element)
@@ -770,7 +714,7 @@ namespace Telerik.Windows.Controls
 
         private void OnEvent(object sender, object args)
         {
-            if (args is RoutedEventArgs routed && routed.Handled && !RaiseOnHandledEvents) return;
+            if (args is RoutedEventArgs routed && routed.Handled) return;
             var command = Command;
             if (command == null) return;
             object parameter = CommandParameter ?? (PassEventArgsToCommand ? args : null);
@@ -844,10 +788,7 @@ namespace Telerik.Windows.Controls
 
         public bool CanExecute(object parameter) => canExecute == null || canExecute(parameter);
 
-        public void Execute(object parameter) => execute(parameter);
-
-        public void InvalidateCanExecute() => CommandManager.InvalidateRequerySuggested();
-    }
+        public void Execute(object parameter) => execute(parameter);    }
 }
 
 namespace Telerik.Windows.Controls.Wizard
@@ -859,7 +800,6 @@ namespace Telerik.Windows.Controls.Wizard
         public static RoutedUICommand MoveCurrentToPrevious { get; } = new RoutedUICommand("Back", "MoveCurrentToPrevious", typeof(RadWizardCommands));
         public static RoutedUICommand Finish { get; } = new RoutedUICommand("Finish", "Finish", typeof(RadWizardCommands));
         public static RoutedUICommand Cancel { get; } = new RoutedUICommand("Cancel", "Cancel", typeof(RadWizardCommands));
-        public static RoutedUICommand Help { get; } = new RoutedUICommand("Help", "Help", typeof(RadWizardCommands));
     }
 }
 
@@ -875,7 +815,6 @@ namespace Telerik.Windows.DragDrop.Behaviors
         public int InsertIndex { get; set; } = -1;
         public bool IsSameControl { get; set; }
         public DragDropEffects Effects { get; set; } = DragDropEffects.Move;
-        public ModifierKeys KeyStates { get; set; }
     }
 
     /// <summary>
@@ -884,12 +823,10 @@ namespace Telerik.Windows.DragDrop.Behaviors
     /// </summary>
     public class ListBoxDragDropBehavior
     {
-        public bool AllowReorder { get; set; } = true;
-
         public virtual bool CanStartDrag(DragDropState state) => state.DraggedItems.Count > 0;
 
         public virtual bool CanDrop(DragDropState state) =>
-            state.TargetItemsSource is IList list && !list.IsReadOnly && !list.IsFixedSize && (AllowReorder || !state.IsSameControl);
+            state.TargetItemsSource is IList list && !list.IsReadOnly && !list.IsFixedSize;
 
         public virtual void Drop(DragDropState state)
         {
@@ -920,8 +857,5 @@ namespace Telerik.Windows.DragDrop.Behaviors
 
         public virtual void DragDropCanceled(DragDropState state)
         {
-        }
-
-        public virtual object CoerceDraggedItems(DragDropState state) => state.DraggedItems;
-    }
+        }    }
 }

@@ -187,9 +187,7 @@ namespace Telerik.Windows.Controls
         public event EventHandler<StateChangeEventArgs> PreviewClose;
         public event EventHandler<StateChangeEventArgs> Close;
         public event EventHandler<RadRoutedEventArgs> PaneStateChange;
-        public event EventHandler<LayoutSerializationEventArgs> ElementLoaded;
         public event EventHandler<ElementCreatedEventArgs> ElementCreated;
-        public event EventHandler<PreviewCloseWindowEventArgs> PreviewCloseWindow;
 
         internal void OnActivePaneChanged(RadPane oldPane, RadPane newPane)
         {
@@ -312,13 +310,6 @@ namespace Telerik.Windows.Controls
 
         public IEnumerable<RadPane> Panes => EnumeratePanes();
 
-        public RadPane SelectedPane => SelectedItem as RadPane;
-
-        public void AddItem(RadPane pane, DockPosition position)
-        {
-            Items.Add(pane);
-        }
-
         public void RemovePane(RadPane pane)
         {
             Items.Remove(pane);
@@ -326,18 +317,6 @@ namespace Telerik.Windows.Controls
 
         /// <summary>Raised after a pane changed its place in the group (index from OldIndex to NewIndex).</summary>
         public event EventHandler<Telerik.Windows.Controls.TabControl.ItemReorderedEventArgs> ItemReordered;
-
-        /// <summary>Moves a pane to a new index and raises ItemReordered.</summary>
-        public void ReorderItem(RadPane pane, int newIndex)
-        {
-            int oldIndex = Items.IndexOf(pane);
-            if (oldIndex < 0 || oldIndex == newIndex) return;
-            var selected = SelectedItem;
-            Items.RemoveAt(oldIndex);
-            Items.Insert(Math.Min(newIndex, Items.Count), pane);
-            SelectedItem = selected;
-            ItemReordered?.Invoke(this, new Telerik.Windows.Controls.TabControl.ItemReorderedEventArgs(oldIndex, newIndex));
-        }
 
         protected override void OnSelectionChanged(SelectionChangedEventArgs e)
         {
@@ -348,8 +327,6 @@ namespace Telerik.Windows.Controls
             this.ParentOfType<RadDocking>()?.OnActivePaneChanged(oldPane, newPane);
         }
     }
-
-    public enum DockPosition { Center, Left, Top, Right, Bottom }
 
     /// <summary>A pane: a tab of a RadPaneGroup with docking flags.</summary>
     public class RadPane : TabItem
@@ -413,17 +390,12 @@ namespace Telerik.Windows.Controls
 
         public bool CanFloat { get; set; } = true;
         public bool CanUserPin { get; set; } = true;
-        public bool CanDockInDocumentHost { get; set; } = true;
-        public bool IsPinned { get; set; } = true;
         public bool IsFloating { get; private set; }
-        public bool IsDockable { get; private set; } = true;
         public bool IsInDocumentHost => this.ParentOfType<RadSplitContainer>()?.IsInDocumentHost ?? false;
 
         public RadPaneGroup PaneGroup => ItemsControl.ItemsControlFromItemContainer(this) as RadPaneGroup ?? Parent as RadPaneGroup;
 
         private RadDocking floatingOwner;
-        private RadPaneGroup dockedGroup;
-        private int dockedIndex;
         private ToolWindow toolWindow;
 
         /// <summary>
@@ -432,22 +404,9 @@ namespace Telerik.Windows.Controls
         /// </summary>
         public void MakeFloatingDockable()
         {
-            MakeFloating(true);
-        }
-
-        public void MakeFloatingOnly()
-        {
-            MakeFloating(false);
-        }
-
-        private void MakeFloating(bool dockable)
-        {
-            IsDockable = dockable;
             if (IsFloating) return;
             var docking = this.ParentOfType<RadDocking>();
-            dockedGroup = PaneGroup;
-            dockedIndex = dockedGroup?.Items.IndexOf(this) ?? -1;
-            dockedGroup?.Items.Remove(this);
+            PaneGroup?.Items.Remove(this);
 
             var group = new RadPaneGroup();
             group.Items.Add(this);
@@ -496,19 +455,6 @@ namespace Telerik.Windows.Controls
             IsFloating = false;
             if (toolWindow != null) toolWindow.Closing -= OnToolWindowClosing;
             toolWindow = null;
-        }
-
-        /// <summary>Puts a floating pane back into the group it came from.</summary>
-        public void MakeDockable()
-        {
-            IsDockable = true;
-            if (!IsFloating) return;
-            var window = toolWindow;
-            LeaveToolWindow();
-            window?.Close();
-            if (dockedGroup != null)
-                dockedGroup.Items.Insert(Math.Max(0, Math.Min(dockedIndex, dockedGroup.Items.Count)), this);
-            floatingOwner?.OnPaneStateChanged(this);
         }
 
         /// <summary>Removes the pane from its group (through RadDocking when it has one).</summary>
@@ -578,18 +524,6 @@ namespace Telerik.Windows.Controls.Docking
         public DependencyObject CreatedElement { get; }
     }
 
-    public class LayoutSerializationEventArgs : RadRoutedEventArgs
-    {
-        public LayoutSerializationEventArgs(DependencyObject affectedElement, string affectedElementSerializationTag)
-        {
-            AffectedElement = affectedElement;
-            AffectedElementSerializationTag = affectedElementSerializationTag;
-        }
-
-        public DependencyObject AffectedElement { get; }
-        public string AffectedElementSerializationTag { get; }
-    }
-
     /// <summary>The window that hosts floating panes.</summary>
     public class ToolWindow : WindowBase
     {
@@ -598,12 +532,6 @@ namespace Telerik.Windows.Controls.Docking
             ShowInTaskbar = false;
             WindowStyle = WindowStyle.ToolWindow;
         }
-    }
-
-    public class PreviewCloseWindowEventArgs : RadRoutedEventArgs
-    {
-        public Window Window { get; set; }
-        public bool? Cancel { get; set; }
     }
 
     /// <summary>

@@ -68,12 +68,6 @@ namespace Telerik.Windows.Controls.FileDialogs
             set { SetValue(FilterIndexProperty, value); }
         }
 
-        public bool MultipleSelection
-        {
-            get { return list.SelectionMode != SelectionMode.Single; }
-            set { list.SelectionMode = value ? SelectionMode.Extended : SelectionMode.Single; }
-        }
-
         public string SelectedFileName => (list.SelectedItem as Entry)?.Path;
 
         public IEnumerable<string> SelectedFileNames

@@ -59,7 +59,6 @@ namespace Telerik.Windows.Controls
 
         public string UniqueName { get; set; }
 
-        public bool IsFilterable { get; set; } = true;
 
         public virtual FrameworkElement CreateCellElement(GridViewCell cell, object dataItem)
         {
@@ -121,8 +120,6 @@ namespace Telerik.Windows.Controls
     {
         public Binding DataMemberBinding { get; set; }
 
-        public string DataFormatString { get; set; }
-
         private Binding Copy(UpdateSourceTrigger trigger)
         {
             var source = DataMemberBinding ?? new Binding();
@@ -131,7 +128,7 @@ namespace Telerik.Windows.Controls
                 Path = source.Path,
                 Converter = source.Converter,
                 ConverterParameter = source.ConverterParameter,
-                StringFormat = DataFormatString ?? source.StringFormat,
+                StringFormat = source.StringFormat,
                 Mode = IsReadOnly ? BindingMode.OneWay : BindingMode.TwoWay,
                 UpdateSourceTrigger = trigger,
             };
@@ -289,7 +286,6 @@ namespace Telerik.Windows.Controls.GridView
 
         public bool IsFilteringAllowed { get; set; } = true;
 
-        public bool ShowGroupPanel { get; set; }
 
         public FilterDescriptorCollection FilterDescriptors { get; }
 
@@ -544,7 +540,6 @@ namespace Telerik.Windows.Controls.GridView
         public GridViewColumn Column { get; }
         public object DataItem { get; }
         public bool IsInEditMode { get; internal set; }
-        public GridViewRow ParentRow => this.ParentOfType<GridViewRow>();
     }
 
     /// <summary>A grid row (the container of one item).</summary>

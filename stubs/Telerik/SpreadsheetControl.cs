@@ -88,8 +88,6 @@ namespace Telerik.Windows.Controls
 
         public RadWorksheetEditor ActiveWorksheetEditor => activeEditor;
 
-        public RadSheetEditorBase ActiveSheetEditor => activeEditor;
-
         public SpreadsheetCommandDescriptors CommandDescriptors { get; }
 
         public Brush SelectionStroke { get; set; } = Brushes.Green;
@@ -141,14 +139,7 @@ namespace Telerik.Windows.Controls.Spreadsheet
         public void RegisterCommand(ICommand command, Key key, ModifierKeys modifierKeys, object commandParameter = null)
         {
             owner.InputBindings.Add(new KeyBinding(command, key, modifierKeys) { CommandParameter = commandParameter });
-        }
-
-        public void UnregisterCommand(ICommand command)
-        {
-            foreach (var binding in owner.InputBindings.OfType<KeyBinding>().Where(b => ReferenceEquals(b.Command, command)).ToList())
-                owner.InputBindings.Remove(binding);
-        }
-    }
+        }    }
 
     public class CommandDescriptor
     {

@@ -57,7 +57,6 @@ namespace Telerik.Windows.Documents.Spreadsheet.FormatProviders
 
         public static void RegisterFormatProvider(IWorkbookFormatProvider provider)
         {
-            if (provider == null) throw new ArgumentNullException(nameof(provider));
             providers.RemoveAll(p => p.Name == provider.Name);
             providers.Add(provider);
         }
@@ -68,13 +67,7 @@ namespace Telerik.Windows.Documents.Spreadsheet.FormatProviders
         }
 
         public static IWorkbookFormatProvider GetProviderByName(string providerName) =>
-            providers.FirstOrDefault(p => string.Equals(p.Name, providerName, StringComparison.Ordinal));
-
-        public static IWorkbookFormatProvider GetProviderByExtension(string extension) =>
-            providers.FirstOrDefault(p => p.SupportedExtensions.Any(e => string.Equals(e, extension, StringComparison.OrdinalIgnoreCase)));
-
-        public static IEnumerable<string> GetSupportedExtensions() => providers.SelectMany(p => p.SupportedExtensions).Distinct();
-    }
+            providers.FirstOrDefault(p => string.Equals(p.Name, providerName, StringComparison.Ordinal));    }
 }
 
 namespace Telerik.Windows.Documents.Spreadsheet.FormatProviders.TextBased
@@ -189,7 +182,6 @@ namespace Telerik.Windows.Documents.Spreadsheet.FormatProviders.TextBased.Csv
     {
         public char Delimiter { get; set; } = ',';
         public char Quote { get; set; } = '"';
-        public bool HasHeaderRow { get; set; }
         public Encoding Encoding { get; set; } = new UTF8Encoding(false);
     }
 

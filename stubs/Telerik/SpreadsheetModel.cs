@@ -58,7 +58,6 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
         public const int RowCount = 1048576;
         public const int ColumnCount = 16384;
         public const double DefaultColumnWidth = 65;
-        public const double DefaultRowHeight = 20;
         public const string DefaultStyleName = "Normal";
     }
 
@@ -110,7 +109,6 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
         public bool Contains(CellIndex index) => Contains(index.RowIndex, index.ColumnIndex);
 
         public CellRange GetFirstRow() => new CellRange(FromIndex.RowIndex, FromIndex.ColumnIndex, FromIndex.RowIndex, ToIndex.ColumnIndex);
-        public CellRange GetFirstColumn() => new CellRange(FromIndex.RowIndex, FromIndex.ColumnIndex, ToIndex.RowIndex, FromIndex.ColumnIndex);
 
         public CellRange Intersect(CellRange other)
         {
@@ -244,7 +242,6 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
     {
         public ThemableColor(Color color) { LocalValue = color; }
         public Color LocalValue { get; }
-        public bool IsAutomatic => false;
         public override bool Equals(object obj) => obj is ThemableColor other && other.LocalValue == LocalValue;
         public override int GetHashCode() => LocalValue.GetHashCode();
     }
@@ -331,18 +328,6 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
         public bool IsCustom { get; }
     }
 
-    public sealed class RowHeight
-    {
-        public RowHeight(double value, bool isCustom)
-        {
-            Value = value;
-            IsCustom = isCustom;
-        }
-
-        public double Value { get; }
-        public bool IsCustom { get; }
-    }
-
     /// <summary>A named style; the default ("Normal") style is what a cell shows without own formatting.</summary>
     public class CellStyle
     {
@@ -361,7 +346,6 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
         public CellBorder RightBorder { get; set; }
         public CellBorder BottomBorder { get; set; }
         public bool IsBold { get; set; }
-        public bool IsItalic { get; set; }
         public double FontSize { get; set; } = 11;
         public bool IsLocked { get; set; } = true;
 
@@ -420,8 +404,6 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
         }
 
         public bool IsEnabled { get; set; } = true;
-        public bool CanUndo => undo.Count > 0;
-        public bool CanRedo => redo.Count > 0;
 
         internal void BeginGroup() => group = new List<ValueChange>();
 
@@ -509,12 +491,6 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
         {
             get { return ActiveSheet as Worksheet; }
             set { ActiveSheet = value; }
-        }
-
-        public int ActiveTabIndex
-        {
-            get { return Worksheets.IndexOf(ActiveWorksheet); }
-            set { ActiveSheet = Worksheets[value]; }
         }
 
         public event EventHandler ActiveSheetChanged;
@@ -612,7 +588,6 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
         internal readonly Dictionary<long, ICellValue> values = new Dictionary<long, ICellValue>();
         internal readonly List<FormatEntry> formats = new List<FormatEntry>();
         internal readonly Dictionary<int, ColumnWidth> columnWidths = new Dictionary<int, ColumnWidth>();
-        internal readonly Dictionary<int, RowHeight> rowHeights = new Dictionary<int, RowHeight>();
         private CellRange usedRange;
         private string password;
 
@@ -627,14 +602,12 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
         {
             Cells = new Cells(this);
             Columns = new Columns(this);
-            Rows = new Rows(this);
             Filter = new AutoFilter();
             ViewState = new WorksheetViewState();
         }
 
         public Cells Cells { get; }
         public Columns Columns { get; }
-        public Rows Rows { get; }
         public AutoFilter Filter { get; }
         public WorksheetViewState ViewState { get; }
         public HeaderNameRenderingConverterBase HeaderNameRenderingConverter { get; set; }
@@ -716,9 +689,6 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
 
         internal ColumnWidth GetColumnWidth(int column) =>
             columnWidths.TryGetValue(column, out var width) ? width : new ColumnWidth(SpreadsheetDefaultValues.DefaultColumnWidth, false);
-
-        internal RowHeight GetRowHeight(int row) =>
-            rowHeights.TryGetValue(row, out var height) ? height : new RowHeight(SpreadsheetDefaultValues.DefaultRowHeight, false);
 
         internal void InvalidateUsedRange() => usedRange = null;
 
@@ -851,14 +821,6 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
             Worksheet.Cells.OnCellPropertyChanged(property, Range);
         }
 
-        private RangePropertyValue<T> GetFormat<T>(PropertyDefinition<T> property)
-        {
-            var range = Range;
-            var first = Worksheet.GetPropertyValue(property, range.FromIndex.RowIndex, range.FromIndex.ColumnIndex);
-            var last = Worksheet.GetPropertyValue(property, range.ToIndex.RowIndex, range.ToIndex.ColumnIndex);
-            return new RangePropertyValue<T>(!Equals(first, last), first);
-        }
-
         public void SetFill(IFill fill) => SetFormat(CellPropertyDefinitions.FillProperty, fill);
         public void SetForeColor(ThemableColor color) => SetFormat(CellPropertyDefinitions.ForeColorProperty, color);
         public void SetIsBold(bool isBold) => SetFormat(CellPropertyDefinitions.IsBoldProperty, isBold);
@@ -866,12 +828,6 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
         public void SetBorders(CellBorders borders) => SetFormat(CellPropertyDefinitions.BordersProperty, borders);
         public void SetDataValidationRule(IDataValidationRule rule) => SetFormat(CellPropertyDefinitions.DataValidationRuleProperty, rule);
 
-        public RangePropertyValue<IFill> GetFill() => GetFormat(CellPropertyDefinitions.FillProperty);
-        public RangePropertyValue<ThemableColor> GetForeColor() => GetFormat(CellPropertyDefinitions.ForeColorProperty);
-        public RangePropertyValue<bool> GetIsBold() => GetFormat(CellPropertyDefinitions.IsBoldProperty);
-        public RangePropertyValue<bool> GetIsLocked() => GetFormat(CellPropertyDefinitions.IsLockedProperty);
-        public RangePropertyValue<CellBorders> GetBorders() => GetFormat(CellPropertyDefinitions.BordersProperty);
-        public RangePropertyValue<IDataValidationRule> GetDataValidationRule() => GetFormat(CellPropertyDefinitions.DataValidationRuleProperty);
     }
 
     // ---------------------------------------------------------------- rows and columns
@@ -924,41 +880,6 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
         public void SetIsBold(bool isBold) { if (!IsEmpty) Cells.SetIsBold(isBold); }
         public void SetForeColor(ThemableColor color) { if (!IsEmpty) Cells.SetForeColor(color); }
         public void ClearValue() { if (!IsEmpty) Cells.ClearValue(); }
-        public bool Insert() => Worksheet.Columns.Insert(FromIndex, ToIndex - FromIndex + 1);
-        public void Remove() => Worksheet.Columns.Remove(FromIndex, ToIndex - FromIndex + 1);
-    }
-
-    public class RowSelection
-    {
-        internal RowSelection(Worksheet worksheet, int fromIndex, int toIndex)
-        {
-            Worksheet = worksheet;
-            FromIndex = fromIndex;
-            ToIndex = toIndex;
-        }
-
-        public Worksheet Worksheet { get; }
-        internal int FromIndex { get; }
-        internal int ToIndex { get; }
-        private bool IsEmpty => ToIndex < FromIndex || ToIndex < 0;
-        private CellSelection Cells => Worksheet.Cells[new CellRange(Math.Max(0, FromIndex), 0, ToIndex, SpreadsheetDefaultValues.ColumnCount - 1)];
-
-        public RangePropertyValue<RowHeight> GetHeight() =>
-            new RangePropertyValue<RowHeight>(false, Worksheet.GetRowHeight(Math.Max(0, FromIndex)));
-
-        public void SetHeight(RowHeight height)
-        {
-            if (IsEmpty) return;
-            for (int r = FromIndex; r <= ToIndex; r++) Worksheet.rowHeights[r] = height;
-        }
-
-        public void SetBorders(CellBorders borders) { if (!IsEmpty) Cells.SetBorders(borders); }
-        public void SetIsLocked(bool isLocked) { if (!IsEmpty) Cells.SetIsLocked(isLocked); }
-        public void SetFill(IFill fill) { if (!IsEmpty) Cells.SetFill(fill); }
-        public void SetIsBold(bool isBold) { if (!IsEmpty) Cells.SetIsBold(isBold); }
-        public void ClearValue() { if (!IsEmpty) Cells.ClearValue(); }
-        public bool Insert() => Worksheet.Rows.Insert(FromIndex, ToIndex - FromIndex + 1);
-        public void Remove() => Worksheet.Rows.Remove(FromIndex, ToIndex - FromIndex + 1);
     }
 
     public class Columns
@@ -974,87 +895,6 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
         public ColumnSelection this[int index] => new ColumnSelection(worksheet, index, index);
         public ColumnSelection this[int fromIndex, int toIndex] => new ColumnSelection(worksheet, fromIndex, toIndex);
         public ColumnSelection this[CellRange range] => new ColumnSelection(worksheet, range.FromIndex.ColumnIndex, range.ToIndex.ColumnIndex);
-
-        /// <summary>Inserts empty columns at index; values to the right move over.</summary>
-        public bool Insert(int index, int itemCount)
-        {
-            if (itemCount <= 0 || index < 0) return false;
-            Shift(c => c >= index ? c + itemCount : c, null);
-            return true;
-        }
-
-        /// <summary>Removes columns at index; values to the right move back.</summary>
-        public void Remove(int index, int itemCount)
-        {
-            if (itemCount <= 0 || index < 0) return;
-            Shift(c => c >= index + itemCount ? c - itemCount : c, c => c >= index && c < index + itemCount);
-        }
-
-        private void Shift(Func<int, int> map, Func<int, bool> drop)
-        {
-            var moved = worksheet.values.ToList();
-            worksheet.values.Clear();
-            foreach (var kv in moved)
-            {
-                int r = Worksheet.RowOf(kv.Key), c = Worksheet.ColumnOf(kv.Key);
-                if (drop != null && drop(c)) continue;
-                int nc = map(c);
-                if (nc < SpreadsheetDefaultValues.ColumnCount) worksheet.values[Worksheet.Key(r, nc)] = kv.Value;
-            }
-            var widths = worksheet.columnWidths.ToList();
-            worksheet.columnWidths.Clear();
-            foreach (var kv in widths)
-                if (drop == null || !drop(kv.Key)) worksheet.columnWidths[map(kv.Key)] = kv.Value;
-            worksheet.InvalidateUsedRange();
-            worksheet.Workbook.History.Clear();
-            worksheet.Cells.OnCellPropertyChanged(CellPropertyDefinitions.ValueProperty, worksheet.UsedCellRange);
-        }
-    }
-
-    public class Rows
-    {
-        private readonly Worksheet worksheet;
-
-        internal Rows(Worksheet worksheet)
-        {
-            this.worksheet = worksheet;
-        }
-
-        public int Count => SpreadsheetDefaultValues.RowCount;
-        public RowSelection this[int index] => new RowSelection(worksheet, index, index);
-        public RowSelection this[int fromIndex, int toIndex] => new RowSelection(worksheet, fromIndex, toIndex);
-        public RowSelection this[CellRange range] => new RowSelection(worksheet, range.FromIndex.RowIndex, range.ToIndex.RowIndex);
-
-        /// <summary>Inserts empty rows at index; values below move down.</summary>
-        public bool Insert(int index, int itemCount)
-        {
-            if (itemCount <= 0 || index < 0) return false;
-            Shift(r => r >= index ? r + itemCount : r, null);
-            return true;
-        }
-
-        /// <summary>Removes rows at index; values below move up.</summary>
-        public void Remove(int index, int itemCount)
-        {
-            if (itemCount <= 0 || index < 0) return;
-            Shift(r => r >= index + itemCount ? r - itemCount : r, r => r >= index && r < index + itemCount);
-        }
-
-        private void Shift(Func<int, int> map, Func<int, bool> drop)
-        {
-            var moved = worksheet.values.ToList();
-            worksheet.values.Clear();
-            foreach (var kv in moved)
-            {
-                int r = Worksheet.RowOf(kv.Key), c = Worksheet.ColumnOf(kv.Key);
-                if (drop != null && drop(r)) continue;
-                int nr = map(r);
-                if (nr < SpreadsheetDefaultValues.RowCount) worksheet.values[Worksheet.Key(nr, c)] = kv.Value;
-            }
-            worksheet.InvalidateUsedRange();
-            worksheet.Workbook.History.Clear();
-            worksheet.Cells.OnCellPropertyChanged(CellPropertyDefinitions.ValueProperty, worksheet.UsedCellRange);
-        }
     }
 
     // ---------------------------------------------------------------- filter, view state, header names
@@ -1069,7 +909,6 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
         public int FrozenRowsCount { get; private set; }
         public int FrozenColumnsCount { get; private set; }
         public CellIndex TopLeftCellIndex { get; set; } = new CellIndex(0, 0);
-        public double ScaleFactor { get; set; } = 1;
 
         public void FreezePanes(int frozenRowsCount, int frozenColumnsCount)
         {
@@ -1083,7 +922,6 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
             FreezePanes(frozenRowsCount, frozenColumnsCount);
         }
 
-        public void UnfreezePanes() => FreezePanes(0, 0);
     }
 
     public class HeaderNameRenderingConverterContext
@@ -1187,13 +1025,9 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model.DataValidation
         public Worksheet Worksheet { get; }
         public CellIndex CellIndex { get; }
         public bool IgnoreBlank { get; set; } = true;
-        public bool ShowErrorMessage { get; set; } = true;
-        public bool ShowInputMessage { get; set; }
         public ErrorStyle ErrorStyle { get; set; }
         public string ErrorAlertTitle { get; set; }
         public string ErrorAlertContent { get; set; }
-        public string InputMessageTitle { get; set; }
-        public string InputMessageContent { get; set; }
     }
 
     public class ListDataValidationRuleContext : DataValidationRuleContext

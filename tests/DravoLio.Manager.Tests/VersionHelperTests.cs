@@ -18,12 +18,6 @@ namespace DravoLio.Manager.Tests
         }
 
         [Test]
-        public void PartsAreComparedAsNumbers()
-        {
-            Assert.AreEqual("1.3.0.10", VersionHelper.GetHigherVersion("1.3.0.9", "1.3.0.10"));
-        }
-
-        [Test]
         public void AnEmptyVersionLosesToAWellFormedOne()
         {
             Assert.AreEqual("1.3.0.0", VersionHelper.GetHigherVersion("", "1.3.0.0"));

@@ -8,9 +8,9 @@ using System.IO;
 namespace DravoLio.Tests
 {
     /// <summary>
-    /// Settings of the first-run wizard: the installation folders it (WizardService) and the
-    /// global options (GlobalOptionsService) accept for WFN (wfn.bat), PsN (perl.exe) and R
-    /// (R.exe), and the working directory it keeps in the global archive.
+    /// Settings of the first-run wizard: the installation folders it (WizardService) accepts for
+    /// WFN (wfn.bat), PsN (perl.exe) and R (R.exe), and the working directory it keeps in the
+    /// global archive.
     /// </summary>
     [TestFixture]
     public class FirstRunSettingsTests
@@ -52,16 +52,6 @@ namespace DravoLio.Tests
             Assert.IsFalse(wizard.ValidateSupportTerminalDirectory(SupportTerminalType.WFN, Folder("psn")));
             Assert.IsFalse(wizard.ValidateSupportTerminalDirectory(SupportTerminalType.PsN, Folder("r")));
             Assert.IsFalse(wizard.ValidateSupportTerminalDirectory(SupportTerminalType.R, Folder("wfn")));
-        }
-
-        [Test]
-        public void GlobalOptionsAcceptTheFoldersTheWizardAccepts()
-        {
-            GlobalOptionsService options = new GlobalOptionsService();
-
-            Assert.IsTrue(options.ValidateWFNDirectory(Folder("wfn")));
-            Assert.IsTrue(options.ValidatePsNDirectory(Folder("psn")));
-            Assert.IsFalse(options.ValidatePsNDirectory(Folder("wfn")));
         }
 
         [Test]

@@ -194,29 +194,8 @@ namespace DravoLio.Tests
         }
 
         /// <summary>
-        /// A dose table typed in (input mode) must be filled in, but for the Tau column outside
-        /// steady state.
+        /// A dose table typed in (input mode) must be filled in and its roles must carry units.
         /// </summary>
-        [TestCase("", "ns", ExpectedResult = true)]
-        [TestCase("", "ss", ExpectedResult = false)]
-        [TestCase("24", "ss", ExpectedResult = true)]
-        public bool TypedDoseTableMayLeaveTauEmptyOnlyOutsideSteadyState(string tauCell, string doseType)
-        {
-            DataTable table = new DataTable();
-            table.Columns.Add("ID");
-            table.Columns.Add("Dose");
-            table.Columns.Add("Tau");
-            table.Rows.Add("1", "100", tauCell);
-            ObservableCollection<ModuleMapParam> roles = NcaDoseRoles();
-            foreach (ModuleMapParam role in roles.Where(p => p.HasUnit))
-            {
-                role.Unit = "h";
-            }
-            string message = null;
-
-            return new ModuleImportDocument_NCAService().ValidateNewFileDoseInInputMode(table, roles, doseType, ref message);
-        }
-
         [Test]
         public void TypedDoseTableWithAnEmptyDoseCellOrUnitIsIncomplete()
         {

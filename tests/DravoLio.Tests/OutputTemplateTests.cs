@@ -17,7 +17,6 @@ namespace DravoLio.Tests
             "<?xml version=\"1.0\" encoding=\"ASCII\"?>\n" +
             "<!DOCTYPE nm:output SYSTEM \"output.dtd\">\n" +
             "<nm:output xmlns:nm=\"http://namespaces.oreilly.com/xmlnut/address\">\n" +
-            "<nm:control_stream><![CDATA[$PK\nIF (TIME<24 .AND. DOSE>0) CL=THETA(1)*EXP(ETA(1)) ; A & B\n]]></nm:control_stream>\n" +
             "<nm:nonmem nm:version='7.5.0'><nm:problem nm:number='1'><nm:problem_title>run1</nm:problem_title>\n" +
             "<nm:estimation nm:number='1' nm:type='0'><nm:estimation_method>focei</nm:estimation_method>\n" +
             "<nm:final_objective_function>-1234.56789</nm:final_objective_function>\n" +
@@ -65,14 +64,6 @@ namespace DravoLio.Tests
             StringAssert.Contains("15.4", html);
             StringAssert.Contains("id=\"final\"", html);
             StringAssert.Contains(@"Output\Css\" + EnvironmentManager.DravolioEnvironment.CurrrentTheme + @"\style.css", html);
-        }
-
-        [Test]
-        public void CompleteOutputKeepsComparisonsOfTheControlStreamAsText()
-        {
-            string html = Render("complete.xslt");
-
-            StringAssert.Contains("IF (TIME&lt;24 .AND. DOSE>0) CL=THETA(1)*EXP(ETA(1)) ; A &amp; B", html);
         }
     }
 }

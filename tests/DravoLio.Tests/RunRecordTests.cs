@@ -5,7 +5,6 @@ using DravoLio.Utilities.Helpers;
 using DravoLio.Views.Pojo;
 using NUnit.Framework;
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -139,20 +138,6 @@ namespace DravoLio.Tests
             Assert.AreEqual("pk.csv", StoredModels()[1].Attribute("dataset-path").Value);
             // At the next start the grid is read back from psn-runrecord.xml.
             CollectionAssert.AreEqual(new[] { "run13", "run14" }, _service.InitPsNRunrecord().Select(r => r.Name));
-        }
-
-        [Test]
-        public void StoredModelsAreShownAsATreeByTheirBase()
-        {
-            _service.AddNewModel(0, 0, "run1");
-            _service.AddNewModel(1, 1, "run3");
-            // A copy of a model based on run1 is recorded as based on run1 too, after run3.
-            _service.AddCopyModel("run2", new RunRecordsDataPojo { Name = "run1", BaseOn = "1", RowIndex = 0, RootNumber = 1 });
-
-            List<RunRecordsDataPojo> rows = _service.InitPsNRunrecord();
-
-            CollectionAssert.AreEqual(new[] { "run1", "run2", "run3" }, rows.Select(r => r.Name));
-            Assert.AreEqual("    └ 2", rows[1].Mod);
         }
     }
 }

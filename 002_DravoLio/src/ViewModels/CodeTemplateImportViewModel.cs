@@ -85,6 +85,11 @@ namespace DravoLio.ViewModels
                 BaseDataFile = Translation._(("无"));
             }
             SetDefaultFilePath();
+            // The template list of the selected module is filled when the window opens.
+            if (_moduleList != null)
+            {
+                ChangeOptionsKeys();
+            }
         }
 
         //********************************Property********************************

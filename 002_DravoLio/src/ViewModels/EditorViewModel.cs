@@ -522,7 +522,7 @@ namespace DravoLio.ViewModels
         /// </summary>
         public string GetRAddress()
         {
-            return AppDomain.CurrentDomain.BaseDirectory + "Views/Web/Editor/index.html";
+            return GetCtlAddress();
         }
 
         /// <summary>

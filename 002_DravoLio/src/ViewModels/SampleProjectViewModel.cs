@@ -84,6 +84,11 @@ namespace DravoLio.ViewModels
                 BaseDataFile = _("无");
             }
             SetDefaultFilePath();
+            // The template list of the selected module is filled when the window opens.
+            if (_moduleList != null)
+            {
+                ChangeOptionsKeys();
+            }
         }
         #endregion
         #region ICommand

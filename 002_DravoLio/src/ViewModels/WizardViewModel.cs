@@ -7,7 +7,6 @@ using NGettext.Wpf;
 using Telerik.Windows.Controls.Wizard;
 using DravoLio.Managers;
 using DravoLio.Models.EnvironmentService;
-using DravoLio.Utilities.Commons;
 using DravoLio.Utilities.Helpers;
 using DravoLio.Services;
 using System.Windows;
@@ -549,7 +548,6 @@ namespace DravoLio.ViewModels
 
             EnvironmentManager.DravolioEnvironment.WfnDirectory = this.WfnInstallDirectory;
             EnvironmentManager.DravolioEnvironment.PsnDirectory = this.PsnInstallDirectory;
-            Common.RInstallDirectory = this.RInstallDirectory;
 
 
             #region set psn and wfn enable

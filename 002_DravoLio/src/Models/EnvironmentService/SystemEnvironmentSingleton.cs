@@ -16,7 +16,7 @@ namespace DravoLio.Models.EnvironmentService
         private static NLog.Logger _logger = NLog.LogManager.GetCurrentClassLogger();
         private static SystemEnvironmentSingleton _singleton = null;
 
-        public static JObject ConfigJson { get; set; }
+        private static JObject ConfigJson { get; set; }
 
         private static string _localConfigFileDirectory = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\DravoLio-Studio\\";
         private static string _localConfigFilePath = _localConfigFileDirectory + "SystemConfig.json";

@@ -5,9 +5,10 @@ namespace DravoLio.Services.Logics
 {
     /// <summary>
     /// Drives the terminal page of a BrowserManager terminal: its callTerminal function types the
-    /// command into the hidden console behind the page.
+    /// command into the hidden console behind the page. The theme colours are set as for the
+    /// console (ConsoleService.ThemeChangedHandler).
     /// </summary>
-    public class TerminalService : ITerminalService
+    public class TerminalService : ConsoleService, ITerminalService
     {
         /// <summary>
         /// Sends the command to the console of the given terminal. obj must be the terminal's
@@ -22,13 +23,6 @@ namespace DravoLio.Services.Logics
             {
                 await js.EvaluateScriptAsync("callTerminal('" + command + "')");
             }
-        }
-
-        public void ThemeChangedHandler(object obj, string customForeground, string customBackground, string customCursorColor, string customScrollColor)
-        {
-            var js = obj as ChromiumWebBrowser;
-            js.ExecuteScriptAsyncWhenPageLoaded("themeChanged('" + customForeground + "', '" + customBackground + "', '" + customCursorColor + "')");
-            js.ExecuteScriptAsyncWhenPageLoaded("themeScrollChanged('" + customScrollColor + "')");
         }
     }
 }

@@ -18,10 +18,6 @@ namespace DravoLio.Utilities.Exceptions
         public static void Handling(Exception exception)
         {
             _logger.Error(exception);
-            if (Application.Current == null)
-            {
-                return;
-            }
             DispatcherHelper.CheckBeginInvokeOnUI(() =>
             {
                 RadWindow.Alert(new DialogParameters

@@ -28,17 +28,14 @@ namespace DravoLio.Utilities.Helpers
 
         /// <summary>
         /// Starts a program with one argument, such as DravoLio.exe with a project path. The argument
-        /// is quoted when it holds white space and is not quoted yet, so a path with spaces arrives
-        /// as a single argument. Start errors reach the caller.
+        /// is quoted, so a path with spaces arrives as a single argument. Start errors reach the
+        /// caller.
         /// </summary>
         /// <param name="fileName">Program to start.</param>
         /// <param name="argument">Argument passed to the program.</param>
         public static void Start(string fileName, string argument)
         {
-            if (!string.IsNullOrEmpty(argument) && argument.IndexOfAny(new char[] { ' ', '\t' }) >= 0 && !argument.StartsWith("\""))
-            {
-                argument = "\"" + argument + "\"";
-            }
+            argument = "\"" + argument + "\"";
             _logger.Debug("启动: " + fileName + " " + argument);
             ProcessStartInfo info = new ProcessStartInfo(fileName, argument);
             info.UseShellExecute = true;

@@ -27,19 +27,11 @@ namespace DravoLio.Utilities.Helpers
         private static string _recentProjectFilePath = EnvironmentConstants.USER_APP_DATA_DIC + "\\DravoLio-Studio\\" + Constants.RECENT_GLOABL_PROJ_FILENAME;
 
         /// <summary>
-        /// One lock for both files, so a read never sees a list that is half written.
-        /// </summary>
-        private static readonly object _lock = new object();
-
-        /// <summary>
         /// Recently opened files, newest first.
         /// </summary>
         public static ObservableCollection<string> GetRecentFileLines()
         {
-            lock (_lock)
-            {
-                return new ObservableCollection<string>(ReadLines(_recentFilePath));
-            }
+            return new ObservableCollection<string>(ReadLines(_recentFilePath));
         }
 
         /// <summary>
@@ -47,10 +39,7 @@ namespace DravoLio.Utilities.Helpers
         /// </summary>
         public static ObservableCollection<string> GetRecentProjFileLines()
         {
-            lock (_lock)
-            {
-                return new ObservableCollection<string>(ReadLines(_recentProjectFilePath));
-            }
+            return new ObservableCollection<string>(ReadLines(_recentProjectFilePath));
         }
 
         /// <summary>
@@ -59,10 +48,7 @@ namespace DravoLio.Utilities.Helpers
         /// </summary>
         public static void UpdateRecentFileLines(string filePath)
         {
-            lock (_lock)
-            {
-                AddLine(_recentFilePath, filePath);
-            }
+            AddLine(_recentFilePath, filePath);
         }
 
         /// <summary>
@@ -71,10 +57,7 @@ namespace DravoLio.Utilities.Helpers
         /// </summary>
         public static void UpdateRecentProjFileLines(string projectFilePath)
         {
-            lock (_lock)
-            {
-                AddLine(_recentProjectFilePath, projectFilePath);
-            }
+            AddLine(_recentProjectFilePath, projectFilePath);
         }
 
         /// <summary>
@@ -83,23 +66,12 @@ namespace DravoLio.Utilities.Helpers
         /// </summary>
         public static void RemoveRecentProjeFileLine(string filePath)
         {
-            if (string.IsNullOrEmpty(filePath))
-            {
-                return;
-            }
-            lock (_lock)
-            {
-                RemoveLine(_recentProjectFilePath, filePath);
-                RemoveLine(_recentFilePath, filePath);
-            }
+            RemoveLine(_recentProjectFilePath, filePath);
+            RemoveLine(_recentFilePath, filePath);
         }
 
         private static void AddLine(string listFilePath, string filePath)
         {
-            if (string.IsNullOrEmpty(filePath))
-            {
-                return;
-            }
             List<string> lines = ReadLines(listFilePath);
             lines.RemoveAll(line => string.Equals(line, filePath, StringComparison.OrdinalIgnoreCase));
             lines.Insert(0, filePath);
@@ -128,13 +100,7 @@ namespace DravoLio.Utilities.Helpers
                     XDocument document = XDocument.Load(listFilePath);
                     foreach (XElement element in document.Root.Elements("file"))
                     {
-                        string path = (string)element.Attribute("path");
-                        if (!string.IsNullOrEmpty(path)
-                            && !lines.Contains(path, StringComparer.OrdinalIgnoreCase)
-                            && lines.Count < MAX_RECENT_COUNT)
-                        {
-                            lines.Add(path);
-                        }
+                        lines.Add((string)element.Attribute("path"));
                     }
                 }
             }

@@ -4,8 +4,6 @@ using NLog;
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
-using System.Xml;
 using System.Xml.Linq;
 
 namespace DravoLio.Utilities.Helpers
@@ -20,8 +18,6 @@ namespace DravoLio.Utilities.Helpers
     public class SQLiteHelper
     {
         private static Logger _logger = LogManager.GetCurrentClassLogger();
-
-        private const int REQUEST_TIMEOUT_MILLISECONDS = 10000;
 
         private static string _databaseFilePath = EnvironmentConstants.USER_APP_DATA_DIC + "\\DravoLio-Studio\\news.db";
 
@@ -120,8 +116,14 @@ namespace DravoLio.Utilities.Helpers
             try
             {
                 using (SqliteConnection connection = OpenConnection())
+                using (SqliteCommand command = connection.CreateCommand())
                 {
-                    InsertData(connection, null, title, description, date, url);
+                    command.CommandText = "INSERT INTO news (title, description, date, url) VALUES ($title, $description, $date, $url)";
+                    command.Parameters.AddWithValue("$title", title);
+                    command.Parameters.AddWithValue("$description", (object)description ?? DBNull.Value);
+                    command.Parameters.AddWithValue("$date", (object)date ?? DBNull.Value);
+                    command.Parameters.AddWithValue("$url", (object)url ?? DBNull.Value);
+                    command.ExecuteNonQuery();
                 }
             }
             catch (Exception e)
@@ -138,8 +140,11 @@ namespace DravoLio.Utilities.Helpers
             try
             {
                 using (SqliteConnection connection = OpenConnection())
+                using (SqliteCommand command = connection.CreateCommand())
                 {
-                    DeleteDataByTitle(connection, null, title);
+                    command.CommandText = "DELETE FROM news WHERE title = $title";
+                    command.Parameters.AddWithValue("$title", title);
+                    command.ExecuteNonQuery();
                 }
             }
             catch (Exception e)
@@ -152,32 +157,19 @@ namespace DravoLio.Utilities.Helpers
         /// Downloads the news from the update server (Common.RemoteVersionUrl) and stores them.
         /// Each &lt;news&gt; element there holds &lt;title&gt;, &lt;description&gt;, &lt;date&gt; and
         /// &lt;url&gt; children, oldest first. An item replaces a stored one of the same title and
-        /// goes to the end, so the server's order wins; items without a title are skipped, and
-        /// stored items the server does not list are kept. Nothing changes when the download
-        /// fails.
+        /// goes to the end, so the server's order wins; stored items the server does not list are
+        /// kept. Nothing changes when the download fails.
         /// </summary>
         public static void UpdateFromWeb()
         {
             try
             {
-                XDocument document = DownloadXml(Common.RemoteVersionUrl);
-                using (SqliteConnection connection = OpenConnection())
-                using (SqliteTransaction transaction = connection.BeginTransaction())
+                XDocument document = XDocument.Load(Common.RemoteVersionUrl);
+                foreach (XElement news in document.Descendants("news"))
                 {
-                    foreach (XElement news in document.Descendants("news"))
-                    {
-                        string title = ((string)news.Element("title") ?? string.Empty).Trim();
-                        if (title.Length == 0)
-                        {
-                            continue;
-                        }
-                        DeleteDataByTitle(connection, transaction, title);
-                        InsertData(connection, transaction, title,
-                            ((string)news.Element("description"))?.Trim(),
-                            ((string)news.Element("date"))?.Trim(),
-                            ((string)news.Element("url"))?.Trim());
-                    }
-                    transaction.Commit();
+                    string title = (string)news.Element("title");
+                    DeleteDataByTitle(title);
+                    InsertData(title, (string)news.Element("description"), (string)news.Element("date"), (string)news.Element("url"));
                 }
             }
             catch (Exception e)
@@ -191,49 +183,6 @@ namespace DravoLio.Utilities.Helpers
             SqliteConnection connection = new SqliteConnection(ConnectionString);
             connection.Open();
             return connection;
-        }
-
-        private static void InsertData(SqliteConnection connection, SqliteTransaction transaction,
-            string title, string description, string date, string url)
-        {
-            using (SqliteCommand command = connection.CreateCommand())
-            {
-                command.Transaction = transaction;
-                command.CommandText = "INSERT INTO news (title, description, date, url) VALUES ($title, $description, $date, $url)";
-                command.Parameters.AddWithValue("$title", (object)title ?? DBNull.Value);
-                command.Parameters.AddWithValue("$description", (object)description ?? DBNull.Value);
-                command.Parameters.AddWithValue("$date", (object)date ?? DBNull.Value);
-                command.Parameters.AddWithValue("$url", (object)url ?? DBNull.Value);
-                command.ExecuteNonQuery();
-            }
-        }
-
-        private static void DeleteDataByTitle(SqliteConnection connection, SqliteTransaction transaction, string title)
-        {
-            using (SqliteCommand command = connection.CreateCommand())
-            {
-                command.Transaction = transaction;
-                command.CommandText = "DELETE FROM news WHERE title = $title";
-                command.Parameters.AddWithValue("$title", (object)title ?? DBNull.Value);
-                command.ExecuteNonQuery();
-            }
-        }
-
-        /// <summary>
-        /// GET with a timeout; DTDs are refused, as the file comes from the network.
-        /// </summary>
-        private static XDocument DownloadXml(string url)
-        {
-            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
-            request.Method = "GET";
-            request.Timeout = REQUEST_TIMEOUT_MILLISECONDS;
-            request.ReadWriteTimeout = REQUEST_TIMEOUT_MILLISECONDS;
-            using (WebResponse response = request.GetResponse())
-            using (Stream stream = response.GetResponseStream())
-            using (XmlReader reader = XmlReader.Create(stream, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null }))
-            {
-                return XDocument.Load(reader);
-            }
         }
     }
 }

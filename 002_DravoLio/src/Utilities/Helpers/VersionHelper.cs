@@ -3,7 +3,6 @@ using NLog;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text.RegularExpressions;
 using System.Xml.Linq;
 
 namespace DravoLio.Utilities.Helpers
@@ -81,20 +80,16 @@ namespace DravoLio.Utilities.Helpers
             return 0;
         }
 
-        /// <summary>
-        /// "1.3.0 beta" gives {1, 3, 0}: only the leading digits of each dotted part count.
-        /// </summary>
         private static int[] SplitVersion(string version)
         {
-            if (string.IsNullOrWhiteSpace(version))
+            if (string.IsNullOrEmpty(version))
             {
                 return new int[0];
             }
-            return version.Trim().Split('.').Select(part =>
+            return version.Split('.').Select(part =>
             {
                 int number;
-                Match match = Regex.Match(part, @"^\s*(\d+)");
-                return match.Success && int.TryParse(match.Groups[1].Value, out number) ? number : 0;
+                return int.TryParse(part, out number) ? number : 0;
             }).ToArray();
         }
 
