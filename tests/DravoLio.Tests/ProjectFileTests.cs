@@ -1,5 +1,6 @@
 using DravoLio.Managers;
 using DravoLio.Models.EnvironmentService;
+using DravoLio.Utilities.Commons;
 using DravoLio.Utilities.Helpers;
 using NUnit.Framework;
 using System;
@@ -93,6 +94,39 @@ namespace DravoLio.Tests
             Assert.AreEqual(1, EntryNames(_projectPath).Count(n => n == "extensions/psn-runrecord.xml"));
             XDocument saved = ProjectHelper.GetInstance().OpenFile(_projectPath, "extensions/psn-runrecord.xml");
             Assert.AreEqual("a.mod", saved.Root.Element("models").Element("model").Attribute("abs-path").Value);
+        }
+
+        [Test]
+        public void ACopiedDatasetKeepsItsDataWhenTheOriginalIsDeleted()
+        {
+            // The archive side of the project tree's copy and delete: ProjectExplorerViewModel's
+            // handlers move a node's data/<id>.* entries through ProjectHelper (the tree nodes carry
+            // Telerik menus, so the handlers themselves do not load here).
+            new ProjectEnvironment().Init(_projectPath);
+            // A dataset as the data import stores it.
+            string source = Path.Combine(_directory, "import.csv");
+            File.WriteAllText(source, "ID,TIME,DV\n1,0,0.5\n");
+            ProjectHelper.GetInstance().SaveDatasetFile(_projectPath, source, "d1", ".csv");
+            File.WriteAllText(source, "{\"ID\":\"ID\"}");
+            ProjectHelper.GetInstance().SaveDatasetFile(_projectPath, source, "d1", ".json");
+
+            // Copy (CopyHandler): extract each entry and store it under the new id.
+            string newId = LinqToXmlHelper.GetNewUuid();
+            foreach (string suffix in new[] { ".csv", ".json" })
+            {
+                string outPath = Common.AllTempDirectory + "\\" + newId + suffix;
+                Assert.IsTrue(ProjectHelper.GetInstance().ExtractFile(_projectPath, "data/d1" + suffix, outPath));
+                ProjectHelper.GetInstance().SaveDatasetFile(_projectPath, outPath, newId, suffix);
+            }
+            // Delete (DeleteHandler) of the original.
+            ProjectHelper.GetInstance().Delete(_projectPath, "data/", "d1.json");
+            ProjectHelper.GetInstance().Delete(_projectPath, "data/", "d1.csv");
+
+            CollectionAssert.AreEqual(new[] { "data/" + newId + ".csv", "data/" + newId + ".json" }, EntryNames(_projectPath).Where(n => n.StartsWith("data/") && n != "data/").OrderBy(n => n));
+            string copied = Path.Combine(_directory, "copied.csv");
+            Assert.IsTrue(ProjectHelper.GetInstance().ExtractFile(_projectPath, "data/" + newId + ".csv", copied));
+            Assert.AreEqual("ID,TIME,DV\n1,0,0.5\n", File.ReadAllText(copied));
+            Assert.IsTrue(ProjectFileRecoveryHelper.ValidateXmlInMasproj(_projectPath, EnvironmentMode.Project));
         }
     }
 }
