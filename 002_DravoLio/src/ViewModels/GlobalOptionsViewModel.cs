@@ -829,7 +829,7 @@ namespace DravoLio.ViewModels
             // Enter acts like OK, using the RadWindow holding this dialog as the window to close.
             if (keyEvent.Key.Equals(Key.Return))
             {
-                object tmpObj = (keyEvent.Source as GlobalOptions).ParentOfType<RadWindow>();
+                object tmpObj = (keyEvent.Source as System.Windows.DependencyObject).ParentOfType<RadWindow>();
                 this.OKHandler(tmpObj);
             }
         }

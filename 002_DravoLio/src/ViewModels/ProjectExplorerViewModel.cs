@@ -61,6 +61,7 @@ namespace DravoLio.ViewModels
             // explorer must be constructed before any of them is called. SaveProjectNodes is the
             // only helper that checks for null first.
             toSaveProjectNode = new ProjectAutoSaveService.TimerTickDelegate(UpdateZipFile);
+            ProjectAutoSaveService.GetInstance().RegistTimerTickDelegate(toSaveProjectNode);
         }
         private void InitCommands()
         {
