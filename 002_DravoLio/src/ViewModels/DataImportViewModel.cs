@@ -86,9 +86,9 @@ namespace DravoLio.ViewModels
                 }
                 
                 _moduleDataTypeCollection.Add(Resources.ImportNmData);
-                // Both panes can be Visible after Init until ModuleDataType is changed for the
-                // first time.
                 NMVisibility = Visibility.Visible;
+                // Only the pane of the default choice is shown.
+                ChangeShowContent(ModuleDataType);
             }
             catch (Exception ex)
             {

@@ -604,6 +604,7 @@ namespace DravoLio.ViewModels
             ProjectPojo pojo = ProjectExplorer.FindWorkflowPojoById(strId);
             if (pojo != null && pojo.NodeType == ProjectPojo.ProjectNodeType.Workflow)
             {
+                externalPojo = pojo;
                 return ImportModuleByWorkflowPojo((WorkflowPojo)pojo);
             }
             return false;

@@ -6,18 +6,18 @@ namespace DravoLio.Utilities.Helpers
     {
         /// <summary>
         /// Whether the licensed module behind a module key may be used. The key is lower case,
-        /// with or without the "module-" prefix ("pk", "module-pk"). PK, NCA and BE answer with the
-        /// flags set when their modules were imported at start-up; every other module (NONMEM
-        /// tools, data processing) is not licensed separately and is always enabled.
+        /// with or without the "module-" prefix ("pk", "module-pk"). PK and BE answer with the flags
+        /// set when their modules were imported at start-up, and NCA comes with the PK module;
+        /// every other module (NONMEM tools, data processing) is not licensed separately and is
+        /// always enabled.
         /// </summary>
         public static bool ModuleIsEnable(string moduleKey)
         {
             switch (moduleKey.Replace("module-", ""))
             {
                 case "pk":
-                    return Common.PkEnabled;
                 case "nca":
-                    return Common.NcaEnabled;
+                    return Common.PkEnabled;
                 case "be":
                     return Common.BeEnabled;
                 default:
