@@ -746,12 +746,14 @@ namespace DravoLio.ViewModels
             var _flag = false;
 
             // At least one .lst file must exist in the working directory, or runrecord has nothing
-            // to read and the dialog is not opened.
+            // to read and the dialog is not opened. Its path places a bare res_file name in the
+            // working directory, where the run writes it.
             foreach (var item in FileHelper.GetFiles(Managers.EnvironmentManager.DravolioEnvironment.DefaultWorkingDirectory))
             {
                 if (item.Extension.Equals(".lst"))
                 {
                     _flag = true;
+                    Modules.SelectedFilePath = item.FullName;
                     break;
                 }
             }

@@ -62,6 +62,11 @@ namespace DravoLio.ViewModels
 
             InitModuleOptionGroups();
             InitCodeTemplateResources();
+            // The template list of the selected module is filled once the templates are loaded.
+            if (_moduleList != null)
+            {
+                ChangeOptionsKeys();
+            }
         }
 
         /// <summary>
@@ -84,11 +89,6 @@ namespace DravoLio.ViewModels
                 BaseDataFile = _("无");
             }
             SetDefaultFilePath();
-            // The template list of the selected module is filled when the window opens.
-            if (_moduleList != null)
-            {
-                ChangeOptionsKeys();
-            }
         }
         #endregion
         #region ICommand

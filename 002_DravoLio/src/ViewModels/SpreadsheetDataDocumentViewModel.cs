@@ -158,8 +158,9 @@ namespace DravoLio.ViewModels
         /// </summary>
         public bool OpenFile(string filePath, object[] args)
         {
-            // The extension decides the branch. Anything that is neither a fit-result file nor
-            // ".xlsx" is treated as CSV, and only a ".csv" ending actually imports data.
+            // The extension decides the branch. Anything that is neither a NONMEM table (named
+            // SDTAB..., PATAB..., or ending ".fit") nor ".xlsx" is treated as CSV, and only a ".csv"
+            // ending actually imports data.
             string fileExtension = FileHelper.GetFileExtension(filePath);
             this.AbsoluteFilePath = filePath;
 
@@ -173,7 +174,7 @@ namespace DravoLio.ViewModels
 
             // A fit-result file is not shown as is. It is parsed, written into a copy of the xlsx
             // template, protected, and that generated file is imported instead of the original.
-            if (FileHelper.CheckIsNonmemOutputFile(filePath))
+            if (FileHelper.CheckIsNonmemOutputFile(filePath) || fileExtension.ToLower() == InputConstants.NM_FIT_SUFFIX)
             {
                 FitResultObject[] fitresultobjects = this.ParseFitResultFile(filePath);
                 string path = this.WriteIgnoreRuleFileStyle(fitresultobjects, filePath);

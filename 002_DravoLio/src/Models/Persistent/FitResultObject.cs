@@ -5,28 +5,19 @@ namespace DravoLio.Models.Persistent
 {
     /// <summary>
     /// One line of a NONMEM table file (.fit): "TABLE NO. n", the column names, then the rows,
-    /// each a run of values separated by blanks.
+    /// each a run of values separated by blanks. The whole line is read as one field.
     /// </summary>
     [DelimitedRecord("\t")]
     public class FitResultObject
     {
-        [FieldConverter(typeof(BlankSeparatedConverter))]
-        public string[] Values;
-    }
+        public string Line;
 
-    /// <summary>
-    /// Splits a line at runs of blanks.
-    /// </summary>
-    public class BlankSeparatedConverter : ConverterBase
-    {
-        public override object StringToField(string from)
+        /// <summary>
+        /// The line split at runs of blanks.
+        /// </summary>
+        public string[] Values
         {
-            return from.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-        }
-
-        public override string FieldToString(object fieldValue)
-        {
-            return string.Join(" ", (string[])fieldValue);
+            get { return Line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries); }
         }
     }
 }
