@@ -12,12 +12,15 @@ namespace DravoLio.Models.Persistent
     {
         public string Line;
 
+        [FieldHidden]
+        private string[] _values;
+
         /// <summary>
-        /// The line split at runs of blanks.
+        /// The line split at runs of blanks, split once on first use.
         /// </summary>
         public string[] Values
         {
-            get { return Line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries); }
+            get { return _values ?? (_values = Line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)); }
         }
     }
 }
