@@ -171,7 +171,7 @@ namespace dravolio_manager.Utility
                         }
                         catch(Exception E)
                         {
-                            continue;
+                            throw;
                         }
                     }
                 }
@@ -231,6 +231,13 @@ namespace dravolio_manager.Utility
 
         private void _client_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
+            if (e.Error != null || e.Cancelled)
+            {
+                this._decompressFail?.Invoke();
+                this._decompressEnd?.Invoke();
+                _state = DownloadState.Completed;
+                return;
+            }
             this._processChanged(getFileNameFromUrl(_fileList[_index]), _index + 1, _fileList.Count, 100);
             _index++;
             DownLoadFiles();
