@@ -27,7 +27,11 @@ namespace dravolio_manager.Utility
                 }
                 if (txt != null)
                 {
-                    string tmp = txt.ReadLine();
+                    string tmp;
+                    using (txt)
+                    {
+                        tmp = txt.ReadLine();
+                    }
                     if (tmp != null)
                     {
                         Regex reg = new Regex(@"(\d)+.(\d)+.(\d)+.(\d)+");
@@ -82,7 +86,11 @@ namespace dravolio_manager.Utility
                 }
                 if (txt != null)
                 {
-                    string tmp = txt.ReadLine();
+                    string tmp;
+                    using (txt)
+                    {
+                        tmp = txt.ReadLine();
+                    }
                     if (tmp != null)
                     {
                         Regex reg = new Regex(@"(\d)+.(\d)+.(\d)+");
@@ -115,7 +123,11 @@ namespace dravolio_manager.Utility
                 }
                 if (txt != null)
                 {
-                    string tmp = txt.ReadLine();
+                    string tmp;
+                    using (txt)
+                    {
+                        tmp = txt.ReadLine();
+                    }
                     if (tmp != null)
                     {
                         Regex reg = new Regex(@"(\d)+.(\d)+.(\d)+.(\d)+");
