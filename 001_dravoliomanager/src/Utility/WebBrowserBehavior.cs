@@ -19,6 +19,6 @@ namespace dravolio_manager.Utility
         }
 
         private static void OnChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) =>
-            ((WebBrowser)d).NavigateToString((string)e.NewValue);
+            ((WebBrowser)d).NavigateToString(string.IsNullOrEmpty((string)e.NewValue) ? " " : (string)e.NewValue);
     }
 }
