@@ -354,6 +354,7 @@ namespace dravolio_manager.ViewModel
             }
             catch (Exception)
             {
+                this.UpdateInfoList = new ObservableCollection<UpdateInfo>();
                 return;
             }
             this.UpdateInfoList = tempUpdateInfoList;
@@ -438,7 +439,7 @@ namespace dravolio_manager.ViewModel
         }
         private void OnConfirmClosed(object sender, WindowClosedEventArgs e)
         {
-            if (e.DialogResult.Value)
+            if (e.DialogResult == true)
             {
                 //验证远程版本版本相关
                 JObject answer = JObject.Parse(RemoteInfoService.GetInstance().GetRemoteVersionInfoJson());
