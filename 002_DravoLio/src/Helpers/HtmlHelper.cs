@@ -56,7 +56,7 @@ namespace DravoLio.Helpers
                 }
                 XslCompiledTransform myXslTran = new XslCompiledTransform();
                 myXslTran.Load(sXslPath);
-                XmlTextWriter myWriter = new XmlTextWriter(tempHtml, System.Text.Encoding.Default);
+                XmlTextWriter myWriter = new XmlTextWriter(tempHtml, new System.Text.UTF8Encoding(false));
                 myXslTran.Transform(myXPathDoc, null, myWriter);
                 myWriter.Close();
             }
