@@ -192,12 +192,12 @@ namespace DravoLio.Managers
 
                         var sourceVM = (DocumentViewModelBase)usrCtl.DataContext;
 
-                        // The mode is Remove even though a pane was just added; receivers of
-                        // "DocumentChange" see the same mode as on close.
+                        // The mode is Add because a pane was just added; receivers of
+                        // "DocumentChange" can tell it apart from a close.
                         var routedMessage = new DocumentChangedRoute()
                         {
                             source = sourceVM,
-                            Mode = DocumentChangedRoute.DocChangeMode.Remove
+                            Mode = DocumentChangedRoute.DocChangeMode.Add
                         };
                         Messenger.Default.Send(new NotificationMessage<DocumentChangedRoute>(this, routedMessage, "DocumentChange"));
                     }
