@@ -89,9 +89,11 @@ namespace DravoLio.Managers
             Key = key;
             _parentList = parentList;
             _limitedSizeInfo = limitedSizeInfo;
-            // The field starts at Max, the enum's zero value, so this assignment sees a change,
-            // runs RestoreWorkAreaSize and loads the column limits into the heights.
-            SizeState = WorkAreaSizeState.Normal;
+            // The field is set directly so the shared column is left untouched, and the column
+            // limits are loaded into the heights.
+            _sizeState = WorkAreaSizeState.Normal;
+            MaxHeight = _limitedSizeInfo.MaxHeight;
+            MinHeight = _limitedSizeInfo.MinHeight;
         }
 
         /// <summary>
