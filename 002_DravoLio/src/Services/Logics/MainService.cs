@@ -275,15 +275,16 @@ namespace DravoLio.Services.Logics
                             {
                                 string absPathAttrs = node.Attribute("abs-path").Value;
                                 string relPathAttrs = node.Attribute("rel-path").Value;
+                                string extractPath = Path.Combine(Path.GetDirectoryName(EnvironmentManager.ZipFilePath), Path.GetFileName(relPathAttrs));
 
                                 bool result = ProjectHelper.GetInstance().ExtractFile(EnvironmentManager.ZipFilePath, "data/" + relPathAttrs,
-                                    absPathAttrs);
+                                    extractPath);
                                 if (!result)
                                 {
                                     continue;
                                 }
 
-                                openFileName = LinqToXmlHelper.GetRealPathWithElementAttrs(node);
+                                openFileName = FileHelper.FileExists(extractPath) ? extractPath : LinqToXmlHelper.GetRealPathWithElementAttrs(node);
                                 if (string.IsNullOrEmpty(openFileName))
                                 {
                                     continue;
@@ -334,15 +335,16 @@ namespace DravoLio.Services.Logics
                             {
                                 string absPathAttrs = node.Attribute("abs-path").Value;
                                 string relPathAttrs = node.Attribute("rel-path").Value;
+                                string extractPath = Path.Combine(Path.GetDirectoryName(EnvironmentManager.ZipFilePath), Path.GetFileName(relPathAttrs));
 
                                 bool result = ProjectHelper.GetInstance().ExtractFile(EnvironmentManager.ZipFilePath, "data/" + relPathAttrs,
-                                    absPathAttrs);
+                                    extractPath);
                                 if (!result)
                                 {
                                     continue;
                                 }
 
-                                openFileName = LinqToXmlHelper.GetRealPathWithElementAttrs(node);
+                                openFileName = FileHelper.FileExists(extractPath) ? extractPath : LinqToXmlHelper.GetRealPathWithElementAttrs(node);
                                 if (string.IsNullOrEmpty(openFileName))
                                 {
                                     continue;
