@@ -97,9 +97,12 @@ namespace DravoLio.Services.Logics
             result = ProcessSplitData(workflowId);
             if (!XmlRpcHandler.ValidateXmlRpcResult(result))
             {
-                // Casts message to XmlRpcStruct, while ValidateModelData casts it to Hashtable;
+                // Reads message as XmlRpcStruct, while ValidateModelData casts it to Hashtable;
                 // this message is read from a reply that failed the shape check.
-                failMessage = (string)((XmlRpcStruct)result["message"])[Thread.CurrentThread.CurrentUICulture.Name.Replace("-", "_")]; 
+                XmlRpcStruct message = result["message"] as XmlRpcStruct;
+                failMessage = message != null
+                    ? (string)message[Thread.CurrentThread.CurrentUICulture.Name.Replace("-", "_")]
+                    : FaileToValidateXmlRpcResult;
                 return false;
             }
             return true;
