@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Reflection;
 using System.Reflection.Emit;
 using System.Runtime.Remoting.Contexts;
@@ -139,6 +140,10 @@ namespace DravoLio.Utilities.Attribute
         {
             private readonly IMessageSink _NextSink;
 
+            // One attribute instance per method, so every call to that method shares its Mutex.
+            private static readonly ConcurrentDictionary<MethodBase, MutexDecoratorMethodAttribute> _MethodAttributes =
+                new ConcurrentDictionary<MethodBase, MutexDecoratorMethodAttribute>();
+
             public MutexDecorator(IMessageSink nextSink)
             {
                 _NextSink = nextSink;
@@ -163,9 +168,9 @@ namespace DravoLio.Utilities.Attribute
                 }
                 else
                 {
-                    var mutexDecoratorAttribute =
-                        System.Attribute.GetCustomAttribute(methodCallMessage.MethodBase,
-                            typeof(MutexDecoratorMethodAttribute)) as MutexDecoratorMethodAttribute;
+                    var mutexDecoratorAttribute = _MethodAttributes.GetOrAdd(methodCallMessage.MethodBase,
+                        m => System.Attribute.GetCustomAttribute(m,
+                            typeof(MutexDecoratorMethodAttribute)) as MutexDecoratorMethodAttribute);
 
                     Console.WriteLine("todo");
                     // A Mutex belongs to the thread that took it, so ReleaseMutex must run on the
