@@ -13,10 +13,11 @@ namespace DravoLio.Utilities.Converts
     {
         private string currentFormula;
         /// <summary>
-        /// Matches "+1" or "-1", with optional spaces after the sign, anywhere in the formula. The
-        /// result of Convert is whether this term is present.
+        /// Matches "+1" or "-1", with optional spaces after the sign, anywhere in the formula, but
+        /// not the start of a longer number such as "+10". The result of Convert is whether this
+        /// term is present.
         /// </summary>
-        private Regex regex = new Regex(@"(\+[ ]*1)|(-[ ]*1)");
+        private Regex regex = new Regex(@"(\+[ ]*1(?![\d.]))|(-[ ]*1(?![\d.]))");
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
@@ -48,7 +49,7 @@ namespace DravoLio.Utilities.Converts
                         bool replaced = false;
                         foreach (var item in regex.Matches(currentFormula))
                         {
-                            currentFormula = currentFormula.Replace(((Match)item).Value, string.Empty);
+                            currentFormula = currentFormula.Remove(((Match)item).Index, ((Match)item).Length);
                             replaced = true;
                             break;
                         }
