@@ -92,6 +92,7 @@ namespace DravoLio.Utilities.Helpers
             {
                 if (p.Start())
                 {
+                    p.BeginErrorReadLine();
                     p.StandardInput.AutoFlush = true;
                     p.StandardInput.WriteLine(command);
 
