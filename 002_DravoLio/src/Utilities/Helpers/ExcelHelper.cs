@@ -22,8 +22,8 @@ namespace DravoLio.Utilities.Helpers
         /// <param name="fileName"></param>
         /// <returns></returns>
         public static async Task<string> AsyncWriteFitXlsxFile(string templateFilePath,FitResultObject[] dataObject, string fileName) {
-            // WriteFitResultFile catches its own errors, so a path is returned even when no file
-            // was written. Null comes back only if the task itself throws.
+            // WriteFitResultFile catches its own errors and returns null when no file was
+            // written. Null also comes back if the task itself throws.
             string resultPath = null;
             try {
                 await Task.Run(() => { resultPath = WriteFitResultFile(templateFilePath, dataObject, fileName); });
@@ -72,6 +72,7 @@ namespace DravoLio.Utilities.Helpers
             }
             catch(Exception e) {
                 _logger.Error(e.Message);
+                return null;
             }
             return xlsxPath;
         }
@@ -82,12 +83,15 @@ namespace DravoLio.Utilities.Helpers
         /// <param name="str"></param>
         /// <returns></returns>
         private static decimal ConvertDouble(string str) {
-            // Only text containing "E+" or "E-" is parsed, in the current culture. Any other text,
-            // and any parse failure, yields 0.
+            // Text is parsed in the current culture, with or without "E+" or "E-". Text that is not
+            // a number, and any parse failure, yields 0.
             decimal value = 0.0M;
             try {
                 if (str.Contains("E+") || str.Contains("E-")) {
                     value = Convert.ToDecimal(decimal.Parse(str, System.Globalization.NumberStyles.Float));
+                }
+                else {
+                    decimal.TryParse(str, System.Globalization.NumberStyles.Float, CultureInfo.CurrentCulture, out value);
                 }
             }
             catch (Exception e) {
