@@ -267,6 +267,7 @@ namespace DravoLio.Utilities.Helpers
             {
                 MessageBox.Show(string.Format(Translation._("文件不存在: {0}"), filePath));
                 _logger.Error(ex.Message);
+                return null;
             }
 
             FitPojo fitPojo = new FitPojo();
@@ -520,7 +521,7 @@ namespace DravoLio.Utilities.Helpers
         {
             try
             {
-                File.Create(path);
+                File.Create(path).Dispose();
             }
             catch (Exception ex)
             {
@@ -727,11 +728,11 @@ namespace DravoLio.Utilities.Helpers
 
             BinaryReader r = new BinaryReader(fs, System.Text.Encoding.Default);
             byte[] ss = r.ReadBytes(4);
-            if (ss.Length >= 3 && ss[0] == 0xFE && ss[1] == 0xFF && ss[2] == 0x00)
+            if (ss.Length >= 2 && ss[0] == 0xFE && ss[1] == 0xFF)
             {
                 reVal = Encoding.BigEndianUnicode;
             }
-            else if (ss.Length >= 3 && ss[0] == 0xFF && ss[1] == 0xFE && ss[2] == 0x41)
+            else if (ss.Length >= 2 && ss[0] == 0xFF && ss[1] == 0xFE)
             {
                 reVal = Encoding.Unicode;
             }
@@ -1032,7 +1033,7 @@ namespace DravoLio.Utilities.Helpers
                 {
                     aryLine = strLine.Split(',');
                     DataRow dr = dt.NewRow();
-                    for (int j = 0; j < columnCount; j++)
+                    for (int j = 0; j < columnCount && j < aryLine.Length; j++)
                     {
                         dr[j] = aryLine[j];
                     }
