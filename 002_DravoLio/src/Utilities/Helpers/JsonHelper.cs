@@ -81,7 +81,7 @@ namespace DravoLio.Utilities.Helpers
         }
 
         /// <summary>
-        /// Fills the given table in place. Arrays become string[] (elements read as strings),
+        /// Fills the given table in place. Arrays become string[] of their scalar elements,
         /// nested objects become nested Hashtables, and scalars become their raw CLR value. Does
         /// nothing if either argument is null.
         /// </summary>
@@ -94,9 +94,9 @@ namespace DravoLio.Utilities.Helpers
                 if (jEnum.Current.Value is JArray)
                 {
                     List<string> value = new List<string>();
-                    foreach (string s in ((JArray)jEnum.Current.Value).Values<string>())
+                    foreach (JToken s in (JArray)jEnum.Current.Value)
                     {
-                        value.Add(s);
+                        if (s is JValue) value.Add((string)s);
                     }
                     // Stored as an array, not a List, because HashTableToJObject only rebuilds
                     // arrays from Object[]; a string[] passes that type check through array
