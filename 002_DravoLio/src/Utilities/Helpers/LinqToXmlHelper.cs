@@ -671,6 +671,7 @@ namespace DravoLio.Utilities.Helpers
                 }
                 else
                 {
+                    isFind = false;
                     foreach (FileInfo file in subItem.GetFiles())//循环试图寻找有用信息
                     {
                         //找到了version_and_option_info.txt
@@ -741,9 +742,14 @@ namespace DravoLio.Utilities.Helpers
         /// </summary>
         private static void InsertLstNode(XElement manifestRootElement, XElement assetRootElement, string from, string modelFilePath, string absPath, string relPath)
         {
-            // The timestamps come from the resolved file; an unresolved empty path makes new
-            // FileInfo throw, which leaves this method.
-            FileInfo fileInfo = new FileInfo(LinqToXmlHelper.GetFileFullPath(absPath, relPath));
+            // The timestamps come from the resolved file; when the path does not resolve, nothing
+            // is recorded.
+            string resolvedPath = LinqToXmlHelper.GetFileFullPath(absPath, relPath);
+            if (string.IsNullOrEmpty(resolvedPath))
+            {
+                return;
+            }
+            FileInfo fileInfo = new FileInfo(resolvedPath);
 
             var lstElements = assetRootElement.Element("external").Element("nonmem").Elements("results");
             foreach (var itemElement in lstElements)
