@@ -353,7 +353,7 @@ namespace DravoLio.Utilities.Helpers
                     _logger.Info("文件恢复异常 " + e.Message);
                     _logger.Error(e.Message);
                     Thread.Sleep(300);
-                    RecoveryMasproj(projectPath);
+                    File.Copy(backupPath, projectPath, true);
                 }
 
                 _logger.Info("文件恢复成功");
