@@ -1320,7 +1320,7 @@ namespace DravoLio.ViewModels
 
             if (this.CurrentFileIsSaved)
             {
-                eventArgs.Handled = true;
+                if (eventArgs != null) { eventArgs.Handled = true; }
                 return;
             }
 
