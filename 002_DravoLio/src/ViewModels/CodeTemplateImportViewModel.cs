@@ -856,7 +856,7 @@ namespace DravoLio.ViewModels
             string continousCovariates = "";
             // Covariate columns are joined with single spaces into one entry each. Every other
             // role except None becomes a placeholder named by the upper-cased role, mapped to the
-            // column name, e.g. AMT -> C. Two columns with the same role make Add throw.
+            // column name, e.g. AMT -> C. With two columns of the same role, the first is kept.
             foreach (var item in columnsDic)
             {
                 if (item.Value == "categorical_covariate")
@@ -875,7 +875,7 @@ namespace DravoLio.ViewModels
                     }
                     continousCovariates += item.Key;
                 }
-                else if (item.Value != "None")
+                else if (item.Value != "None" && !replaceDic.ContainsKey(item.Value.ToUpper()))
                 {
                     replaceDic.Add(item.Value.ToUpper(), item.Key);
                 }
