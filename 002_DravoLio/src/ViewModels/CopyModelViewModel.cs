@@ -209,22 +209,22 @@ namespace DravoLio.ViewModels
                 if (!string.IsNullOrEmpty(this.LstFilePath))
                 {
                     // A path containing a backslash is quoted and escaped; a bare file name is
-                    // passed unquoted.
+                    // quoted as is.
                     if (this.LstFilePath.Contains("\\"))
                     {
                         string lstFileName = LstFilePath.Replace("\\", "\\\\");
-                        sb.Append(inputModelName + " \"" + lstFileName + "\" -out=" + NewModelNo + ".mod ");
+                        sb.Append("\"" + inputModelName + "\" \"" + lstFileName + "\" -out=" + NewModelNo + ".mod ");
                     }
                     else
                     {
-                        sb.Append(inputModelName + " " + LstFilePath + " -out=" + NewModelNo + ".mod ");
+                        sb.Append("\"" + inputModelName + "\" \"" + LstFilePath + "\" -out=" + NewModelNo + ".mod ");
                     }
                 }
             }
             else
             {
                 // Without a result file, initial estimates are taken from the input model itself.
-                sb.Append(inputModelName + " -from_model=" + inputModelName + " -out=" + NewModelNo + ".mod " );
+                sb.Append("\"" + inputModelName + "\" -from_model=\"" + inputModelName + "\" -out=" + NewModelNo + ".mod " );
             }
 
             if (!CheckedUpdateModelNo)
