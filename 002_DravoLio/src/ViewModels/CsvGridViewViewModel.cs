@@ -179,9 +179,12 @@ namespace DravoLio.ViewModels
                     DataRow dr = dt.NewRow();
                     foreach (Match m in mc)
                     {
-                        // Writes the fields by position, so a row with more fields than there are
-                        // header columns throws and the load fails.
-                        dr[index] = m.Value;
+                        // Writes the fields by position; fields beyond the header columns are
+                        // ignored.
+                        if (index < dt.Columns.Count)
+                        {
+                            dr[index] = m.Value;
+                        }
                         index++;
                     }
                     dt.Rows.Add(dr);            // insert rows
