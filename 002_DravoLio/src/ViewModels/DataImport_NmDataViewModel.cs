@@ -136,9 +136,9 @@ namespace DravoLio.ViewModels
 				{
 					_filePath = value;
 					OnPropertyChanged("FilePath");
-					// Reading the file runs off the UI thread; GridViewTable and the column
-					// collection are then set from that background task.
-					Task.Run(() => ReceiveData());
+					// Reading the file runs on the calling thread; GridViewTable and the column
+					// collection are then set from there.
+					ReceiveData();
 				}
 			}
 		}
@@ -402,14 +402,16 @@ namespace DravoLio.ViewModels
 					}
 
 					// File.Copy without overwrite throws if a .masdata of that name exists; the
-					// catch below then closes the window.
+					// catch below then reports it and closes the window.
 					File.Copy(masdataFile, Path.GetDirectoryName(EnvironmentManager.ZipFilePath) + "\\" + Path.GetFileNameWithoutExtension(fileName) + ".masdata");
 				}
 			}
 			catch (Exception exc)
 			{
+				_logger.Error(exc);
 				DispatcherHelper.UIDispatcher.Invoke(() =>
 				{
+					PopupAlertUI(exc.Message, "信息");
 					radWindow.Close();
 				});
 				return;
