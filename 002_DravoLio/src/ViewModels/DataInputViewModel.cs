@@ -285,6 +285,7 @@ namespace DravoLio.ViewModels
         public void SaveFileHandler(object args)
         {
             UTF8Encoding utf8Encoding = new UTF8Encoding(false);
+            bool saved = false;
             RadSpreadsheet spreadsheet = args as RadSpreadsheet;
 
             // A null path means the sheet has never been written to disk, so the user is asked for
@@ -306,6 +307,7 @@ namespace DravoLio.ViewModels
                     }
                     CurrentFilePath = saveFileDialog.FileName;
                     CurrentFileIsSaved = true;
+                    saved = true;
                 }
             }
             else
@@ -332,6 +334,7 @@ namespace DravoLio.ViewModels
                         using (Stream output = new FileStream(CurrentFilePath, FileMode.Create))
                         {
                             _xlsxformatProvider.Export(spreadsheet.Workbook, output);
+                            saved = true;
                         }
                     }
                     else if (extensionName.ToLower() == ".csv")
@@ -340,12 +343,16 @@ namespace DravoLio.ViewModels
                         using (Stream output = new FileStream(CurrentFilePath, FileMode.Create))
                         {
                             _csvFormatProvider.Export(spreadsheet.Workbook, output);
+                            saved = true;
                         }
                     }
                 }
             }
-            // Runs after every branch, including a cancelled dialog, in which case CurrentFilePath
-            // may still be null.
+            // Runs only after a branch that actually wrote the file.
+            if (!saved)
+            {
+                return;
+            }
             CurrentFileName = Path.GetFileName(CurrentFilePath);
             CurrentPane.Header = CurrentFileName;
             CurrentFileIsSaved = false;
@@ -810,9 +817,16 @@ namespace DravoLio.ViewModels
             }
             catch (Exception ex)
             {
-                // Import errors are swallowed. The spreadsheet keeps its previous workbook, and
+                // Import errors are shown to the user. The spreadsheet keeps its previous workbook, and
                 // the caller still attaches events and the theme to it.
                 var error = ex.Message;
+                OpenAlertDialog(new DialogParameters()
+                {
+                    Header = Startup.Localization.Languages.Common.Resources.Warning,
+                    Content = error,
+                    OkButtonContent = Startup.Localization.Languages.Common.Resources.OK,
+                    Owner = Application.Current.MainWindow
+                });
             }
 
 
