@@ -297,14 +297,14 @@ namespace DravoLio.ViewModels
                 if (vm is DocumentViewModelBase)
                 {
                     DocumentViewModelBase documentViewModelBase = (DocumentViewModelBase)vm;
-                    // A fixed, saved pane stops the loop, so later panes in the same event get no
-                    // prompt.
+                    // A fixed, saved pane needs no prompt; later panes in the same event are
+                    // still checked.
                     if (documentViewModelBase.DocumentState == DocumentViewModelBase.DocumentPaneState.Fixed_Saved)
-                        break;
-                    // An unfixed, saved pane returns at once and skips the prompt for every
-                    // remaining pane.
+                        continue;
+                    // An unfixed, saved pane needs no prompt; the remaining panes are still
+                    // checked.
                     if (documentViewModelBase.DocumentState == DocumentViewModelBase.DocumentPaneState.Unfixed_Saved)
-                        return;
+                        continue;
 
                     // The "*" marker is stripped from the header so the prompt shows the bare
                     // document name.
@@ -418,11 +418,12 @@ namespace DravoLio.ViewModels
                 {
                     FileInfo modelFile = new FileInfo(extWorkflow.AbsPath);
                     DirectoryInfo workflowsDir = new DirectoryInfo(Path.GetDirectoryName(EnvironmentManager.ZipFilePath));
-                    // This is a substring test, so a file under the project archive's folder gets
-                    // only its file name as the relative path.
-                    if (modelFile.FullName.Contains(workflowsDir.FullName))
+                    // A file under the project archive's folder gets its path relative to that
+                    // folder as the relative path.
+                    string workflowsDirPath = workflowsDir.FullName.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+                    if (modelFile.FullName.StartsWith(workflowsDirPath, StringComparison.OrdinalIgnoreCase))
                     {
-                        extWorkflow.RelPath = Path.GetFileName(modelFilePath);
+                        extWorkflow.RelPath = modelFile.FullName.Substring(workflowsDirPath.Length);
                     }
                     else
                     {
