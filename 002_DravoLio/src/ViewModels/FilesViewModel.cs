@@ -487,10 +487,8 @@ namespace DravoLio.ViewModels
                                             runFileAbsDir = CurrentFilePath;
                                             runFileRelDir = dir.Name + @"\bootstrap_results.html";
 
-                                            // Convert.ToInt32 throws on an empty string, so a
-                                            // bootstrap message without "-samples=" fails here
-                                            // once a result page has loaded.
-                                            UpdateExtWorkflowWebpages(modelAbsPath, runFileAbsDir, runFileRelDir, Convert.ToInt32(bootstrapNum));
+                                            // A bootstrap message without "-samples=" passes 0.
+                                            UpdateExtWorkflowWebpages(modelAbsPath, runFileAbsDir, runFileRelDir, string.IsNullOrEmpty(bootstrapNum) ? 0 : Convert.ToInt32(bootstrapNum));
                                         }
 
                                         _psnRunHasErrorFlag = false;
