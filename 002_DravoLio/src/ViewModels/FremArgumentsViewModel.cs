@@ -28,6 +28,7 @@ namespace DravoLio.ViewModels
                     _psnCovariates = value;
                     OnPropertyChanged("PsnCovariates");
                     UpdatePsnPreviewArguments("covariates", value);
+                    UpdateOkIsEnabled();
                 }
             }
         }
