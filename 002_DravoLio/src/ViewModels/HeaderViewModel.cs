@@ -1553,35 +1553,44 @@ namespace DravoLio.ViewModels
             // path.
             _xmlRpcProxy.Url = "http://127.0.0.1:" + Common.EbtPort + "/env";
 
-            int tryTimes = 0;
-            // The loop ends only when CheckEnvIsActive returns without throwing. Attempts are one
-            // second apart, and every ten failures the user is told and the count starts again.
-            while (true)
+            Task.Run(() =>
             {
-                try
+                int tryTimes = 0;
+                // The loop ends only when CheckEnvIsActive returns without throwing. Attempts are one
+                // second apart, and every ten failures the user is told and the count starts again.
+                while (true)
                 {
-                    tryTimes++;
-                    _xmlRpcProxy.CheckEnvIsActive();
-
-                    break;
-                }
-                catch (Exception)
-                {
-                    Thread.Sleep(1000);
-
-                    if (tryTimes >= 10)
+                    try
                     {
-                        PopupAlertUI(_("未检测到连接，请再次尝试。") + Environment.NewLine + string.Format(_("当前端口号为 {0}"), _ebtPort), "信息");
-                        tryTimes = 0;
-                    }
-                    continue;
-                }
-            }
+                        tryTimes++;
+                        _xmlRpcProxy.CheckEnvIsActive();
 
-            // The timer and algorithms are restarted only after a confirmed connection, because
-            // both need the service to be live.
-            EbtTimer.Start();
-            InitAlgorithm();
+                        break;
+                    }
+                    catch (Exception)
+                    {
+                        Thread.Sleep(1000);
+
+                        if (tryTimes >= 10)
+                        {
+                            DispatcherHelper.UIDispatcher.Invoke(() =>
+                            {
+                                PopupAlertUI(_("未检测到连接，请再次尝试。") + Environment.NewLine + string.Format(_("当前端口号为 {0}"), _ebtPort), "信息");
+                            });
+                            tryTimes = 0;
+                        }
+                        continue;
+                    }
+                }
+
+                // The timer and algorithms are restarted only after a confirmed connection, because
+                // both need the service to be live.
+                DispatcherHelper.UIDispatcher.Invoke(() =>
+                {
+                    EbtTimer.Start();
+                    InitAlgorithm();
+                });
+            });
         }
     }
 }
