@@ -126,15 +126,15 @@ namespace DravoLio.ViewModels
 
                 if (documentViewModel is DocumentViewModelBase documentModule)
                 {
-                    // A pane in the Fixed_Saved state stops the loop, so panes after it are not
+                    // A pane in the Fixed_Saved state is skipped, and the panes after it are still
                     // checked in this pass.
                     if (documentModule.DocumentState == DocumentViewModelBase.DocumentPaneState.Fixed_Saved)
                     {
-                        break;//关闭已编辑且保存成功的文件
+                        continue;//关闭已编辑且保存成功的文件
                     }
                     else if (documentModule.DocumentState == DocumentViewModelBase.DocumentPaneState.Unfixed_Saved)
                     {
-                        return;//关闭未保存的文件
+                        continue;//关闭未保存的文件
                     }
 
                     // The header drops the "*" dirty marker and trailing spaces, e.g. "data.xlsx
