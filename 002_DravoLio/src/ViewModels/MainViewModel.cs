@@ -50,6 +50,8 @@ namespace DravoLio.ViewModels
 
         private bool _isExiting;
 
+        private bool _exitFailed;
+
         public MainViewModel(DravoLio.Services.IMainService mainService)
         {
             _mainService = mainService;
@@ -324,6 +326,7 @@ namespace DravoLio.ViewModels
                 return;
             }
             _isExiting = true;
+            _exitFailed = false;
 
             // The culture is set on this worker thread so translated progress texts follow the
             // chosen language.
@@ -385,6 +388,8 @@ namespace DravoLio.ViewModels
             catch (Exception exc)
             {
                 _logger.Error(exc);
+                _exitFailed = true;
+                Footer.IsBusy = false;
                 return;
             }
             finally
@@ -418,6 +423,10 @@ namespace DravoLio.ViewModels
             Task.Run(() =>
             {
                 Exit(false);
+                if (_exitFailed)
+                {
+                    return;
+                }
                 
                 var strApp = Application.ResourceAssembly.Location;
                 var appPath = Path.Combine(strApp);
