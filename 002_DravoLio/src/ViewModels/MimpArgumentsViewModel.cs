@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using System.Text.RegularExpressions;
 using DravoLio.Utilities.Helpers;
 
 namespace DravoLio.ViewModels
@@ -249,8 +250,11 @@ namespace DravoLio.ViewModels
                 else
                 {
                     // Reached when the key is present but its value is empty or contains '-'. The
-                    // new value is then inserted right after the key.
-                    PsnPreviewArguments = PsnPreviewArguments.Replace(keyWord, keyWord + value);
+                    // new value then replaces the text after the key.
+                    if (!string.IsNullOrEmpty(value))
+                    {
+                        PsnPreviewArguments = new Regex(Regex.Escape(keyWord) + "\\S*").Replace(PsnPreviewArguments, m => keyWord + value, 1);
+                    }
                 }
             }
             else
