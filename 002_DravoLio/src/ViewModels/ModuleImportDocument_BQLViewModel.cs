@@ -474,6 +474,7 @@ namespace DravoLio.ViewModels
 
                 if (dataProjectPojo != null)
                 {
+                    JWorkflowData[ModuleImportDocument_BQLViewModel.DICT_DATA]["dict_var_names"] = new JObject();
                     JWorkflowData[ModuleImportDocument_BQLViewModel.DICT_DATA]["data_id"] = dataProjectPojo.ID;
                 }
             }
