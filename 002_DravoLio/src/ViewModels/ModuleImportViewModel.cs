@@ -135,6 +135,15 @@ namespace DravoLio.ViewModels
                 }
             }
 
+            ModuleGroup.Clear();
+            if (_moduleList.Count > 0)
+            {
+                foreach (ModuleGroup item in _moduleList[0].Value)
+                {
+                    ModuleGroup.Add(item);
+                }
+            }
+
             if (algorithmKey != null && algorithmKey != "")
             {
                 foreach (KeyValuePair<string, ObservableCollection<ModuleGroup>> moduleKVItem in _moduleList)
