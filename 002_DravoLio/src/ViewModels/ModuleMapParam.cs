@@ -129,9 +129,10 @@ namespace DravoLio.ViewModels
             this.Name = name;
             this.Key = key;
             this.HasUnit = hasUnit;
-            // Assigned to the field, not the property, so the constructor neither runs the unit
-            // check nor raises change events, and UnitCheckResult starts false.
+            // Assigned to the field, not the property, so the constructor raises no change events;
+            // the unit check result is set directly from the same rule the setter uses.
             this._unit = unit;
+            this._unitCheckResult = string.IsNullOrEmpty(unit) || UnitHelper.CheckUnit(unit.ToLower());
             this.HasSet = false;
             this.IsMulit = isMulit;
             this.IsNecessary = isNecessary;
