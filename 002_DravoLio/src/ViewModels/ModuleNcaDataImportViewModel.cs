@@ -1135,10 +1135,12 @@ namespace DravoLio.ViewModels
             
             // 重置剂量数据控件
             DoseCsvFile = null;
+            _doseCsvId = null;
 
             // 重置斜率选择控件
             SlopeMode = false;
             SlopeCsvFile = null;
+            _slopeCsvId = null;
             _slopeGraphId = null;
             _slopeGraphUrl = null;
             // Raised by hand because SlopeGraphAddress has no setter and its value depends on
@@ -1401,8 +1403,8 @@ namespace DravoLio.ViewModels
             }
 
             Hashtable dict_data_slope_selector = hashtable["dict_data_slope_selector"] as Hashtable;
-            // This indexer throws if the workflow has no "slope-selector" resource.
-            _slopeCsvId = ((Views.Pojo.ProjectExplorer.WorkflowPojo)_targetPojo).ResourcesDic["slope-selector"];
+            // A workflow without a "slope-selector" resource leaves the slope ID empty.
+            ((Views.Pojo.ProjectExplorer.WorkflowPojo)_targetPojo).ResourcesDic.TryGetValue("slope-selector", out _slopeCsvId);
             if (!string.IsNullOrEmpty(_slopeCsvId))
             {
                 _slopeCsvFile = Common.AllTempDirectory + _slopeCsvId + ".csv";
