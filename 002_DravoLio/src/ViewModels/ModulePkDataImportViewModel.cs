@@ -299,9 +299,9 @@ namespace DravoLio.ViewModels
             //data pane init for display
             string data_id = dict_data["data_id"] as string;
             DatasetPojo dataPojo = (DatasetPojo)ProjectExplorer.FindDatasetPojoById(data_id);
-            if (_targetPojo != null)
+            if (_targetPojo != null && dataPojo != null)
             {
-                // The prompt is shown only when a target is set.
+                // The prompt is shown only when a target is set and the dataset still exists.
                 DataSourcePrompt = Resources.Source + ": " + Resources.Data + " > " + dataPojo.Name;
             }
             initDataMappingItems(data_id);
@@ -2087,9 +2087,9 @@ namespace DravoLio.ViewModels
 
             try
             {
-                // This casts SelectedAlgorithm to Algorithm, whereas InitParams also accepts a
+                // The module name resolved in init is used, which covers both an Algorithm and a
                 // ModuleGroup.
-                var moduleName = DravoLio.Utilities.Commons.Common.ModuleHashDic[((Algorithm)ModuleImport.SelectedAlgorithm).Key];
+                var moduleName = _moduleName;
                 XmlRpcStruct generate_new_doses_csv_resp = _modulePkDataImportService.NewFileDoseFromModel(_doseCsvFile,
                     EnvironmentManager.ZipFilePath, _dataId, id_var_name, moduleName);
                 // The result of this check is ignored. A failed status shows the alert, but
