@@ -307,10 +307,9 @@ namespace DravoLio.ViewModels
                     if (PsnExecuteArguments.Contains(@"\"))
                         PsnExecuteArguments = PsnExecuteArguments.Replace(@"\", @"\\");
                     // The pattern takes the value after -directory= up to whitespace or end of
-                    // text. A value that contains '-' never matches, and the stored output
-                    // directory keeps its previous value.
-                    if (RegexHelper.IsMatch(PsnExecuteArguments, @"(?<=-directory=)[^-\s]+(?=\s|$)"))
-                        PsnVpcOutputDirectory = RegexHelper.GetMatchValue(PsnExecuteArguments, @"(?<=-directory=)[^-\s]+(?=\s|$)");
+                    // text.
+                    if (RegexHelper.IsMatch(PsnExecuteArguments, @"(?<=-directory=)\S+(?=\s|$)"))
+                        PsnVpcOutputDirectory = RegexHelper.GetMatchValue(PsnExecuteArguments, @"(?<=-directory=)\S+(?=\s|$)");
                     break;
 
                 case "1":
