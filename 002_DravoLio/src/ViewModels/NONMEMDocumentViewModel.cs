@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.IO;
 using System.Text;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -614,6 +615,11 @@ namespace DravoLio.ViewModels
         /// 保存文件处理
         /// </summary>
         private async void SaveFileHandler()
+        {
+            await SaveFileAsync();
+        }
+
+        private async Task SaveFileAsync()
         {
             Encoding encoding = Encoding.UTF8;
 
@@ -1431,7 +1437,7 @@ namespace DravoLio.ViewModels
         /// </summary>
         /// <param name="runMode"></param>
         /// <param name="args"></param>
-        private void Run(NONMEMRunMode runMode, object args = null)
+        private async void Run(NONMEMRunMode runMode, object args = null)
         {
             Output.PlotPaneSelected = true;
 
@@ -1442,7 +1448,11 @@ namespace DravoLio.ViewModels
 
                 if (ValidateFlag == true)
                 {
-                    SaveFileHandler();
+                    await SaveFileAsync();
+                    if (!ValidateIsSaved())
+                    {
+                        return;
+                    }
                 }
                 else
                 {
