@@ -224,6 +224,7 @@ namespace DravoLio.ViewModels
             {
                 if (_selectedMapping != value)
                 {
+                    var previousMapping = _selectedMapping;
                     _selectedMapping = value;
 
                     if (_updateDataTypeDelegate != null)
@@ -231,6 +232,12 @@ namespace DravoLio.ViewModels
                         if (_updateDataTypeDelegate(_name, value, _unit))
                         {
                             _selectedMapping = value;
+                        }
+                        else
+                        {
+                            _selectedMapping = previousMapping;
+                            OnPropertyChanged("SelectedMapping");
+                            return;
                         }
                     }
 
