@@ -132,11 +132,11 @@ namespace DravoLio.ViewModels
                     {
                         // Takes the first number in the folder name, so "npc_dir3" gives 3 and the
                         // next name is "npc_dir4".
-                        var pattern = @"\d+\.?\d*";
+                        var pattern = @"\d+";
                         if (Utilities.Helpers.RegexHelper.IsMatch(subDir.Name, pattern))
                         {
-                            // Convert.ToInt32 throws on a decimal match such as "2.5" that this
-                            // pattern allows.
+                            // The pattern takes digits only, so a following dot or suffix is not
+                            // part of the match.
                             var matchValue = Convert.ToInt32(Utilities.Helpers.RegexHelper.GetMatchValue(subDir.Name, pattern));
                             if (matchValue > max)
                             {
@@ -481,9 +481,9 @@ namespace DravoLio.ViewModels
         private void UpdateLstPreviewArgument(string value)
         {
             string match_op = " -lst_file=";
-            // "[^?]+" matches up to the next '?' or the end of the string, so this value includes
-            // any options that follow it; it relies on the path being the last option.
-            string match_arg_p = @"(?<=-lst_file=)[^?]+";
+            // The value is either a quoted path or a run of characters up to the next whitespace,
+            // so options that follow it are not included.
+            string match_arg_p = @"(?<=-lst_file=)(""[^""]*""|[^\s""]+)";
 
             if (Utilities.Helpers.RegexHelper.IsMatch(PsnPreviewArguments, match_arg_p))
             {
@@ -627,9 +627,9 @@ namespace DravoLio.ViewModels
             var match_op = "-lst_file=";
 
             // Leading and trailing quotes are trimmed, so the field holds the bare path.
-            if (str.Contains(match_op) && Utilities.Helpers.RegexHelper.IsMatch(str, @"(?<=-lst_file=)[^?]+"))
+            if (str.Contains(match_op) && Utilities.Helpers.RegexHelper.IsMatch(str, @"(?<=-lst_file=)(""[^""]*""|[^\s""]+)"))
             {
-                var str_val = Utilities.Helpers.RegexHelper.GetMatchValue(str, @"(?<=-lst_file=)[^?]+");
+                var str_val = Utilities.Helpers.RegexHelper.GetMatchValue(str, @"(?<=-lst_file=)(""[^""]*""|[^\s""]+)");
                 str_val = str_val.TrimStart(new char[] { '"' });
                 str_val = str_val.TrimEnd(new char[] { '"' });
                 PsnLstFile = str_val;
