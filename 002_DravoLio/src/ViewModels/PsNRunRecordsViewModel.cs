@@ -625,9 +625,9 @@ namespace DravoLio.ViewModels
             {
                 SelectedMultipleLineEnabled = false;
 
-                // Every selected item is treated as a run record. When the loop ends,
-                // SelectedModelItem is left on the last selected one.
-                foreach (var item in row.SelectedItems)
+                // Every selected run record is handled and other rows are skipped. When the loop
+                // ends, SelectedModelItem is left on the last selected record.
+                foreach (var item in row.SelectedItems.OfType<RunRecordsDataPojo>())
                 {
                     SelectedModelItem = item as RunRecordsDataPojo;
 
