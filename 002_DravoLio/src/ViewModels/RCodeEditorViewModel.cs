@@ -258,9 +258,9 @@ namespace DravoLio.ViewModels
             }
             else
             {
-                // Files that already have a path are written with the system ANSI code page. A
-                // first save and Save As use UTF-8 instead.
-                encoding = Encoding.Default;
+                // Files that already have a path are written with UTF-8, as a first save and Save
+                // As are.
+                encoding = Encoding.UTF8;
             }
 
             // Get current text content from editor and save it into file
@@ -569,7 +569,10 @@ namespace DravoLio.ViewModels
             // with the editor text is made.
             if (CurrentFileIsSaved)
             {
-                evt.Handled = true;
+                if (evt != null)
+                {
+                    evt.Handled = true;
+                }
             }
             else
             {
