@@ -209,10 +209,15 @@ namespace DravoLio.ViewModels
             {
                 match_arg_p = @"(?<=-" + key + "=)[^- ]+";
             }
-            // File paths can contain '-', so res_file matches everything up to the next space.
+            // File paths can contain '-' and spaces, so res_file matches a quoted path or
+            // everything up to the next space; a value with a space is written quoted.
             if (key.Equals("res_file"))
             {
-                match_arg_p = @"(?<=-" + key + "=)[^ ]+";
+                match_arg_p = @"(?<=-" + key + @"=)(""[^""]*""|[^ ]+)";
+                if (!string.IsNullOrEmpty(value) && value.Contains(" "))
+                {
+                    value = "\"" + value + "\"";
+                }
             }
 
             if (PsnPreviewArguments.Contains(match_op))
@@ -278,9 +283,9 @@ namespace DravoLio.ViewModels
             {
                 PsnSep = null;
             }
-            if (Utilities.Helpers.RegexHelper.IsMatch(str, @"(?<=-res_file=)[^ ]+"))
+            if (Utilities.Helpers.RegexHelper.IsMatch(str, @"(?<=-res_file=)(""[^""]*""|[^ ]+)"))
             {
-                PsnResFile = Utilities.Helpers.RegexHelper.GetMatchValue(str, @"(?<=-res_file=)[^ ]+");
+                PsnResFile = Utilities.Helpers.RegexHelper.GetMatchValue(str, @"(?<=-res_file=)(""[^""]*""|[^ ]+)").Trim('"');
             }
             else
             {
