@@ -773,7 +773,7 @@ namespace DravoLio.ViewModels
             }
             replaceDic.Add("COLUMN-NAMES",columnNames);
 
-            if (_baseDataFile != "None")
+            if (_baseDataFile != _("无"))
             {
                 // The data path keeps the base name of the chosen file and takes its extension
                 // from the filetype entry of the metadata.
@@ -872,7 +872,7 @@ namespace DravoLio.ViewModels
                     {
                         // When the key has no value, the whole section is deleted. [\s\S] lets the
                         // match span line breaks.
-                        Regex removeReg = new Regex(@"\{\{#" + str + @"\}\}[\s\S]*\{\{/" + str + @"\}\}");
+                        Regex removeReg = new Regex(@"\{\{#" + str + @"\}\}[\s\S]*?\{\{/" + str + @"\}\}");
                         modelCode = removeReg.Replace(modelCode, "");
                     }
                 }
