@@ -86,9 +86,9 @@ namespace DravoLio.ViewModels
         private void UpdateLstPreviewArgument(string value)
         {
             var fieldId = @" -config_file=";
-            // This pattern takes everything to the end of the text, so the config switch has to
-            // stay last or later options become part of its value.
-            var patternValue = @"(?<=-config_file=)[^?]+";
+            // This pattern takes a quoted path or a run without spaces, so later options stay
+            // separate from its value.
+            var patternValue = @"(?<=-config_file=)(""[^""]*""|[^\s""]+)";
             if (RegexHelper.IsMatch(PsnPreviewArguments, patternValue))
             {
                 var originalValue = RegexHelper.GetMatchValue(PsnPreviewArguments, patternValue);
@@ -123,7 +123,7 @@ namespace DravoLio.ViewModels
         private void UpdatePsnPreviewArguments(string key, string value)
         {
             var id = $" -{key}=";
-            var patternValue = $@"(?<=-{key}=)[^-\s]+(?=\s|$)";
+            var patternValue = $@"(?<=-{key}=)-?[^-\s]+(?=\s|$)";
 
             if (PsnPreviewArguments.Contains(id))
             {
@@ -148,8 +148,7 @@ namespace DravoLio.ViewModels
             {
                 if (!string.IsNullOrEmpty(value))
                 {
-                    // Appending after the config switch makes the pattern above take this option
-                    // into the path value.
+                    // The option is appended at the end of the text.
                     PsnPreviewArguments += id + value;
                 }
             }
@@ -160,7 +159,7 @@ namespace DravoLio.ViewModels
         /// </summary>
         private void UpdatePsnOriginalArguments(string str)
         {
-            var patternVal = @"(?<=-base_ofv=)[^-\s]+(?=\s|$)";
+            var patternVal = @"(?<=-base_ofv=)-?[^-\s]+(?=\s|$)";
             if (RegexHelper.IsMatch(str, patternVal))
             {
                 PsnBaseOfv = RegexHelper.GetMatchValue(str, patternVal);
