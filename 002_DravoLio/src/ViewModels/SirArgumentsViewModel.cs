@@ -220,9 +220,9 @@ namespace DravoLio.ViewModels
         private void UpdateLstPreviewArgument(string value)
         {
             var fieldId = @" -covmat_input=";
-            // This pattern stops at whitespace, so a quoted path with spaces is not matched and a
-            // new switch is appended instead.
-            var patternValue = @"(?<=-covmat_input=)[^-\s]+(?=\s|$)";
+            // This pattern takes everything after the switch to the end of the string, matching
+            // how the text is parsed back, so a quoted path with spaces or hyphens is matched whole.
+            var patternValue = @"(?<=-covmat_input=)[^?]+";
             if (RegexHelper.IsMatch(PsnPreviewArguments, patternValue))
             {
                 var originalValue = RegexHelper.GetMatchValue(PsnPreviewArguments, patternValue);
