@@ -182,9 +182,13 @@ namespace DravoLio.ViewModels
                 }
                 else
                 {
-                    // The switch is there with no readable value, so the new value is inserted
-                    // right after the "=".
-                    PsnPreviewArguments = PsnPreviewArguments.Replace(id, id + value);
+                    // The switch is there with no readable value, so the new value replaces
+                    // whatever follows the "=".
+                    if (!string.IsNullOrEmpty(value))
+                    {
+                        var staleValue = RegexHelper.GetMatchValue(PsnPreviewArguments, $@"(?<=-{key}=)\S*");
+                        PsnPreviewArguments = PsnPreviewArguments.Replace(id + staleValue, id + value);
+                    }
                 }
             }
             else
@@ -229,7 +233,7 @@ namespace DravoLio.ViewModels
                 // empties the box.
                 PsnParallelSimulation = null;
             }
-            patternVal = @"(?<=-alternative_models=)[^-\s]+(?=\s|$)";
+            patternVal = @"(?<=-alternative_models=)\S+(?=\s|$)";
             if (RegexHelper.IsMatch(str, patternVal))
             {
                 PsnAlternativeModels = RegexHelper.GetMatchValue(str, patternVal);
