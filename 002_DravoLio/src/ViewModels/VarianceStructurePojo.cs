@@ -432,9 +432,9 @@ namespace DravoLio.ViewModels
 
         private void GetSupportedStructures()
         {
-            // Loaded once per process and kept in a static field; if the first call fails, the
-            // empty table is kept and the service is not asked again.
-            if (_supportedStructures != null)
+            // Loaded once per process and kept in a static field; while the table is empty, the
+            // service is asked again on the next call.
+            if (_supportedStructures != null && _supportedStructures.Count > 0)
             {
                 return;
             }
