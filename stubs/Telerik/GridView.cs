@@ -215,7 +215,7 @@ namespace Telerik.Windows.Controls
 
     public class GridViewCellEditEndedEventArgs : RadRoutedEventArgs
     {
-        public GridViewCellInfo Cell { get; set; }
+        public GridViewCell Cell { get; set; }
         public object OldData { get; set; }
         public object NewData { get; set; }
         public GridViewEditAction EditAction { get; set; }
@@ -499,7 +499,7 @@ namespace Telerik.Windows.Controls.GridView
                 CellEditEnded?.Invoke(this, new GridViewCellEditEndedEventArgs
                 {
                     Source = this,
-                    Cell = new GridViewCellInfo(item, column),
+                    Cell = new GridViewCell(column, item) { ParentRow = e.Row as GridViewRow },
                     OldData = oldValue,
                     NewData = action == GridViewEditAction.Commit ? column?.GetValueForItem(item) : oldValue,
                     EditAction = action,
@@ -540,6 +540,7 @@ namespace Telerik.Windows.Controls.GridView
         public GridViewColumn Column { get; }
         public object DataItem { get; }
         public bool IsInEditMode { get; internal set; }
+        public GridViewRow ParentRow { get; internal set; }
     }
 
     /// <summary>A grid row (the container of one item).</summary>

@@ -105,14 +105,18 @@ namespace DravoLio.Views
 
             this.gridView.CellEditEnded += (object sender, Telerik.Windows.Controls.GridViewCellEditEndedEventArgs e) =>
             {
-                // By the time this fires the new value is already stored; old values are written
-                // back first so the history entry taken next holds the pre-edit table.
+                // By the time this fires the new value is already stored; the edited cell's old
+                // value is written back first so the history entry taken next holds the pre-edit table.
                 if (e.OldData != e.NewData)
                 {
                     // Every selected cell is set, so one edit fills the whole selection; index is
                     // grid column minus one for the row-number column.
                     foreach (Telerik.Windows.Controls.GridViewCellInfo item in this.gridView.SelectedCells)
                     {
+                        if (item.Column != e.Cell.Column || item.Item != e.Cell.ParentRow.Item)
+                        {
+                            continue;
+                        }
                         int index = this.gridView.Columns.IndexOf(item.Column) - 1;
                         ((DataRowView)item.Item)[index] = e.OldData;
                     }
@@ -138,6 +142,10 @@ namespace DravoLio.Views
                     foreach (Telerik.Windows.Controls.GridViewCellInfo item in this.gridView.SelectedCells)
                     {
                         int index = this.gridView.Columns.IndexOf(item.Column) - 1;
+                        if (index < 0)
+                        {
+                            continue;
+                        }
                         ((DataRowView)item.Item)[index] = data.Replace("\r", "").Replace("\n", "");
                     }
                 }
