@@ -224,9 +224,10 @@ namespace DravoLio.Views
                     var size = _spreadsheet.VisibleSize;
                     size.Width = worksheet.UsedCellRange.ColumnCount + more;
                     _spreadsheet.VisibleSize = size;
-                    // Unlocks every used column except the last one; with a single column the
-                    // range ends at index -1.
-                    worksheet.Columns[0, worksheet.UsedCellRange.ColumnCount - 2].SetIsLocked(false);
+                    // Unlocks every used column except the last one; with a single column nothing
+                    // is unlocked.
+                    if (worksheet.UsedCellRange.ColumnCount > 1)
+                        worksheet.Columns[0, worksheet.UsedCellRange.ColumnCount - 2].SetIsLocked(false);
                     
                 }
 
