@@ -61,25 +61,37 @@ namespace DravoLio.Views.CustomControl
             var generator = this.datagrid.ItemContainerGenerator;
             // The row index comes from the item's realized container, so it is only meaningful for
             // rows that are currently generated.
-            var rowSequence = cells.Select(c => generator.IndexFromContainer(generator.ContainerFromItem(c.Item)));
+            var rowSequence = cells.Select(c => generator.IndexFromContainer(generator.ContainerFromItem(c.Item))).Where(i => i >= 0);
             var columnSequence = cells.Select(c => c.Column.DisplayIndex);
+            if (!rowSequence.Any())
+            {
+                return;
+            }
             var minRow = rowSequence.Min();
             var maxRow = rowSequence.Max();
             var minColumn = columnSequence.Min();
             var maxColumn = columnSequence.Max();
 
+            this.cellInfoToTableRowAndColumn.Clear();
             foreach (var cell in cells)
             {
                 var rowIndex = generator.IndexFromContainer(generator.ContainerFromItem(cell.Item));
+                if (rowIndex < 0)
+                {
+                    continue;
+                }
                 var columnIndex = cell.Column.DisplayIndex;
-                // Entries are added on every render and never cleared, so the map keeps cells from
-                // earlier selections.
+                // The map is rebuilt on every render, so it holds only the current selection.
                 this.cellInfoToTableRowAndColumn[cell] = new[] { rowIndex, columnIndex };
             }
-            // First throws if no selected cell lies at the min-row/min-column corner, for example
-            // an L-shaped selection whose top-left corner is not selected.
-            var minRowMinCol = this.cellInfoToTableRowAndColumn.First(c => c.Value[0] == minRow && c.Value[1] == minColumn).Key;
-            var maxRowMaxCol = this.cellInfoToTableRowAndColumn.First(c => c.Value[0] == maxRow && c.Value[1] == maxColumn).Key;
+            // The key is null if no selected cell lies at the min-row/min-column corner, for example
+            // an L-shaped selection whose top-left corner is not selected; drawing is then skipped.
+            var minRowMinCol = this.cellInfoToTableRowAndColumn.FirstOrDefault(c => c.Value[0] == minRow && c.Value[1] == minColumn).Key;
+            var maxRowMaxCol = this.cellInfoToTableRowAndColumn.FirstOrDefault(c => c.Value[0] == maxRow && c.Value[1] == maxColumn).Key;
+            if (minRowMinCol == null || maxRowMaxCol == null)
+            {
+                return;
+            }
             var topLeftCell = this.GetDataGridCell(minRowMinCol);
             var bottomRightCell = this.GetDataGridCell(maxRowMaxCol);
             // A corner row that is virtualized out of view has no container, so drawing is
