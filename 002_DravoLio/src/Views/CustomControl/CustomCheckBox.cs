@@ -50,7 +50,7 @@ namespace DravoLio.Views.CustomControl
         /// </summary>
         private static void OnIsCheckedPropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
-            (obj as CustomCheckBox).IsChecked = (bool)args.NewValue;
+            (obj as CustomCheckBox).SetCurrentValue(IsCheckedProperty, args.NewValue);
         }
     }
 }
