@@ -137,7 +137,7 @@ namespace DravoLio.Views.CustomControl
         /// </summary>
         private static void OnItemsSourcePropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
-            (obj as CustomComboBox_Horizontal).ItemsSource = args.NewValue;
+            (obj as CustomComboBox_Horizontal).SetCurrentValue(ItemsSourceProperty, args.NewValue);
         }
 
         /// <summary>
@@ -147,7 +147,7 @@ namespace DravoLio.Views.CustomControl
         {
             if (args.NewValue != null)
             {
-                (obj as CustomComboBox_Horizontal).SelectedItem = args.NewValue;
+                (obj as CustomComboBox_Horizontal).SetCurrentValue(SelectedItemProperty, args.NewValue);
             }
         }
 
@@ -159,14 +159,14 @@ namespace DravoLio.Views.CustomControl
         {
             if (args.NewValue == null)
             {
-                (obj as CustomComboBox_Horizontal).Text = "";
+                (obj as CustomComboBox_Horizontal).SetCurrentValue(TextProperty, "");
                 return;
             }
 
             // The property is typed as string, so this check only guards the cast.
             if (args.NewValue is string)
             {
-                (obj as CustomComboBox_Horizontal).Text = (string)args.NewValue;
+                (obj as CustomComboBox_Horizontal).SetCurrentValue(TextProperty, (string)args.NewValue);
             }
         }
     }
