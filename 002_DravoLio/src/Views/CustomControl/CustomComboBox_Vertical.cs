@@ -138,12 +138,12 @@ namespace DravoLio.Views.CustomControl
 
         private static void OnItemsSourcePropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
-            (obj as CustomComboBox_Vertical).ItemsSource = args.NewValue;
+            (obj as CustomComboBox_Vertical).SetCurrentValue(ItemsSourceProperty, args.NewValue);
         }
 
         private static void OnSelectedItemPropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
-            (obj as CustomComboBox_Vertical).SelectedItem = args.NewValue;
+            (obj as CustomComboBox_Vertical).SetCurrentValue(SelectedItemProperty, args.NewValue);
         }
 
         /// <summary>
@@ -152,7 +152,7 @@ namespace DravoLio.Views.CustomControl
         /// </summary>
         private static void OnSelectedIndexPropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
-            (obj as CustomComboBox_Vertical).SelectedIndex = (int)args.NewValue;
+            (obj as CustomComboBox_Vertical).SetCurrentValue(SelectedIndexProperty, (int)args.NewValue);
         }
 
         /// <summary>
@@ -163,13 +163,13 @@ namespace DravoLio.Views.CustomControl
         {
             if (args.NewValue == null)
             {
-                (obj as CustomComboBox_Vertical).Text = "";
+                (obj as CustomComboBox_Vertical).SetCurrentValue(TextProperty, "");
                 return;
             }
 
             if (args.NewValue is string)
             {
-                (obj as CustomComboBox_Vertical).Text = (string)args.NewValue;
+                (obj as CustomComboBox_Vertical).SetCurrentValue(TextProperty, (string)args.NewValue);
             }
         }
     }
