@@ -36,7 +36,7 @@ namespace DravoLio.Views.CustomControl
             ComboBoxWidthProperty = DependencyProperty.Register("ComboBoxWidth", typeof(double), typeof(CustomEditableComboBox));
             ComboBoxHeightProperty = DependencyProperty.Register("ComboBoxHeight", typeof(double), typeof(CustomEditableComboBox));
             // The callback writes the new value back to the same property. Because SetValue of an
-            // equal value raises no further change, this does not recurse.
+            // equal value raises no further change, this does not recurse. SetCurrentValue keeps any binding.
             ItemsSourceProperty = DependencyProperty.Register("ItemsSource", typeof(Object), typeof(CustomEditableComboBox), new PropertyMetadata(null, new PropertyChangedCallback(OnItemsSourcePropertyChanged)));
             TextProperty = DependencyProperty.Register("Text", typeof(String), typeof(CustomEditableComboBox), new PropertyMetadata(null, new PropertyChangedCallback(OnTextPropertyChanged)));
             DisplayMemberPathProperty = DependencyProperty.Register("DisplayMemberPath", typeof(String), typeof(CustomEditableComboBox));
@@ -177,7 +177,7 @@ namespace DravoLio.Views.CustomControl
 
         private static void OnItemsSourcePropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
-            ((CustomEditableComboBox)obj).ItemsSource = args.NewValue;
+            obj.SetCurrentValue(ItemsSourceProperty, args.NewValue);
         }
 
         /// <summary>
@@ -188,11 +188,11 @@ namespace DravoLio.Views.CustomControl
         {
             if (args.NewValue == null)
             {
-                ((CustomEditableComboBox)obj).Text = "";
+                obj.SetCurrentValue(TextProperty, "");
             }
             else if (args.NewValue is string)
             {
-                ((CustomEditableComboBox)obj).Text = (string)args.NewValue;
+                obj.SetCurrentValue(TextProperty, (string)args.NewValue);
             }
         }
     }
