@@ -118,7 +118,7 @@ namespace DravoLio.Views.CustomControl
         /// </summary>
         private static void OnValuePropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
-            ((CustomNumericUpDown)obj).Number = ((double)args.NewValue);
+            obj.SetCurrentValue(NumberProperty, (double)args.NewValue);
         }
     }
 }
