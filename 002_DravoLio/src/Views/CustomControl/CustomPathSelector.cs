@@ -52,7 +52,7 @@ namespace DravoLio.Views.CustomControl
 
         private static void OnValuePropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
-            (obj as CustomPathSelector).Path = (string)args.NewValue;
+            (obj as CustomPathSelector).SetCurrentValue(PathProperty, (string)args.NewValue);
         }
     }
 }
