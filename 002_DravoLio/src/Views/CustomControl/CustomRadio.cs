@@ -36,7 +36,7 @@ namespace DravoLio.Views.CustomControl
 
         private static void OnIsCheckedPropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
-            (obj as CustomRadio).IsChecked = (bool)args.NewValue;
+            (obj as CustomRadio).SetCurrentValue(IsCheckedProperty, (bool)args.NewValue);
         }
     }
 }
