@@ -44,7 +44,7 @@ namespace DravoLio.Views.CustomControl
 
         private static void OnValuePropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
-            (obj as CustomTextInput).Text = (string)args.NewValue;
+            (obj as CustomTextInput).SetCurrentValue(TextProperty, (string)args.NewValue);
         }
     }
 }
