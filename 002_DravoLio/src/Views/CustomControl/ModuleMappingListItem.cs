@@ -127,18 +127,18 @@ namespace DravoLio.Views.CustomControl
         /// <summary>
         /// The change callbacks assign the new value back to the same property. Setting a
         /// dependency property to its current value raises no second change, so this does not
-        /// recurse. It does turn a bound value into a local value on the instance.
+        /// recurse. SetCurrentValue keeps any binding on the property in place.
         /// </summary>
         private static void OnItemsSourcePropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
             ModuleMappingListItem modelMapListItem = (ModuleMappingListItem)obj;
-            modelMapListItem.CustomComboBoxItemsSource = args.NewValue;
+            modelMapListItem.SetCurrentValue(CustomComboBoxItemsSourceProperty, args.NewValue);
         }
 
         private static void OnSelectedItemPropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
             ModuleMappingListItem modelMapListItem = (ModuleMappingListItem)obj;
-            modelMapListItem.CustomComboBoxSelectedItem = args.NewValue;
+            modelMapListItem.SetCurrentValue(CustomComboBoxSelectedItemProperty, args.NewValue);
         }
 
         /// <summary>
@@ -147,19 +147,19 @@ namespace DravoLio.Views.CustomControl
         private static void OnSelectedIndexPropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
             ModuleMappingListItem modelMapListItem = (ModuleMappingListItem)obj;
-            modelMapListItem.CustomComboBoxSelectedIndex = (int)args.NewValue;
+            modelMapListItem.SetCurrentValue(CustomComboBoxSelectedIndexProperty, (int)args.NewValue);
         }
 
         private static void OnComboBoxCommandPropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
             ModuleMappingListItem modelMapListItem = (ModuleMappingListItem)obj;
-            modelMapListItem.CustomComboBoxCommand = (ICommand)args.NewValue;
+            modelMapListItem.SetCurrentValue(CustomComboBoxCommandProperty, (ICommand)args.NewValue);
         }
 
         private static void OnTextInputValuePropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
             ModuleMappingListItem modelMapListItem = (ModuleMappingListItem)obj;
-            modelMapListItem.CustomTextInputValue = (string)args.NewValue;
+            modelMapListItem.SetCurrentValue(CustomTextInputValueProperty, (string)args.NewValue);
         }
 
     }
