@@ -17,9 +17,9 @@ namespace DravoLio.Views
         {
             this.InitializeComponent();
 
-            // The leading empty entry is part of the filter string, and each name is followed by
+            // Each name in the filter string is followed by
             // its patterns.
-            explorerControl.Filter = "|All Files|*.*|Model|*.ctl;*.mod;*.csv;*.masproj|Result|*.lst;*.xml;*.masproj";
+            explorerControl.Filter = "All Files|*.*|Model|*.ctl;*.mod;*.csv;*.masproj|Result|*.lst;*.xml;*.masproj";
 
             // Sends the control to whoever listens for "ExplorerInit", so listeners must register
             // before any Explorer is built.
