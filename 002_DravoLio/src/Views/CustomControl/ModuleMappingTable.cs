@@ -52,7 +52,7 @@ namespace DravoLio.Views.CustomControl
         /// </summary>
         private static void OnAutoMinusHeightPropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
-            (obj as ModuleMappingTable).AutoMinusHeight = (double)args.NewValue;
+            (obj as ModuleMappingTable).SetCurrentValue(AutoMinusHeightProperty, (double)args.NewValue);
         }
 
         /// <summary>
@@ -61,12 +61,12 @@ namespace DravoLio.Views.CustomControl
         /// </summary>
         private static void OnMappingItemsPropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
-            (obj as ModuleMappingTable).MappingItems = (ObservableCollection<MappingItemObject>)args.NewValue;
+            (obj as ModuleMappingTable).SetCurrentValue(MappingItemsProperty, (ObservableCollection<MappingItemObject>)args.NewValue);
         }
 
         private static void OnMappingParamsPropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
-            (obj as ModuleMappingTable).MappingParams = (ObservableCollection<ModuleMapParam>)args.NewValue;
+            (obj as ModuleMappingTable).SetCurrentValue(MappingParamsProperty, (ObservableCollection<ModuleMapParam>)args.NewValue);
         }
     }
 }
