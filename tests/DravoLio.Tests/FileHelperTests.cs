@@ -27,6 +27,21 @@ namespace DravoLio.Tests
         {
             Assert.AreEqual(Encoding.UTF8, FileHelper.GetEncoding(new MemoryStream(new byte[] { 0xEF, 0xBB, 0xBF, 0x41 })));
             Assert.AreEqual(Encoding.BigEndianUnicode, FileHelper.GetEncoding(new MemoryStream(new byte[] { 0xFE, 0xFF, 0x00, 0x41 })));
+            // UTF-16 text whose first character is not "A", here "中".
+            Assert.AreEqual(Encoding.BigEndianUnicode, FileHelper.GetEncoding(new MemoryStream(new byte[] { 0xFE, 0xFF, 0x4E, 0x2D })));
+            Assert.AreEqual(Encoding.Unicode, FileHelper.GetEncoding(new MemoryStream(new byte[] { 0xFF, 0xFE, 0x2D, 0x4E })));
+
+            // The data import's detector reads a file.
+            string path = Path.GetTempFileName();
+            File.WriteAllBytes(path, new byte[] { 0xFF, 0xFE, 0x2D, 0x4E });
+            try
+            {
+                Assert.AreEqual(Encoding.Unicode, EncodingHelper.GetType(new FileStream(path, FileMode.Open, FileAccess.Read)));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
         }
 
         /// <summary>
@@ -39,7 +54,7 @@ namespace DravoLio.Tests
         {
             string name = Guid.NewGuid().ToString("N");
             string path = Path.Combine(Path.GetTempPath(), name + ".1.fit");
-            File.WriteAllText(path, "TABLE NO.  1\n ID          TIME        DV\n  1.0000E+00  5.0000E-01  1.2300E+01\n");
+            File.WriteAllText(path, "TABLE NO.  1\n ID          TIME        DV          AMT\n  1.0000E+00  5.0000E-01  1.2300E+01  100\n");
             try
             {
                 FitResultObject[] records = new FileHelperEngine<FitResultObject>().ReadFile(path);
@@ -50,6 +65,8 @@ namespace DravoLio.Tests
                     Assert.AreEqual("TIME", sheet.Cells[1, 2].Value);
                     Assert.AreEqual(0.5m, Convert.ToDecimal(sheet.Cells[2, 2].Value));
                     Assert.AreEqual(12.3m, Convert.ToDecimal(sheet.Cells[2, 3].Value));
+                    // A value without an exponent is kept too.
+                    Assert.AreEqual(100m, Convert.ToDecimal(sheet.Cells[2, 4].Value));
                 }
                 File.Delete(xlsx);
             }

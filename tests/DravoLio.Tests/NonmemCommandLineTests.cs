@@ -68,6 +68,7 @@ namespace DravoLio.Tests
             Directory.CreateDirectory(Path.Combine(_directory, "vpc_dir2"));
             Directory.CreateDirectory(Path.Combine(_directory, "npc_dir"));
             Directory.CreateDirectory(Path.Combine(_directory, "npc_dir2"));
+            Directory.CreateDirectory(Path.Combine(_directory, "npc_dir1.old"));
 
             Assert.AreEqual("vpc_dir3", new VpcArgumentsViewModel().PsnDirectory);
             Assert.AreEqual("npc_dir3", new NpcArgumentsViewModel().PsnDirectory);
@@ -84,6 +85,25 @@ namespace DravoLio.Tests
 
             Assert.AreEqual("runrecord  -sep=, -res_file=models.csv", _modules.PsnExecuteArguments);
             Assert.AreEqual(_directory + "\\models.csv", _modules.PsnRunrecordResFilePath);
+
+            // A path with a space goes into the command quoted and stays whole.
+            runrecord.PsnResFile = @"C:\my runs\models.csv";
+
+            Assert.AreEqual(@"runrecord  -sep=, -res_file=""C:\my runs\models.csv""", _modules.PsnExecuteArguments);
+            Assert.AreEqual(@"C:\my runs\models.csv", _modules.PsnRunrecordResFilePath);
+        }
+
+        [Test]
+        public void ScmKeepsANegativeBaseObjectiveApartFromTheConfigFile()
+        {
+            ScmArgumentsViewModel scm = new ScmArgumentsViewModel();
+
+            scm.PsnConfigFile = @"C:\cfg\scm.scm";
+            scm.PsnBaseOfv = "-1234.5";
+            scm.PsnConfigFile = @"C:\cfg\other.scm";
+
+            Assert.AreEqual("-1234.5", scm.PsnBaseOfv);
+            Assert.AreEqual(@"scm run1.mod -config_file=""C:\cfg\other.scm"" -base_ofv=-1234.5", _modules.PsnExecuteArguments);
         }
 
         [Test]

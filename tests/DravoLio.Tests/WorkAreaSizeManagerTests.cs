@@ -33,6 +33,11 @@ namespace DravoLio.Tests
             // 600 less two minimised panes of 28 + 4 pixels.
             Assert.AreEqual(536, _manager.GetSizeInfo("files").MinHeight);
 
+            // A pane opened in the column leaves the maximised one as it is.
+            _manager.CreateInfoToWorkArea("plots", "left");
+            Assert.AreEqual(WorkAreaSizeState.Max, _manager.GetSizeInfo("files").SizeState);
+            Assert.AreEqual(WorkAreaSizeState.Min, _manager.GetSizeInfo("explorer").SizeState);
+
             _manager.ChangeSizeState("files");
 
             Assert.AreEqual(WorkAreaSizeState.Normal, _manager.GetSizeInfo("explorer").SizeState);
