@@ -620,15 +620,15 @@ namespace DravoLio.Managers
         //增加font
         private static void AddFont()
         {
-            string uri_zh_CN = AppDomain.CurrentDomain.BaseDirectory + "\\Views\\Resources\\Font\\fontello.ttf";
+            string fontelloUri = AppDomain.CurrentDomain.BaseDirectory + "\\Views\\Resources\\Font\\fontello.ttf";
             // At most 10 families fit here. Only the first is registered, and only if the font
             // file yields one.
-            FontFamily[] fontFamilyForzh = new FontFamily[10];
-            Fonts.GetFontFamilies(new Uri(uri_zh_CN)).CopyTo(fontFamilyForzh, 0);
+            FontFamily[] fontFamilies = new FontFamily[10];
+            Fonts.GetFontFamilies(new Uri(fontelloUri)).CopyTo(fontFamilies, 0);
 
-            if (fontFamilyForzh[0] != null)
+            if (fontFamilies[0] != null)
             {
-                Telerik.Windows.Controls.RadGlyph.RegisterFont(fontFamilyForzh[0], "fontello");
+                Telerik.Windows.Controls.RadGlyph.RegisterFont(fontFamilies[0], "fontello");
             }
         }
 

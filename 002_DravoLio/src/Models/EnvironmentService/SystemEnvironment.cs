@@ -92,9 +92,9 @@ namespace DravoLio.Models.EnvironmentService
             {
                 // ToString on a missing key throws, because GetJsValue returns null; the catch
                 // then reports the config as complete.
-                var wfn_python_path = GetJsValue("external", "nonmen", "wfn", "path").ToString();
-                var wfn_base_path = GetJsValue("external", "nonmen", "psn", "path").ToString();
-                if (string.IsNullOrEmpty(wfn_python_path) || string.IsNullOrEmpty(wfn_base_path))
+                var wfn_path = GetJsValue("external", "nonmen", "wfn", "path").ToString();
+                var psn_path = GetJsValue("external", "nonmen", "psn", "path").ToString();
+                if (string.IsNullOrEmpty(wfn_path) || string.IsNullOrEmpty(psn_path))
                 {
                     _errorFlage = true;
                 }
@@ -233,21 +233,21 @@ namespace DravoLio.Models.EnvironmentService
             // later runs keep user values and only add new default keys.
             if (!File.Exists(_localConfigFilePath))
             {
-                ConfigJson = WriteToConfigJson(_configFilePath);
+                ConfigJson = ReadConfigJson(_configFilePath);
                 Update();
                 _isConfigRight = true;
             }
             else
             {
 
-                ConfigJson = WriteToConfigJson(_localConfigFilePath);
+                ConfigJson = ReadConfigJson(_localConfigFilePath);
                 _isConfigRight = true;
                 // ConfigJson and the second argument are separate parses, so keys are added to
                 // ConfigJson while lookups run against an unchanged copy.
-                UpdateConfig(WriteToConfigJson(_configFilePath), WriteToConfigJson(_localConfigFilePath), ConfigJson);
+                UpdateConfig(ReadConfigJson(_configFilePath), ReadConfigJson(_localConfigFilePath), ConfigJson);
                 // Structure is checked against the shipped defaults after new keys have been
                 // merged in.
-                _isConfigRight = ConfigHelper.CheckConfigStructure(WriteToConfigJson(_configFilePath), ConfigJson);
+                _isConfigRight = ConfigHelper.CheckConfigStructure(ReadConfigJson(_configFilePath), ConfigJson);
                 if (_hasUpdate)
                 {
                     Update();
@@ -357,7 +357,7 @@ namespace DravoLio.Models.EnvironmentService
 
         #region 载入输入法
 
-        private static JObject WriteToConfigJson(string path)
+        private static JObject ReadConfigJson(string path)
         {
             JObject jObject = null;
 

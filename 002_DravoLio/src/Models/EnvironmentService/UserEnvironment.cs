@@ -172,16 +172,16 @@ namespace DravoLio.Models.EnvironmentService
                 // as ConfigJson.
                 File.Copy(_configFilePath, _localConfigFilePath);
                 _isConfigRight = true;
-                ConfigJson = WriteToConfigJson(_localConfigFilePath);
+                ConfigJson = ReadConfigJson(_localConfigFilePath);
             }
             else
             {
-                ConfigJson = WriteToConfigJson(_localConfigFilePath);
+                ConfigJson = ReadConfigJson(_localConfigFilePath);
                 _isConfigRight = true;
                 // New default keys are merged from the shipped UserConfig into the loaded user
                 // config, and the file is rewritten only if something was added.
-                UpdateConfig(WriteToConfigJson(_configFilePath), WriteToConfigJson(_localConfigFilePath), ConfigJson);
-                _isConfigRight = ConfigHelper.CheckConfigStructure(WriteToConfigJson(_configFilePath), ConfigJson);
+                UpdateConfig(ReadConfigJson(_configFilePath), ReadConfigJson(_localConfigFilePath), ConfigJson);
+                _isConfigRight = ConfigHelper.CheckConfigStructure(ReadConfigJson(_configFilePath), ConfigJson);
                 if (_hasUpdate)
                 {
                     Update();
@@ -284,7 +284,7 @@ namespace DravoLio.Models.EnvironmentService
 
         #endregion
 
-        private static JObject WriteToConfigJson(string path)
+        private static JObject ReadConfigJson(string path)
         {
             JObject jObject = null;
 

@@ -49,12 +49,12 @@ namespace DravoLio.Models.EnvironmentService
             {
                 var environment = DravoLioEnvironment.GetInstance();
 
-                ConfigJson = WriteToConfigJson(_localConfigFilePath);
+                ConfigJson = ReadConfigJson(_localConfigFilePath);
                 // The defaults are compared against a second, separate parse of the local file,
                 // but missing entries are added to ConfigJson. So the lookup copy never changes
                 // while the merge runs. If the local file is missing or unreadable, every default
                 // entry is copied in.
-                UpdateConfig(WriteToConfigJson(_configFilePath), WriteToConfigJson(_localConfigFilePath), ConfigJson);
+                UpdateConfig(ReadConfigJson(_configFilePath), ReadConfigJson(_localConfigFilePath), ConfigJson);
 
                 // Every read below throws if its key is missing or has the wrong type. The catch
                 // then logs it, and the environment fields that follow stay unset.
@@ -267,7 +267,7 @@ namespace DravoLio.Models.EnvironmentService
         /// <param name="path">
         ///     json文件的路径
         /// </param>
-        private JObject WriteToConfigJson(string path)
+        private JObject ReadConfigJson(string path)
         {
             JObject jObject = null;
 

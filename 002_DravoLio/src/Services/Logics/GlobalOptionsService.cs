@@ -82,13 +82,13 @@ namespace DravoLio.Services.Logics
         /// </summary>
         public ObservableCollection<string> InitEditorFontFamilyList(object context)
         {
-            var context1 = new ObservableCollection<string>();
+            var fontFamilyNames = new ObservableCollection<string>();
             var fontList = new InstalledFontCollection();
             foreach (var fontFamily in fontList.Families)
             {
-                context1.Add(fontFamily.Name);
+                fontFamilyNames.Add(fontFamily.Name);
             }
-            return context1;
+            return fontFamilyNames;
         }
         /// <summary>
         /// Sizes are kept as strings to match the stored editor font size setting, from 6 up to 72.

@@ -241,7 +241,7 @@ namespace DravoLio.Services.Logics
 
             int editorOpenNumber = 0;
             List<string> editorOpenFileList = null;
-            int dataOpenNumber2 = 0;
+            int dataOpenNumber = 0;
             List<string> dataOpenFileList = null;
 
             //Get the opened files component.
@@ -262,7 +262,7 @@ namespace DravoLio.Services.Logics
                 if (controlWorkspaceElement.Count() > 0)
                 {
                     XElement element = controlWorkspaceElement.FirstOrDefault();
-                    string dataOpenNumber2Str;
+                    string editorOpenNumberStr;
 
                     //The rel-path files have priority than abs-path files.
                     if (element.Element("list").HasElements)
@@ -304,10 +304,10 @@ namespace DravoLio.Services.Logics
                         }
                     }
 
-                    dataOpenNumber2Str = element.Element("property").Attribute("value").Value;
-                    if (!string.IsNullOrEmpty(dataOpenNumber2Str))
+                    editorOpenNumberStr = element.Element("property").Attribute("value").Value;
+                    if (!string.IsNullOrEmpty(editorOpenNumberStr))
                     {
-                        editorOpenNumber = Convert.ToInt32(dataOpenNumber2Str);
+                        editorOpenNumber = Convert.ToInt32(editorOpenNumberStr);
                     }
 
                     if(editorOpenFileList!=null)
@@ -370,10 +370,10 @@ namespace DravoLio.Services.Logics
                     dataOpenNumberStr = element.Element("property").Attribute("value").Value;
                     if (!string.IsNullOrEmpty(dataOpenNumberStr))
                     {
-                        dataOpenNumber2 = Convert.ToInt32(dataOpenNumberStr);
+                        dataOpenNumber = Convert.ToInt32(dataOpenNumberStr);
                     }
                     if(dataOpenFileList!=null)
-                        inputOpenedFiles.Add(dataOpenNumber2, dataOpenFileList);
+                        inputOpenedFiles.Add(dataOpenNumber, dataOpenFileList);
                 }
             }
 

@@ -38,12 +38,12 @@ namespace DravoLio.Services.Logics
             var unit = mapNode.Attribute("unit").Value;
             var mulit = mapNode.Attribute("isMulit").Value;
             var necessary = mapNode.Attribute("isNecessary").Value;
-            var isNecessary = false;
-            // The "unit" attribute, not "isNecessary", sets the constructor's isNecessary flag;
-            // "isNecessary" feeds isRequire below. Keep this mapping in step with the XML schema.
+            var hasUnit = false;
+            // The "unit" attribute sets the constructor's hasUnit flag and "isNecessary" its
+            // isNecessary flag. Keep this mapping in step with the XML schema.
             if (unit=="True")
             {
-                isNecessary = true;
+                hasUnit = true;
             }
             var isMulit = false;
             // Comparison is exact and case-sensitive: only the string "True" yields true, so
@@ -52,15 +52,15 @@ namespace DravoLio.Services.Logics
             {
                 isMulit = true;
             }
-            var isRequire = false;
+            var isNecessary = false;
             if (necessary == "True")
             {
-                isRequire = true;
+                isNecessary = true;
             }
 
             // Argument order matters: name comes before key, and the last argument is always an
             // empty string here.
-            return new ModuleMapParam( name, key, isNecessary, isMulit, isRequire,"");
+            return new ModuleMapParam( name, key, hasUnit, isMulit, isNecessary,"");
            
         }
         #region 得到模块列表数据结构

@@ -1011,7 +1011,7 @@ namespace DravoLio.Services.Logics
         private XmlRpcStruct GetGofArgs(string modelFileContent, string dataFIlePath, string gofPatternStr, string cmnID, string cmnTIME, string cmnDV)
         {
             var argument = new XmlRpcStruct();
-            var types_of_subplots = "";
+            var stratifyOn = "";
             var auto_bin = "True";
             var n_bins = "0";
 
@@ -1025,7 +1025,7 @@ namespace DravoLio.Services.Logics
 
             if (gofStr.Contains("STRATIFY"))
             {
-                types_of_subplots = RegexHelper.GetMatchValue(gofStr, STRATIFY_PLOT_PATTERN);
+                stratifyOn = RegexHelper.GetMatchValue(gofStr, STRATIFY_PLOT_PATTERN);
             }
 
             // Giving BINS switches automatic binning off and uses the given count. Without it the
@@ -1037,10 +1037,10 @@ namespace DravoLio.Services.Logics
             }
 
             // The "extended" subplot set is the default. The MINIMAL flag selects the reduced set.
-            var iminalType = "extended";
+            var subplotTypes = "extended";
             if (RegexHelper.IsMatch(gofStr, @"/*MINIMAL"))
             {
-                iminalType = "minimal";
+                subplotTypes = "minimal";
             }
 
             // The outlier threshold defaults to 6 when OUTLIERS is not given.
@@ -1076,8 +1076,8 @@ namespace DravoLio.Services.Logics
             argument.Add("str_var_name_dv", cmnDV);//DV
             argument.Add("str_var_name_id", cmnID);//ID
             argument.Add("x_var_name", cmnTIME);//TIME
-            argument.Add("types_of_subplots", iminalType);//iminalType ? "minimal" : "extended"
-            argument.Add("stratify_on", types_of_subplots);//STRATIFY
+            argument.Add("types_of_subplots", subplotTypes);//subplotTypes ? "minimal" : "extended"
+            argument.Add("stratify_on", stratifyOn);//STRATIFY
             argument.Add("auto_bin", auto_bin);
             // BINS is converted the same way. Its default of "0" converts to 0.
             argument.Add("n_bins", Convert.ToInt32(n_bins));//BINS

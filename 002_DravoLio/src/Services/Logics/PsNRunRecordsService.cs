@@ -572,7 +572,7 @@ namespace DravoLio.Services.Logics
                     // zero-based. RootNumber groups a row with all its descendants.
                     dataRow.RowIndex = dataRowList.Count;
                     dataRow.SapceCount = 0;
-                    dataRow.Mod = SetMod(dataRow.Name);
+                    dataRow.Mod = GetMod(dataRow.Name);
                     dataRow.RootNumber = rowIndex + 1;
                     dataRow.BaseOn = "";
                 }
@@ -587,7 +587,7 @@ namespace DravoLio.Services.Logics
                         // no Description or Dataset, because of the early return.
                         dataRow.RowIndex = dataRowList.Count + 1;
                         dataRow.SapceCount = 0;
-                        dataRow.Mod = SetMod(dataRow.Name);
+                        dataRow.Mod = GetMod(dataRow.Name);
                         return;
                     }
                     dataRow.RootNumber = dataRowParent.RootNumber;
@@ -646,7 +646,7 @@ namespace DravoLio.Services.Logics
                 // An empty or unreadable file is treated as a root row with no parent.
                 dataRow.RowIndex = dataRowList.Count;
                 dataRow.SapceCount = 0;
-                dataRow.Mod = SetMod(dataRow.Name);
+                dataRow.Mod = GetMod(dataRow.Name);
                 dataRow.RootNumber = rowIndex + 1;
             }
         }
@@ -666,7 +666,7 @@ namespace DravoLio.Services.Logics
 
         private string GetModText(RunRecordsDataPojo record)
         {
-            string tempIndex = SetMod(record.Name);
+            string tempIndex = GetMod(record.Name);
             // Child Mod text is the tree glyph and number, padded left by SapceCount. For example,
             // "run7" at depth 2 gives 8 spaces, then "└ 7".
             string tempStr = "└ " + tempIndex;
@@ -1159,7 +1159,7 @@ namespace DravoLio.Services.Logics
                         {
                             dataRowPojo.RowIndex = dataRowList.Count;
                             dataRowPojo.SapceCount = 0;
-                            dataRowPojo.Mod = SetMod(dataRowPojo.Name);
+                            dataRowPojo.Mod = GetMod(dataRowPojo.Name);
                             dataRowPojo.RootNumber = rowIndex + 1;
                         }
                         else
@@ -1169,7 +1169,7 @@ namespace DravoLio.Services.Logics
                             {
                                 dataRowPojo.RowIndex = dataRowList.Count + 1;
                                 dataRowPojo.SapceCount = 0;
-                                dataRowPojo.Mod = SetMod(dataRowPojo.Name);
+                                dataRowPojo.Mod = GetMod(dataRowPojo.Name);
                             }
                             else
                             {
@@ -1265,17 +1265,17 @@ namespace DravoLio.Services.Logics
             }
             return dataRowList;
         }
-        private string SetMod(string name)
+        private string GetMod(string name)
         {
-            string emptyStr = name;
+            string mod = name;
             string pattern = @"\d+\.?\d*";
             // Only names starting with "run" are shortened to their number. For example, "run12"
             // gives "12", while "base5" stays "base5".
             if (name.StartsWith("run") && RegexHelper.IsMatch(name, pattern))
             {
-                emptyStr = RegexHelper.GetMatchValue(name, pattern);
+                mod = RegexHelper.GetMatchValue(name, pattern);
             }
-            return emptyStr;
+            return mod;
         }
     }
 }

@@ -806,7 +806,7 @@ namespace DravoLio.Utilities.Helpers
             DateTime maxTime = DateTime.Now;
             bool isFind = false;
             //第1个文件夹
-            bool isFind_1 = true;
+            bool isFirst = true;
 
             /*********获取所有子文件夹中的最大修改时间***********/
             //遍历所有子目录
@@ -832,10 +832,10 @@ namespace DravoLio.Utilities.Helpers
                         DateTime dt = DateTime.Parse(RegexHelper.GetMatchValue(versionOptionInfoFileContent, @"(?<=Run started: )[^?\n]+\b").Replace(" at ", " "));
                         // The first match replaces the DateTime.Now seed, so a later time is not
                         // needed to displace it.
-                        if (isFind_1)
+                        if (isFirst)
                         {
                             maxTime = dt;
-                            isFind_1 = false;
+                            isFirst = false;
                         }
                         else
                         {
