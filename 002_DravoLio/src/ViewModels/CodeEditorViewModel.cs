@@ -1603,11 +1603,11 @@ namespace DravoLio.ViewModels
                                 AlertPlotMessage(message);
                             }
 
-                            var indFitCode = ";; $PLOT CORR\\r\\n";
+                            var corrPlotCode = ";; $PLOT CORR\\r\\n";
 
                             if (!RegexHelper.IsMatch(fileContents, PLOT_ADD_CORR_PATTERN))
                             {
-                                browser.EvaluateScriptAsync("insert_plot_code('" + indFitCode + "')");
+                                browser.EvaluateScriptAsync("insert_plot_code('" + corrPlotCode + "')");
                             }
                         }
                         else
@@ -1670,11 +1670,11 @@ namespace DravoLio.ViewModels
 
                     if (this.CheckedCorrPlot)
                     {
-                        var indFitCode = ";; $PLOT CORR\\r\\n";
+                        var corrPlotCode = ";; $PLOT CORR\\r\\n";
 
                         if (!RegexHelper.IsMatch(fileContents, PLOT_ADD_CORR_PATTERN))
                         {
-                            browser.EvaluateScriptAsync("insert_plot_code('" + indFitCode + "')");
+                            browser.EvaluateScriptAsync("insert_plot_code('" + corrPlotCode + "')");
                         }
                     }
                     else

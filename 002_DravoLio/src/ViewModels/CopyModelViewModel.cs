@@ -330,7 +330,7 @@ namespace DravoLio.ViewModels
         private string GetNewModelName(string directory)
         {
             string newName = String.Empty;
-            string ifTrue = "[0-9]+";    //正则表达式：非负整数
+            string digitsPattern = "[0-9]+";    //正则表达式：非负整数
             string getNewNum = "";   //符合条件的字符数
             int getMaxNum = 0;    //符合条件的最大数值
             
@@ -340,11 +340,11 @@ namespace DravoLio.ViewModels
                 {
                     if (fileInfo.Extension.Equals(".ctl") || fileInfo.Extension.Equals(".mod"))
                     {
-                        if (fileInfo.Name.StartsWith("run") && RegexHelper.IsMatch(fileInfo.Name, ifTrue))
+                        if (fileInfo.Name.StartsWith("run") && RegexHelper.IsMatch(fileInfo.Name, digitsPattern))
                         {
                             // Only the first digit run in the name is used, so "run12b3.mod"
                             // counts as 12.
-                            getNewNum = RegexHelper.GetMatchValue(fileInfo.Name, ifTrue);
+                            getNewNum = RegexHelper.GetMatchValue(fileInfo.Name, digitsPattern);
                             //比较得到最大值
                             if (Int32.Parse(getNewNum) > getMaxNum)
                             {

@@ -290,8 +290,8 @@ namespace DravoLio.ViewModels
         /// </summary>
         private void PreviewClosePaneHandler(object sender)
         {
-            var ex = sender as StateChangeEventArgs;
-            foreach (var pane in ex.Panes)
+            var args = sender as StateChangeEventArgs;
+            foreach (var pane in args.Panes)
             {
                 object vm = ((UserControl)pane.Content).DataContext;
                 if (vm is DocumentViewModelBase)
@@ -326,7 +326,7 @@ namespace DravoLio.ViewModels
                             }
                             else if (false.ToString() != closeE.PromptResult)
                             {
-                                ex.Handled = true;
+                                args.Handled = true;
                             }
                         },
                         WindowStyle = (System.Windows.Style)this._resourceDictionary["CustomizedWindowStyle"],

@@ -898,25 +898,25 @@ namespace DravoLio.ViewModels
         private void UpdateModelFileTables(ExtWorkflowPojo extWorkflow, string modelFilePath, string runFileAbsDir, string runFileRelDir, bool hasErrorFlag)
         {
             #region - SDTAB
-            string CDTAB_file_content = FileHelper.ReadTextFile(modelFilePath);
+            string modelFileContent = FileHelper.ReadTextFile(modelFilePath);
             string SDTABName = "SDTAB";
             // The lookbehind needs a newline before $TABLE and no "$" between it and FILE=, so the
             // first record of a file and file names after another $ record are not matched. The
             // match runs to end of line, hence "\r" is trimmed below.
             string SDTABPathPattern = @"(?<=\n\s*\$TABLE[^\$]+?FILE *= *)SDTAB.*";
-            bool hasSDTABNode = RegexHelper.IsMatch(CDTAB_file_content, SDTABPathPattern);
+            bool hasSDTABNode = RegexHelper.IsMatch(modelFileContent, SDTABPathPattern);
 
             string PATABName = "PATAB";
             string PATABPathPattern = @"(?<=\n\s*\$TABLE[^\$]+?FILE *= *)PATAB.*";
-            bool hasPATABNode = RegexHelper.IsMatch(CDTAB_file_content, PATABPathPattern);
+            bool hasPATABNode = RegexHelper.IsMatch(modelFileContent, PATABPathPattern);
 
             string CATABName = "CATAB";
             string CATABPathPattern = @"(?<=\n\s*\$TABLE[^\$]+?FILE *= *)CATAB.*";
-            bool hasCATABNode = RegexHelper.IsMatch(CDTAB_file_content, CATABPathPattern);
+            bool hasCATABNode = RegexHelper.IsMatch(modelFileContent, CATABPathPattern);
 
             string COTABName = "COTAB";
             string COTABPathPattern = @"(?<=\n\s*\$TABLE[^\$]+?FILE *= *)COTAB.*";
-            bool hasCOTABNode = RegexHelper.IsMatch(CDTAB_file_content, COTABPathPattern);
+            bool hasCOTABNode = RegexHelper.IsMatch(modelFileContent, COTABPathPattern);
             #endregion
 
             #region remove unexisted plotTable node
@@ -1011,7 +1011,7 @@ namespace DravoLio.ViewModels
 
             if (hasSDTABNode)
             {
-                SDTABName = RegexHelper.GetMatchValue(CDTAB_file_content, SDTABPathPattern).Replace("\r", "");
+                SDTABName = RegexHelper.GetMatchValue(modelFileContent, SDTABPathPattern).Replace("\r", "");
 
                 TablePojo sdtab = new TablePojo();
                 sdtab.ID = LinqToXmlHelper.GetNewUuid();
@@ -1026,7 +1026,7 @@ namespace DravoLio.ViewModels
                 sdtab.ModifyTime = fi.LastWriteTime.ToString("yyyy-MM-dd HH:mm:ss");
 
                 // Add param map
-                sdtab.ParamMap = _filesService.GetParamsMap(CDTAB_file_content);
+                sdtab.ParamMap = _filesService.GetParamsMap(modelFileContent);
 
                 AttachPojo attach = new AttachPojo();
                 // In project mode the model is keyed by "<zip name>-<model file name>" as a
@@ -1059,7 +1059,7 @@ namespace DravoLio.ViewModels
 
             if (hasPATABNode)
             {
-                PATABName = RegexHelper.GetMatchValue(CDTAB_file_content, PATABPathPattern).Replace("\r", "");
+                PATABName = RegexHelper.GetMatchValue(modelFileContent, PATABPathPattern).Replace("\r", "");
 
                 TablePojo patab = new TablePojo();
                 patab.ID = LinqToXmlHelper.GetNewUuid();
@@ -1072,7 +1072,7 @@ namespace DravoLio.ViewModels
                 patab.ModifyTime = fi.LastWriteTime.ToString("yyyy-MM-dd HH:mm:ss");
 
                 // Add param map
-                patab.ParamMap = _filesService.GetParamsMap(CDTAB_file_content);
+                patab.ParamMap = _filesService.GetParamsMap(modelFileContent);
 
                 AttachPojo attach = new AttachPojo();
                 if (Environment.CurrentEnvironmentMode == EnvironmentMode.Project)
@@ -1103,7 +1103,7 @@ namespace DravoLio.ViewModels
 
             if (hasCATABNode)
             {
-                CATABName = RegexHelper.GetMatchValue(CDTAB_file_content, CATABPathPattern).Replace("\r", "");
+                CATABName = RegexHelper.GetMatchValue(modelFileContent, CATABPathPattern).Replace("\r", "");
 
                 TablePojo catab = new TablePojo();
                 catab.ID = LinqToXmlHelper.GetNewUuid();
@@ -1116,7 +1116,7 @@ namespace DravoLio.ViewModels
                 catab.ModifyTime = fi.LastWriteTime.ToString("yyyy-MM-dd HH:mm:ss");
 
                 // Add param map
-                catab.ParamMap = _filesService.GetParamsMap(CDTAB_file_content);
+                catab.ParamMap = _filesService.GetParamsMap(modelFileContent);
 
                 AttachPojo attach = new AttachPojo();
                 if (Environment.CurrentEnvironmentMode == EnvironmentMode.Project)
@@ -1147,7 +1147,7 @@ namespace DravoLio.ViewModels
 
             if (hasCOTABNode)
             {
-                COTABName = RegexHelper.GetMatchValue(CDTAB_file_content, COTABPathPattern).Replace("\r", "");
+                COTABName = RegexHelper.GetMatchValue(modelFileContent, COTABPathPattern).Replace("\r", "");
 
                 TablePojo cotab = new TablePojo();
                 cotab.ID = LinqToXmlHelper.GetNewUuid();
@@ -1160,7 +1160,7 @@ namespace DravoLio.ViewModels
                 cotab.ModifyTime = fi.LastWriteTime.ToString("yyyy-MM-dd HH:mm:ss");
 
                 // Add param map
-                cotab.ParamMap = _filesService.GetParamsMap(CDTAB_file_content);
+                cotab.ParamMap = _filesService.GetParamsMap(modelFileContent);
 
                 AttachPojo attach = new AttachPojo();
                 if (Environment.CurrentEnvironmentMode == EnvironmentMode.Project)

@@ -406,12 +406,12 @@ namespace DravoLio.ViewModels
                 return;
             }
 
-            var editMode = Editor.Panes.Count;
-            var inputMode = Input.Panes.Count;
+            var editorPaneCount = Editor.Panes.Count;
+            var inputPaneCount = Input.Panes.Count;
 
             // Input always keeps one pane, hence the threshold of more than one; any editor pane
             // counts.
-            if (editMode > 0 || inputMode > 1)
+            if (editorPaneCount > 0 || inputPaneCount > 1)
             {
                 Header.PopupSaveDialogUI(NGettext.Wpf.Translation._("新建项目将关闭现在所有文件，是否保存？"));
                 if (Header.ConfirmDialogFlag)

@@ -718,12 +718,12 @@ namespace DravoLio.ViewModels
                         ProjectPojo projectPojo = ProjectExplorer.FindProjectPojoById(JWorkflowData[DICT_DATA]["data_id"].ToString());
                         ModuleDataMapParams.Clear();
                         InitMapParams(value, null, ModuleDataMapParams);
-                        JObject dict_var_names = (JObject)JWorkflowData[DICT_DATA];
-                        if (((JValue)dict_var_names["data_id"]) != null && ((JValue)dict_var_names["data_id"]).ToString() != projectPojo.ID)
+                        JObject dict_data = (JObject)JWorkflowData[DICT_DATA];
+                        if (((JValue)dict_data["data_id"]) != null && ((JValue)dict_data["data_id"]).ToString() != projectPojo.ID)
                         {
-                            dict_var_names["dict_var_names"] = new JObject();
+                            dict_data["dict_var_names"] = new JObject();
                         }
-                        ModuleImportDocumentHelper.InitMappingDoseItemPanes(projectPojo.ID, value, ref dict_var_names, ModuleDataMapParams, MappingDataItemPanes, ValidateDataRadioChangeHander, _defaultHorizontalradioInfosDic, ModuleAutoMappingHelper.MapKey.BE);
+                        ModuleImportDocumentHelper.InitMappingDoseItemPanes(projectPojo.ID, value, ref dict_data, ModuleDataMapParams, MappingDataItemPanes, ValidateDataRadioChangeHander, _defaultHorizontalradioInfosDic, ModuleAutoMappingHelper.MapKey.BE);
 
                         ReferenceFormulationPanes.Clear();
                         CategoricalCovariencePanes.Clear();
@@ -909,13 +909,13 @@ namespace DravoLio.ViewModels
                 return;
             }
 
-            JObject dict_var_names = (JObject)JWorkflowData[DICT_DATA];
-            if (((JValue)dict_var_names["data_id"]) != null && ((JValue)dict_var_names["data_id"]).ToString() != projectPojo.ID)
+            JObject dict_data = (JObject)JWorkflowData[DICT_DATA];
+            if (((JValue)dict_data["data_id"]) != null && ((JValue)dict_data["data_id"]).ToString() != projectPojo.ID)
             {
-                dict_var_names["dict_var_names"] = new JObject();
+                dict_data["dict_var_names"] = new JObject();
             }
             DataSourcePrompt = _("来源") + ": " + ModuleImportDocumentHelper.GetSourcePromptOfProjectPojo(projectPojo);
-            ModuleImportDocumentHelper.InitMappingDoseItemPanes(projectPojo.ID, studyDesign, ref dict_var_names, ModuleDataMapParams, MappingDataItemPanes, ValidateDataRadioChangeHander, _defaultHorizontalradioInfosDic, ModuleAutoMappingHelper.MapKey.BE);
+            ModuleImportDocumentHelper.InitMappingDoseItemPanes(projectPojo.ID, studyDesign, ref dict_data, ModuleDataMapParams, MappingDataItemPanes, ValidateDataRadioChangeHander, _defaultHorizontalradioInfosDic, ModuleAutoMappingHelper.MapKey.BE);
             //更新当前数据集关联
             JWorkflowData[DICT_DATA]["data_id"] = projectPojo.ID;
 

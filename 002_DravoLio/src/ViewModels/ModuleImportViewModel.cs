@@ -257,18 +257,18 @@ namespace DravoLio.ViewModels
                                             string key = dataMapItem.Attribute("key").Value;
                                             string name = dataMapItem.Attribute("name").Value;
                                             string unit = dataMapItem.Attribute("unit").Value;
-                                            bool isMain = false;
-                                            // The "unit" attribute is used as the main-parameter
-                                            // flag. Only the exact string "True" sets it, so
+                                            bool hasUnit = false;
+                                            // The "unit" attribute says whether the parameter
+                                            // has a unit. Only the exact string "True" sets it, so
                                             // "true" or "1" yields false.
                                             if (unit == "True")
                                             {
-                                                isMain = true;
+                                                hasUnit = true;
                                             }
                                             // Each map list is built only when its element exists
                                             // and has children. Otherwise the property keeps
                                             // whatever default the Algorithm constructor gives it.
-                                            var dataMapParam = new ModuleMapParam(name, key, isMain, "");
+                                            var dataMapParam = new ModuleMapParam(name, key, hasUnit, "");
                                             itemAlgorithm.ModuleDataMapDic.Add(dataMapParam);
                                         }
                                     }
@@ -283,12 +283,12 @@ namespace DravoLio.ViewModels
                                             string key = doseMapItem.Attribute("key").Value;
                                             string name = doseMapItem.Attribute("name").Value;
                                             string unit = doseMapItem.Attribute("unit").Value;
-                                            bool isMain = false;
+                                            bool hasUnit = false;
                                             if (unit == "True")
                                             {
-                                                isMain = true;
+                                                hasUnit = true;
                                             }
-                                            var doseMapParam = new ModuleMapParam(name, key, isMain, "");
+                                            var doseMapParam = new ModuleMapParam(name, key, hasUnit, "");
                                             itemAlgorithm.ModuleDoseMapDic.Add(doseMapParam);
                                         }
                                     }
@@ -303,12 +303,12 @@ namespace DravoLio.ViewModels
                                             string key = initMapItem.Attribute("key").Value;
                                             string name = initMapItem.Attribute("name").Value;
                                             string unit = initMapItem.Attribute("unit").Value;
-                                            bool isMain = false;
+                                            bool hasUnit = false;
                                             if (unit == "True")
                                             {
-                                                isMain = true;
+                                                hasUnit = true;
                                             }
-                                            var initialMapParam = new ModuleMapParam(name, key, isMain, "");
+                                            var initialMapParam = new ModuleMapParam(name, key, hasUnit, "");
                                             itemAlgorithm.ModuleInitialMapDic.Add(initialMapParam);
                                         }
                                     }
@@ -362,12 +362,12 @@ namespace DravoLio.ViewModels
                                         string key = dataMapItem.Attribute("key").Value;
                                         string name = dataMapItem.Attribute("name").Value;
                                         string unit = dataMapItem.Attribute("unit").Value;
-                                        bool isMain = false;
+                                        bool hasUnit = false;
                                         if (unit == "True")
                                         {
-                                            isMain = true;
+                                            hasUnit = true;
                                         }
-                                        var dataMapParam = new ModuleMapParam(name, key, isMain, "");
+                                        var dataMapParam = new ModuleMapParam(name, key, hasUnit, "");
                                         typeList.ModuleDataMapDic.Add(dataMapParam);
                                     }
                                 }
@@ -382,12 +382,12 @@ namespace DravoLio.ViewModels
                                         string key = doseMapItem.Attribute("key").Value;
                                         string name = doseMapItem.Attribute("name").Value;
                                         string unit = doseMapItem.Attribute("unit").Value;
-                                        bool isMain = false;
+                                        bool hasUnit = false;
                                         if (unit == "True")
                                         {
-                                            isMain = true;
+                                            hasUnit = true;
                                         }
-                                        var doseMapParam = new ModuleMapParam(name, key, isMain, "");
+                                        var doseMapParam = new ModuleMapParam(name, key, hasUnit, "");
                                         typeList.ModuleDoseMapDic.Add(doseMapParam);
                                     }
                                 }
@@ -402,12 +402,12 @@ namespace DravoLio.ViewModels
                                         string key = initMapItem.Attribute("key").Value;
                                         string name = initMapItem.Attribute("name").Value;
                                         string unit = initMapItem.Attribute("unit").Value;
-                                        bool isMain = false;
+                                        bool hasUnit = false;
                                         if (unit == "True")
                                         {
-                                            isMain = true;
+                                            hasUnit = true;
                                         }
-                                        var initialMapParam = new ModuleMapParam(name, key, isMain, "");
+                                        var initialMapParam = new ModuleMapParam(name, key, hasUnit, "");
                                         typeList.ModuleInitialMapDic.Add(initialMapParam);
                                     }
                                 }

@@ -1216,8 +1216,8 @@ namespace DravoLio.ViewModels
                             if ((string)jsonDeserializeStruct["url"] != "")
                             {
                                 string[] arr = ((string)jsonDeserializeStruct["url"]).Replace("\\", "").Split('/');
-                                string file = arr[arr.Length - 1];
-                                jsonDeserializeStruct = _moduleNcaDataImportService.FetchParams(file);
+                                string nextWorkflowId = arr[arr.Length - 1];
+                                jsonDeserializeStruct = _moduleNcaDataImportService.FetchParams(nextWorkflowId);
                                 if (!ValidateXmlRpcResult(jsonDeserializeStruct))
                                 {
                                     return;

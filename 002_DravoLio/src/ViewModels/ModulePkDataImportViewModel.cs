@@ -1680,12 +1680,12 @@ namespace DravoLio.ViewModels
                     && templateElement.Attribute("unit") != null
                     && templateElement.Attribute("dtype") != null)
                 {
-                    string itemka = templateElement.Attribute("name").Value;
-                    string unitka = templateElement.Attribute("unit").Value;
+                    string name = templateElement.Attribute("name").Value;
+                    string unit = templateElement.Attribute("unit").Value;
 
-                    if (unitka == "None")
+                    if (unit == "None")
                     {
-                        unitka = "";
+                        unit = "";
                     }
                     ObservableCollection<RadioInfo> radioInfosTmp = new ObservableCollection<RadioInfo>();
                     foreach (RadioInfo radio in _defaultHorizontalradioInfos)
@@ -1693,16 +1693,16 @@ namespace DravoLio.ViewModels
                         RadioInfo r;
                         if (radio.Key == "none")
                         {
-                            r = (new RadioInfo(radio.GroupName, radio.Key, unitka, true));//the id is const
+                            r = (new RadioInfo(radio.GroupName, radio.Key, unit, true));//the id is const
                         }
                         else
                         {
-                            r = (new RadioInfo(radio.GroupName, radio.Key, unitka, false));//the id is const
+                            r = (new RadioInfo(radio.GroupName, radio.Key, unit, false));//the id is const
                         }
                         _horizontalradioInfosAll.Add(r);
                         radioInfosTmp.Add(r);
                     }
-                    MappingItemObject mappingItem = new MappingItemObject(itemka, unitka, radioInfosTmp);//the id is const
+                    MappingItemObject mappingItem = new MappingItemObject(name, unit, radioInfosTmp);//the id is const
                     foreach (RadioInfo radio in radioInfosTmp)
                     {
                         radio.SetHorizontalRadioInfos(radioInfosTmp);
@@ -1979,12 +1979,12 @@ namespace DravoLio.ViewModels
                     && templateElement.Attribute("unit") != null
                     && templateElement.Attribute("dtype") != null)
                 {
-                    string itemka = templateElement.Attribute("name").Value;
-                    string unitka = templateElement.Attribute("unit").Value;
+                    string name = templateElement.Attribute("name").Value;
+                    string unit = templateElement.Attribute("unit").Value;
 
-                    if (unitka == "None")
+                    if (unit == "None")
                     {
-                        unitka = "";
+                        unit = "";
                     }
                     ObservableCollection<RadioInfo> radioInfosTmp = new ObservableCollection<RadioInfo>();
                     foreach (RadioInfo radio in _defaultDoseHorizontalradioInfos)
@@ -1992,16 +1992,16 @@ namespace DravoLio.ViewModels
                         RadioInfo r;
                         if (radio.Key == "none")
                         {
-                            r = (new RadioInfo(radio.GroupName, radio.Key, unitka, true));//the id is const
+                            r = (new RadioInfo(radio.GroupName, radio.Key, unit, true));//the id is const
                         }
                         else
                         {
-                            r = (new RadioInfo(radio.GroupName, radio.Key, unitka, false));//the id is const
+                            r = (new RadioInfo(radio.GroupName, radio.Key, unit, false));//the id is const
                         }
                         _horizontalradioInfosAll.Add(r);
                         radioInfosTmp.Add(r);
                     }
-                    MappingItemObject mappingItem = new MappingItemObject(itemka, unitka, radioInfosTmp);//the id is const
+                    MappingItemObject mappingItem = new MappingItemObject(name, unit, radioInfosTmp);//the id is const
                     foreach (RadioInfo radio in radioInfosTmp)
                     {
                         radio.SetHorizontalRadioInfos(radioInfosTmp);
@@ -2087,11 +2087,9 @@ namespace DravoLio.ViewModels
 
             try
             {
-                // The module name resolved in init is used, which covers both an Algorithm and a
-                // ModuleGroup.
-                var moduleName = _moduleName;
+                // _moduleName, resolved in init, covers both an Algorithm and a ModuleGroup.
                 XmlRpcStruct generate_new_doses_csv_resp = _modulePkDataImportService.NewFileDoseFromModel(_doseCsvFile,
-                    EnvironmentManager.ZipFilePath, _dataId, id_var_name, moduleName);
+                    EnvironmentManager.ZipFilePath, _dataId, id_var_name, _moduleName);
                 // The result of this check is ignored. A failed status shows the alert, but
                 // DoseCsvFile still raises a change and keeps the new path.
                 ValidateXmlRpcResult(generate_new_doses_csv_resp);
@@ -2366,12 +2364,12 @@ namespace DravoLio.ViewModels
                     && templateElement.Attribute("unit") != null
                     && templateElement.Attribute("dtype") != null)
                 {
-                    string itemka = templateElement.Attribute("name").Value;
-                    string unitka = templateElement.Attribute("unit").Value;
+                    string name = templateElement.Attribute("name").Value;
+                    string unit = templateElement.Attribute("unit").Value;
 
-                    if (unitka == "None")
+                    if (unit == "None")
                     {
-                        unitka = "";
+                        unit = "";
                     }
                     ObservableCollection<RadioInfo> radioInfosTmp = new ObservableCollection<RadioInfo>();
                     foreach (RadioInfo radio in _defaultInitialHorizontalradioInfos)
@@ -2379,16 +2377,16 @@ namespace DravoLio.ViewModels
                         RadioInfo r;
                         if (radio.Key == "none")
                         {
-                            r = (new RadioInfo(radio.GroupName, radio.Key, unitka, true));//the id is const
+                            r = (new RadioInfo(radio.GroupName, radio.Key, unit, true));//the id is const
                         }
                         else
                         {
-                            r = (new RadioInfo(radio.GroupName, radio.Key, unitka, false));//the id is const
+                            r = (new RadioInfo(radio.GroupName, radio.Key, unit, false));//the id is const
                         }
                         _horizontalradioInfosAll.Add(r);
                         radioInfosTmp.Add(r);
                     }
-                    MappingItemObject mappingItem = new MappingItemObject(itemka, unitka, radioInfosTmp);//the id is const
+                    MappingItemObject mappingItem = new MappingItemObject(name, unit, radioInfosTmp);//the id is const
                     foreach (RadioInfo radio in radioInfosTmp)
                     {
                         radio.SetHorizontalRadioInfos(radioInfosTmp);
@@ -2491,9 +2489,9 @@ namespace DravoLio.ViewModels
 
             try
             {
-                XmlRpcStruct generate_new_doses_csv_resp = _modulePkDataImportService.NewFileStartValue(_startValueCsvFile,
+                XmlRpcStruct generate_new_start_value_csv_resp = _modulePkDataImportService.NewFileStartValue(_startValueCsvFile,
                     EnvironmentManager.ZipFilePath, _dataId, id_var_name, _moduleName);
-                ValidateXmlRpcResult(generate_new_doses_csv_resp);
+                ValidateXmlRpcResult(generate_new_start_value_csv_resp);
                 OnPropertyChanged("StartValueCsvFile");
             }
             catch (Exception e)

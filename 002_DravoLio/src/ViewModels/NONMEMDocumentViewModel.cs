@@ -779,8 +779,8 @@ namespace DravoLio.ViewModels
                         //添加协变量筛选图图
                         if (CheckedCorrPlot)
                         {
-                            var containsCATABInFile = RegexHelper.IsMatch(fileContents, PLOT_CORR_PATAB_PATTERN);
-                            if (!containsCATABInFile)
+                            var containsPATABInFile = RegexHelper.IsMatch(fileContents, PLOT_CORR_PATAB_PATTERN);
+                            if (!containsPATABInFile)
                             {
                                 string alertMessage = String.Format(Translation._("请输出 PATAB 文件以保证协变量筛选图正确"), Environment.NewLine);
                                 this.PopupAlertUI(alertMessage, "信息");

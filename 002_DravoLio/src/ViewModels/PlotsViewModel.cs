@@ -677,30 +677,30 @@ namespace DravoLio.ViewModels
 
         public void CreateMatrixPlotFile(string plotType, GraphBuilderTemplateViewModel args)
         {
-            XmlRpcStruct dataStruct = new XmlRpcStruct();
-            XmlRpcStruct dataStruct1 = new XmlRpcStruct();
-            XmlRpcStruct dataStruct2 = new XmlRpcStruct();
+            XmlRpcStruct patabData = new XmlRpcStruct();
+            XmlRpcStruct catabData = new XmlRpcStruct();
+            XmlRpcStruct cotabData = new XmlRpcStruct();
             // Only table files that exist are sent. A missing file leaves its struct empty, but
             // the key is still passed.
             if (FileHelper.FileExists(args.PatabFilePath))
             {
-                dataStruct.Add("data_path", args.PatabFilePath);
+                patabData.Add("data_path", args.PatabFilePath);
             }
             if (FileHelper.FileExists(args.CatabFilePath))
             {
-                dataStruct1.Add("data_path", args.CatabFilePath);
+                catabData.Add("data_path", args.CatabFilePath);
             }
             if (FileHelper.FileExists(args.CotabFilePath))
             {
-                dataStruct2.Add("data_path", args.CotabFilePath);
+                cotabData.Add("data_path", args.CotabFilePath);
             }
 
             XmlRpcStruct argsDict = new XmlRpcStruct();
             argsDict.Add("str_output_path", args.OutputPath);
             argsDict.Add("id_var_name", args.CommonId);
-            argsDict.Add("dict_data_patab", dataStruct);
-            argsDict.Add("dict_data_catab", dataStruct1);
-            argsDict.Add("dict_data_cotab", dataStruct2);
+            argsDict.Add("dict_data_patab", patabData);
+            argsDict.Add("dict_data_catab", catabData);
+            argsDict.Add("dict_data_cotab", cotabData);
 
             try
             {

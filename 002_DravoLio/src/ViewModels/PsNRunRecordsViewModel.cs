@@ -805,15 +805,15 @@ namespace DravoLio.ViewModels
                             string modelAbsPath = LinqToXmlHelper.GetFileFullPath(dataPojo.AbsPath, dataPojo.RelPath);
                             string modelFileName = System.IO.Path.GetFileName(modelAbsPath);
 
-                            IEnumerable<ProjectPojo> delectedNode = workflowNode.Child.Where(x => x.Name == modelFileName);
+                            IEnumerable<ProjectPojo> matchingNodes = workflowNode.Child.Where(x => x.Name == modelFileName);
 
-                            if (delectedNode.FirstOrDefault() != null)
+                            if (matchingNodes.FirstOrDefault() != null)
                             {
-                                ProjectPojo deleteExtWorkFlowNode = delectedNode.FirstOrDefault();
+                                ProjectPojo matchingNode = matchingNodes.FirstOrDefault();
 
-                                if (deleteExtWorkFlowNode is ExtWorkflowPojo)
+                                if (matchingNode is ExtWorkflowPojo)
                                 {
-                                    ExtWorkflowPojo workflow = deleteExtWorkFlowNode as ExtWorkflowPojo;
+                                    ExtWorkflowPojo workflow = matchingNode as ExtWorkflowPojo;
 
                                     if (workflow.Lst != null)
                                     {
@@ -855,15 +855,15 @@ namespace DravoLio.ViewModels
 
                             // Only the first workflow child whose name equals the model file name
                             // is considered.
-                            IEnumerable<ProjectPojo> delectedNode = workflowNode.Child.Where(x => x.Name == modelFileName);
+                            IEnumerable<ProjectPojo> matchingNodes = workflowNode.Child.Where(x => x.Name == modelFileName);
 
-                            if (delectedNode.FirstOrDefault() != null)
+                            if (matchingNodes.FirstOrDefault() != null)
                             {
-                                ProjectPojo deleteExtWorkFlowNode = delectedNode.FirstOrDefault();
+                                ProjectPojo matchingNode = matchingNodes.FirstOrDefault();
 
-                                if (deleteExtWorkFlowNode is ExtWorkflowPojo)
+                                if (matchingNode is ExtWorkflowPojo)
                                 {
-                                    ExtWorkflowPojo workflow = deleteExtWorkFlowNode as ExtWorkflowPojo;
+                                    ExtWorkflowPojo workflow = matchingNode as ExtWorkflowPojo;
 
                                     if (workflow.Lst != null)
                                     {

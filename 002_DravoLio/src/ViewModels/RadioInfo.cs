@@ -113,9 +113,9 @@ namespace DravoLio.ViewModels
                             {
                                 // Setting Unit clears IsDefaultUnit, so the flag is saved here and
                                 // put back afterwards.
-                                var isFirst = this.moduleMapParam.IsDefaultUnit;
+                                var wasDefaultUnit = this.moduleMapParam.IsDefaultUnit;
                                 this.moduleMapParam.Unit = this.Unit;
-                                this.moduleMapParam.IsDefaultUnit = isFirst;
+                                this.moduleMapParam.IsDefaultUnit = wasDefaultUnit;
                             }
                         }
                         if (dict_var_names != null)

@@ -29,7 +29,7 @@ namespace DravoLio.ViewModels
                 {
                     _psnConfigFile = value;
                     OnPropertyChanged("PsnConfigFile");
-                    UpdateLstPreviewArgument(value);
+                    UpdateConfigFilePreviewArgument(value);
                 }
             }
         }
@@ -83,7 +83,7 @@ namespace DravoLio.ViewModels
             var modelFileName = Path.GetFileName(Modules.SelectedFileName);
             PsnPreviewArguments = $"scm {modelFileName}{args.ToString()}";
         }
-        private void UpdateLstPreviewArgument(string value)
+        private void UpdateConfigFilePreviewArgument(string value)
         {
             var fieldId = @" -config_file=";
             // This pattern takes a quoted path or a run without spaces, so later options stay

@@ -80,7 +80,7 @@ namespace DravoLio.ViewModels
                 {
                     _psnCovmatInputFile = value;
                     OnPropertyChanged("PsnCovmatInputFile");
-                    UpdateLstPreviewArgument(value);
+                    UpdateCovmatInputPreviewArgument(value);
                 }
             }
         }
@@ -217,7 +217,7 @@ namespace DravoLio.ViewModels
             }
         }
 
-        private void UpdateLstPreviewArgument(string value)
+        private void UpdateCovmatInputPreviewArgument(string value)
         {
             var fieldId = @" -covmat_input=";
             // This pattern takes everything after the switch to the end of the string, matching

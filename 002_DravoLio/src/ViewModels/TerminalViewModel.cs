@@ -280,9 +280,9 @@ namespace DravoLio.ViewModels
                     string deleteKey = _browserManager.GetKeyByBrowser(browserToDelete);
                     // Relies on _radToolBar, which is only set once a terminal has been added
                     // through the toolbar.
-                    RadComboBox tBlockTerminalList = _radToolBar.FindName("TerminalList") as RadComboBox;
-                    int selectedIndex = tBlockTerminalList.SelectedIndex;
-                    if (tBlockTerminalList.Items.Count < 2)
+                    RadComboBox comboBoxTerminalList = _radToolBar.FindName("TerminalList") as RadComboBox;
+                    int selectedIndex = comboBoxTerminalList.SelectedIndex;
+                    if (comboBoxTerminalList.Items.Count < 2)
                     {
                         _browserManager.CloseBrowser(deleteKey);
                         _panes.Remove(deleteKey);
@@ -296,13 +296,13 @@ namespace DravoLio.ViewModels
                     ChangePanesKey();
                     if (selectedIndex == _panes.Count)
                     {
-                        tBlockTerminalList.SelectedIndex = selectedIndex - 1;
+                        comboBoxTerminalList.SelectedIndex = selectedIndex - 1;
                     }
                     else
                     {
-                        tBlockTerminalList.SelectedIndex = selectedIndex;
+                        comboBoxTerminalList.SelectedIndex = selectedIndex;
                     }
-                    _currentKey = tBlockTerminalList.SelectedItem as string;
+                    _currentKey = comboBoxTerminalList.SelectedItem as string;
                 });
             }
         }

@@ -23,11 +23,11 @@ namespace DravoLio.Views
         {
             // Builds a stylesheet name from the current theme in lower case, e.g. a theme Dark
             // gives "dark.css".
-            var isDarkSkin = EnvironmentManager.DravolioEnvironment.CurrrentTheme.ToString().ToLower() + ".css";
+            var themeStylesheet = EnvironmentManager.DravolioEnvironment.CurrrentTheme.ToString().ToLower() + ".css";
             helpWebBrowser.MenuHandler = new MenuHandler();
             // Runs only after the page loads, so the help page can read the theme from
             // localStorage.
-            helpWebBrowser.ExecuteScriptAsyncWhenPageLoaded("localStorage.setItem('theme','" + isDarkSkin + "')");
+            helpWebBrowser.ExecuteScriptAsyncWhenPageLoaded("localStorage.setItem('theme','" + themeStylesheet + "')");
         }
     }
 }

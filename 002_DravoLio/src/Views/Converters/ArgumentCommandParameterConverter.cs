@@ -26,11 +26,11 @@ namespace DravoLio.Views.Converters
                     }
                 } else {
                     if (commandStr.Contains(keepTablesStr)) {
-                        int tbsIndex = commandStr.IndexOf(keepTablesStr);
+                        int keepTablesIndex = commandStr.IndexOf(keepTablesStr);
                         // Removal starts one character before the flag to drop its leading space.
                         // A flag at index 0 gives a start of -1, and Remove would throw. For
                         // example, " -keep_tables" at index 5 removes 13 characters from index 4.
-                        commandStr = commandStr.Remove(tbsIndex - 1, keepTablesStr.Length + 1);
+                        commandStr = commandStr.Remove(keepTablesIndex - 1, keepTablesStr.Length + 1);
                     }
                 }
 
@@ -41,8 +41,8 @@ namespace DravoLio.Views.Converters
                     }
                 } else {
                     if (commandStr.Contains(appendColumnsStr)) {
-                        int tbsIndex = commandStr.IndexOf(appendColumnsStr);
-                        commandStr = commandStr.Remove(tbsIndex - 1, appendColumnsStr.Length + 1);
+                        int appendColumnsIndex = commandStr.IndexOf(appendColumnsStr);
+                        commandStr = commandStr.Remove(appendColumnsIndex - 1, appendColumnsStr.Length + 1);
                     }
                 }
                 argument.PsnPreviewArguments = commandStr;
@@ -55,8 +55,8 @@ namespace DravoLio.Views.Converters
                     }
                 } else {
                     if (argument.PsnPreviewArguments.Contains(keepCovarianceStr)) {
-                        int normIndex = argument.PsnPreviewArguments.IndexOf(keepCovarianceStr);
-                        argument.PsnPreviewArguments = argument.PsnPreviewArguments.Remove(normIndex - 1, keepCovarianceStr.Length + 1);
+                        int keepCovarianceIndex = argument.PsnPreviewArguments.IndexOf(keepCovarianceStr);
+                        argument.PsnPreviewArguments = argument.PsnPreviewArguments.Remove(keepCovarianceIndex - 1, keepCovarianceStr.Length + 1);
                     }
                 }
             } else if (parameter is CddArgumentsViewModel) {

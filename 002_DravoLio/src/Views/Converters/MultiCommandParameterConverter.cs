@@ -16,13 +16,13 @@ namespace DravoLio.Views.Converters
     {
         public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            bool result = (bool)values[0];
+            bool isActive = (bool)values[0];
             object commandActive = values[1];
             object commandNormal = values[2];
             string paramaterStr = parameter.ToString();
 
             if (paramaterStr.Equals("Glyph")) {
-                if (result) {
+                if (isActive) {
                     // Prefixing "&#" and taking Substring(3, 4) means the value must be a string
                     // like "xe138" or "&#xe138;" minus its own prefix. Four hex digits must start
                     // at offset 1 of the raw value, or Parse throws.
@@ -34,21 +34,21 @@ namespace DravoLio.Views.Converters
                 }
 
             } else if (paramaterStr.Equals("GlyphFont")) {
-                if (result) {
+                if (isActive) {
                     return commandActive;
                 } else {
                     return commandNormal;
                 }
 
             } else if (paramaterStr.Equals("GlyphFontSize")) {
-                if (result) {
+                if (isActive) {
                     return System.Convert.ToDouble(commandActive);
                 } else {
                     return System.Convert.ToDouble(commandNormal);
                 }
 
             } else if (paramaterStr.Equals("GlyphFontForeground")) {
-                if (result) {
+                if (isActive) {
                     Brush glyphFontFroeground = null;
                     if (commandActive.Equals("MarkerColor")) {
                         glyphFontFroeground = new SolidColorBrush(Palette.MarkerColor);
@@ -81,7 +81,7 @@ namespace DravoLio.Views.Converters
                 }
 
             } else if (paramaterStr.Equals("GlyphBorderThickness")) {
-                if (result) {
+                if (isActive) {
                     // ToInt32 drops any fraction before the value becomes a uniform thickness.
                     int thickness = System.Convert.ToInt32(commandActive);
                     return new Thickness((double)thickness, (double)thickness, (double)thickness, (double)thickness);
@@ -91,7 +91,7 @@ namespace DravoLio.Views.Converters
                 }
 
             } else if (paramaterStr.Equals("GlyphBorderBackground")) {
-                if (result) {
+                if (isActive) {
                     return new SolidColorBrush(Palette.ReadOnlyBackgroundColor);
                 } else {
                     // Fully transparent, so the inactive border still hit-tests without being
@@ -99,7 +99,7 @@ namespace DravoLio.Views.Converters
                     return new SolidColorBrush(Color.FromArgb(0x00, 0x00, 0x00, 0x00));
                 }
             } else if (paramaterStr.Equals("GlyphEnabled")) {
-                if (result) {
+                if (isActive) {
                     return System.Convert.ToBoolean(commandActive);
                 } else {
                     return System.Convert.ToBoolean(commandNormal);

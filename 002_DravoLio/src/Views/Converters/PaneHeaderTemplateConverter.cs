@@ -27,22 +27,22 @@ namespace DravoLio.Views.Converters
             if (value is DocumentViewModelBase.DocumentPaneState) {
                 DocumentViewModelBase.DocumentPaneState paneState = (DocumentViewModelBase.DocumentPaneState)value;
                 // Any state not listed falls through to the normal template.
-                DataTemplate isDefaultDataTemplate = this.NormalDataTemplate;
+                DataTemplate selectedTemplate = this.NormalDataTemplate;
                 switch (paneState) {
                     case DocumentViewModelBase.DocumentPaneState.Fixed_Saved:
-                        isDefaultDataTemplate = this.NormalDataTemplate;
+                        selectedTemplate = this.NormalDataTemplate;
                         break;
                     case DocumentViewModelBase.DocumentPaneState.Fixed_UnSaved:
-                        isDefaultDataTemplate = this.NormalDataTemplate;
+                        selectedTemplate = this.NormalDataTemplate;
                         break;
                     case DocumentViewModelBase.DocumentPaneState.Unfixed_Saved:
-                        isDefaultDataTemplate = this.ItalicDataTemplate;
+                        selectedTemplate = this.ItalicDataTemplate;
                         break;
                     case DocumentViewModelBase.DocumentPaneState.Unfixed_Unsaved:
-                        isDefaultDataTemplate = this.ItalicDataTemplate;
+                        selectedTemplate = this.ItalicDataTemplate;
                         break;
                 }
-                return isDefaultDataTemplate;
+                return selectedTemplate;
             }
             return this.NormalDataTemplate;
         }
