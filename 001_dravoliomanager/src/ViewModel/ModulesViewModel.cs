@@ -110,7 +110,7 @@ namespace dravolio_manager.ViewModel
                     foreach (JToken jtemp in downJa)
                     {
                         JValue jv = (JValue)jtemp;
-                        downloadList.Add(((object)jv.Value).ToString());
+                        downloadList.Add(jv.Value.ToString());
                     }
                     module.DownloadList = downloadList;
                     //判断是否为可下载模块

@@ -668,7 +668,7 @@ namespace DravoLio.ViewModels
 
             vm.CurrentFileIsSaved = false;
             this.CurrentFileName = this.CurrentFileName.Replace("*", "").TrimEnd();
-            ((RadPane)this.CurrentPane).Header = (Object)this.CurrentFileName;
+            this.CurrentPane.Header = this.CurrentFileName;
         }
 
         /// <summary>
@@ -701,7 +701,7 @@ namespace DravoLio.ViewModels
 
                 this.CurrentFileIsSaved = false;
                 this.CurrentFileName = this.CurrentFileName.Replace("*", "").TrimEnd();
-                ((RadPane)this.CurrentPane).Header = (Object)this.CurrentFileName;
+                this.CurrentPane.Header = this.CurrentFileName;
             }
         }
 
@@ -1255,7 +1255,7 @@ namespace DravoLio.ViewModels
                 if (this.ConfirmDialogFlag)
                 {
                     this.CurrentFileName = this.CurrentFileName.Replace("*", "").TrimEnd();
-                    ((RadPane)this.CurrentPane).Header = (Object)this.CurrentFileName;
+                    this.CurrentPane.Header = this.CurrentFileName;
 
                     Explorer.DefaultWorkingDirectory = directory;
                     GlobalOptions.DefaultWorkingDirectory = directory;
@@ -1349,18 +1349,18 @@ namespace DravoLio.ViewModels
                 {
                     // The "*" is appended only once, and CurrentFileName then copies the header,
                     // including the marker.
-                    if (!((RadPane)this.CurrentPane).Header.ToString().Contains("*"))
+                    if (!this.CurrentPane.Header.ToString().Contains("*"))
                     {
-                        ((RadPane)this.CurrentPane).Header = ((RadPane)this.CurrentPane).Header + "*"; 
+                        this.CurrentPane.Header = this.CurrentPane.Header + "*"; 
                     }
-                    this.CurrentFileName = ((RadPane)this.CurrentPane).Header.ToString();
+                    this.CurrentFileName = this.CurrentPane.Header.ToString();
 
                     // The header template is swapped once, and the rename stops the swap from
                     // running again.
-                    if (((RadPane)this.CurrentPane).Name == "ManifestModelHeaderTemplate")
+                    if (this.CurrentPane.Name == "ManifestModelHeaderTemplate")
                     {
-                        ((RadPane)this.CurrentPane).HeaderTemplate = (DataTemplate)_resourceDictionary["CustomPaneHeaderTemplate"];
-                        ((RadPane)this.CurrentPane).Name = "CustomPaneHeaderTemplate";
+                        this.CurrentPane.HeaderTemplate = (DataTemplate)_resourceDictionary["CustomPaneHeaderTemplate"];
+                        this.CurrentPane.Name = "CustomPaneHeaderTemplate";
                     }
 
                     this.CurrentFileIsSaved = true;
@@ -1415,7 +1415,7 @@ namespace DravoLio.ViewModels
 
                 if (browser.CanExecuteJavascriptInMainFrame)
                 {
-                    if (((RadPane)this.CurrentPane).Header.ToString().Contains("*"))
+                    if (this.CurrentPane.Header.ToString().Contains("*"))
                     {
                         string message = Resources.EditFileTextChangedMessage;
 

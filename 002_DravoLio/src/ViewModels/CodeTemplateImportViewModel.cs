@@ -411,7 +411,7 @@ namespace DravoLio.ViewModels
                 {
                     // Visible lists share 860 units minus 7 per visible list. For example, 4
                     // visible lists give (860 - 28) / 4 = 208 each.
-                    option.Width = (int)(860 - (visibleNum * 7)) / visibleNum;
+                    option.Width = (860 - (visibleNum * 7)) / visibleNum;
                 }
             }
         }

@@ -442,12 +442,12 @@ namespace DravoLio.ViewModels
             {
                 foreach (var temp in _algorithm.ModuleMapDic[key])
                 {
-                    ModuleMapParam param = (ModuleMapParam)temp.CopySelf();
+                    ModuleMapParam param = temp.CopySelf();
                     if (jObject != null)
                     {
                         param.SetJsonData(jObject);
                     }
-                    moduleMapParams.Add((ModuleMapParam)param.CopySelf());
+                    moduleMapParams.Add(param.CopySelf());
                 }
 #if !SILVERLIGHT
                 if (!_defaultHorizontalradioInfosDic.ContainsKey(key))

@@ -1271,7 +1271,7 @@ namespace DravoLio.ViewModels {
                 // values the user entered are kept.
                 if (string.IsNullOrEmpty(mp.Unit) && dict_unit.ContainsKey(mp.Key))
                 {
-                    mp.Unit = ((JToken)dict_unit[mp.Key]).ToString();
+                    mp.Unit = dict_unit[mp.Key].ToString();
                     mp.IsDefaultUnit = true;
                 }
             }

@@ -1254,7 +1254,7 @@ namespace DravoLio.ViewModels
             Hashtable dict_data = hashtable["dict_data"] as Hashtable;
             string data_id = dict_data["data_id"] as string;
 
-            Views.Pojo.ProjectExplorer.DatasetPojo dataset = (Views.Pojo.ProjectExplorer.DatasetPojo)ProjectExplorer.FindDatasetPojoById(data_id);
+            Views.Pojo.ProjectExplorer.DatasetPojo dataset = ProjectExplorer.FindDatasetPojoById(data_id);
             // dataset may be null if the referenced data is no longer in the project, and then
             // building the prompt throws.
             if (_targetPojo != null)

@@ -298,7 +298,7 @@ namespace DravoLio.ViewModels
 
             //data pane init for display
             string data_id = dict_data["data_id"] as string;
-            DatasetPojo dataPojo = (DatasetPojo)ProjectExplorer.FindDatasetPojoById(data_id);
+            DatasetPojo dataPojo = ProjectExplorer.FindDatasetPojoById(data_id);
             if (_targetPojo != null && dataPojo != null)
             {
                 // The prompt is shown only when a target is set and the dataset still exists.
@@ -882,7 +882,7 @@ namespace DravoLio.ViewModels
                                     // The backend returns one message per culture, keyed by
                                     // culture name with '_' in place of '-'. For example, culture
                                     // "zh-CN" looks up key "zh_CN".
-                                    this.ThrowExceptionDialog((string)((Hashtable)messages)[Thread.CurrentThread.CurrentUICulture.Name.Replace("-", "_")]);
+                                    this.ThrowExceptionDialog((string)messages[Thread.CurrentThread.CurrentUICulture.Name.Replace("-", "_")]);
                                     return false;
 
                                 }

@@ -652,7 +652,7 @@ namespace DravoLio.ViewModels
         private void ItemClickHandler(object args)
         {
             RadRoutedEventArgs e = args as RadRoutedEventArgs;
-            RadTreeViewItem item = (RadTreeViewItem)((RadRoutedEventArgs)e).OriginalSource;
+            RadTreeViewItem item = (RadTreeViewItem)e.OriginalSource;
             ProjectPojo ProjectPojo = (ProjectPojo)item.DataContext;
             ProjectPojo.ProjectNodeType projectNodeType = ProjectPojo.NodeType;
             try
@@ -704,7 +704,7 @@ namespace DravoLio.ViewModels
         private void ItemClickLogic(object args)
         {
             RadRoutedEventArgs _e = args as RadRoutedEventArgs;
-            RadTreeViewItem _item = (RadTreeViewItem)((RadRoutedEventArgs)_e).OriginalSource;
+            RadTreeViewItem _item = (RadTreeViewItem)_e.OriginalSource;
             ProjectPojo projectPojo = (ProjectPojo)_item.DataContext;
             ProjectPojo.ProjectNodeType _projectNodeType = ((ProjectPojo)_item.DataContext).NodeType;
 
@@ -748,7 +748,7 @@ namespace DravoLio.ViewModels
         private void ItemDoubleClickLogic(object args)
         {
             RadRoutedEventArgs _e = args as RadRoutedEventArgs;
-            RadTreeViewItem _item = (RadTreeViewItem)((RadRoutedEventArgs)_e).OriginalSource;
+            RadTreeViewItem _item = (RadTreeViewItem)_e.OriginalSource;
             ProjectPojo.ProjectNodeType _projectNodeType = ((ProjectPojo)_item.DataContext).NodeType;
 
             switch (_projectNodeType)

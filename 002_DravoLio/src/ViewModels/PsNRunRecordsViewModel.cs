@@ -629,7 +629,7 @@ namespace DravoLio.ViewModels
                 // ends, SelectedModelItem is left on the last selected record.
                 foreach (var item in row.SelectedItems.OfType<RunRecordsDataPojo>())
                 {
-                    SelectedModelItem = item as RunRecordsDataPojo;
+                    SelectedModelItem = item;
 
                     string modFilePath = Path.GetDirectoryName(EnvironmentManager.ZipFilePath) + "\\" + SelectedModelItem.Name + ".mod";
 

@@ -600,7 +600,7 @@ namespace DravoLio.ViewModels
                         {
                             // The Contains check keeps repeated edits from appending a second
                             // marker.
-                            CurrentPane.Header = Convert.ToString(CurrentPane.Header + " *");
+                            CurrentPane.Header = CurrentPane.Header + " *";
                         }
                         // The file name is taken from the header, so it carries the marker that
                         // later checks look for.
@@ -621,7 +621,7 @@ namespace DravoLio.ViewModels
                     {
                         if (!CurrentPane.Header.ToString().Contains("*"))
                         {
-                            CurrentPane.Header = Convert.ToString(CurrentPane.Header + " *");
+                            CurrentPane.Header = CurrentPane.Header + " *";
                         }
                         CurrentFileName = Convert.ToString(CurrentPane.Header);
                         CurrentFileIsSaved = true;

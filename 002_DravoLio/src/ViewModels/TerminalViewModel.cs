@@ -267,7 +267,7 @@ namespace DravoLio.ViewModels
         {
             if (msg.Notification == "TerminalInit")
             {
-                _terminalDockPanel = msg.Content as DockPanel;
+                _terminalDockPanel = msg.Content;
             }
         }
         private void NotificationMessageReceived(NotificationMessage<ChromiumWebBrowser> msg)
@@ -276,7 +276,7 @@ namespace DravoLio.ViewModels
             {
                 DispatcherHelper.UIDispatcher.Invoke(() =>
                 {
-                    ChromiumWebBrowser browserToDelete = msg.Content as ChromiumWebBrowser;
+                    ChromiumWebBrowser browserToDelete = msg.Content;
                     string deleteKey = _browserManager.GetKeyByBrowser(browserToDelete);
                     // Relies on _radToolBar, which is only set once a terminal has been added
                     // through the toolbar.

@@ -211,7 +211,7 @@ namespace DravoLio.ViewModels
             {
                 try
                 {
-                    return ((JObject)VarianceStruct)["formula"].ToString();
+                    return VarianceStruct["formula"].ToString();
                 }
                 catch (Exception ex)
                 {
@@ -221,9 +221,9 @@ namespace DravoLio.ViewModels
             set
             {
                 // Null is ignored; an empty string is a valid formula.
-                if (((JObject)VarianceStruct)["formula"].ToString() != value && value != null)
+                if (VarianceStruct["formula"].ToString() != value && value != null)
                 {
-                    ((JObject)VarianceStruct)["formula"] = value;
+                    VarianceStruct["formula"] = value;
                     OnPropertyChanged("Formula");
                     // The header list is rebuilt before HasIntercept is set again, so the choices
                     // follow the formula's intercept state.
@@ -238,7 +238,7 @@ namespace DravoLio.ViewModels
             {
                 try
                 {
-                    return ((JObject)VarianceStruct)["subject"].ToString();
+                    return VarianceStruct["subject"].ToString();
                 }
                 catch (System.Exception ex)
                 {
@@ -247,9 +247,9 @@ namespace DravoLio.ViewModels
             }
             set
             {
-                if (((JObject)VarianceStruct)["subject"].ToString() != value)
+                if (VarianceStruct["subject"].ToString() != value)
                 {
-                    ((JObject)VarianceStruct)["subject"] = value;
+                    VarianceStruct["subject"] = value;
                     OnPropertyChanged("Subject");
                 }
             }
@@ -260,7 +260,7 @@ namespace DravoLio.ViewModels
             {
                 try
                 {
-                    return ((JObject)VarianceStruct)["group"].ToString();
+                    return VarianceStruct["group"].ToString();
                 }
                 catch (System.Exception ex)
                 {
@@ -269,9 +269,9 @@ namespace DravoLio.ViewModels
             }
             set
             {
-                if (((JObject)VarianceStruct)["group"].ToString() != value)
+                if (VarianceStruct["group"].ToString() != value)
                 {
-                    ((JObject)VarianceStruct)["group"] = value;
+                    VarianceStruct["group"] = value;
                     OnPropertyChanged("Group");
                 }
             }
@@ -406,7 +406,7 @@ namespace DravoLio.ViewModels
             // used at load time.
             CheckArgs(((JObject)VarianceStruct["structure"])["type"].ToString());
 
-            UpdateFormulaHeaderParamsByIntercept(((JObject)VarianceStruct)["formula"].ToString());
+            UpdateFormulaHeaderParamsByIntercept(VarianceStruct["formula"].ToString());
             HasIntercept = regex.IsMatch(Formula);
         }
 

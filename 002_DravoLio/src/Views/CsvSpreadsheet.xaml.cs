@@ -104,13 +104,13 @@ namespace DravoLio.Views
             if (string.IsNullOrEmpty(this.CsvFilePath) || !File.Exists(this.CsvFilePath))
             {
                 //默认RadSpreadsheet空白文档样式
-                _spreadsheet = (RadSpreadsheet)this.csvSpreadsheet;
+                _spreadsheet = this.csvSpreadsheet;
                 _spreadsheet.Height = double.NaN; //数据行数不定，调整Spreadsheet高度
                 _spreadsheet.Style = (Style)_resourceDictionary["CsvRadSpreadsheetStyle"];
                 return;
             }
             //csv格式文件，进行处理后导入
-            _spreadsheet = (RadSpreadsheet)this.csvSpreadsheet;
+            _spreadsheet = this.csvSpreadsheet;
             _spreadsheet.Height = double.NaN; //数据行数不定，调整Spreadsheet高度
             _spreadsheet.Style = (Style)_resourceDictionary["CsvRadSpreadsheetStyle"];
 
@@ -199,7 +199,7 @@ namespace DravoLio.Views
                 (Telerik.Windows.Controls.VisualStudio2013Palette.Palette.ReadOnlyBackgroundColor));
 
                 // ColumnCount counts columns, so index right_col is one past the last used column.
-                int right_col = (int)worksheet.UsedCellRange.ColumnCount;
+                int right_col = worksheet.UsedCellRange.ColumnCount;
 
                 // 设置列标签样式
                 _spreadsheet.ActiveWorksheet.Cells[new CellIndex(0, 0), new CellIndex(0, right_col - 1)].SetFill(fill);

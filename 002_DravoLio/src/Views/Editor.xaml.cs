@@ -59,7 +59,7 @@ namespace DravoLio.Views
 
             // Assumes every pane content is a UserControl; its DataContext may be any type, so
             // only DocumentViewModelBase is changed.
-            var document = ((UserControl)((RadPane)pane).Content).DataContext;
+            var document = ((UserControl)pane.Content).DataContext;
             if (document is DocumentViewModelBase)
             {
                 (document as DocumentViewModelBase).DocumentState = DocumentViewModelBase.DocumentPaneState.Fixed_Saved;

@@ -324,7 +324,7 @@ namespace DravoLio.Services.Logics
             {
                 IEnumerable<XElement> lstElementQuery = from attach in resultElement.Elements("lst")
                                                         where attach.Attribute("model_abs_path").Value == keyFilePath
-                                                        select (XElement)attach;
+                                                        select attach;
                 if (lstElementQuery.Count() > 0)
                 {
                     // Only the first matching lst element is used. Any later duplicates for the
@@ -480,7 +480,7 @@ namespace DravoLio.Services.Logics
                                                            where attach.Attribute("type").Value == "nonmem-model"
                                                            where attach.Attribute("key").Value == key
                                                            where attach.Attribute("attribute").Value == attribute
-                                                           select (XElement)attach;
+                                                           select attach;
 
                     if (plotAssetQuery.Count() > 0)
                     {
@@ -1031,7 +1031,7 @@ namespace DravoLio.Services.Logics
 
             IEnumerable<XElement> lstElementQuery = from lstNode in rootElement.Element("external").Element("nonmem").Element("results").Elements("lst")
                                                     where lstNode.Attribute("model_abs_path").Value == modFilePath
-                                                    select (XElement)lstNode;
+                                                    select lstNode;
             // An existing lst node for the model is repointed to the PsN results. Otherwise a new
             // one is created with empty result attributes that UpdateLstScannerInfo fills later.
             if (lstElementQuery.Count() > 0)

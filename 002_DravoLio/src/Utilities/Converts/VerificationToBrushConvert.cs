@@ -35,20 +35,19 @@ namespace DravoLio.Utilities.Converts
                 switch (project.NodeType)
                 {
                     case ProjectPojo.ProjectNodeType.Workflow:
-                        // The double cast through object compiles regardless of the declared types
-                        // and throws at runtime if the node is not really a WorkflowPojo.
-                        workflow = (WorkflowPojo)(object)project;
+                        // The cast throws at runtime if the node is not really a WorkflowPojo.
+                        workflow = (WorkflowPojo)project;
                         break;
                     case ProjectPojo.ProjectNodeType.Result:
                         {
                             // A result may sit directly under a workflow or inside a Results
                             // folder under it; both layouts are checked.
                             if (project.Parent.NodeType == ProjectPojo.ProjectNodeType.Workflow)
-                                workflow = (WorkflowPojo)(object)project.Parent;
+                                workflow = (WorkflowPojo)project.Parent;
                             // Parent and grandparent are dereferenced without null checks, so a
                             // Result node needs both ancestors present.
                             if (project.Parent.NodeType == ProjectPojo.ProjectNodeType.Results && project.Parent.Parent.NodeType == ProjectPojo.ProjectNodeType.Workflow)
-                                workflow = (WorkflowPojo)(object)project.Parent.Parent;
+                                workflow = (WorkflowPojo)project.Parent.Parent;
                         }
                         break;
                 }

@@ -88,7 +88,7 @@ namespace DravoLio.Utilities.Helpers
             decimal value = 0.0M;
             try {
                 if (str.Contains("E+") || str.Contains("E-")) {
-                    value = Convert.ToDecimal(decimal.Parse(str, System.Globalization.NumberStyles.Float));
+                    value = decimal.Parse(str, System.Globalization.NumberStyles.Float);
                 }
                 else {
                     decimal.TryParse(str, System.Globalization.NumberStyles.Float, CultureInfo.CurrentCulture, out value);

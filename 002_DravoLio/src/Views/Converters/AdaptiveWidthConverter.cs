@@ -36,9 +36,9 @@ namespace DravoLio.Views.Converters
                 if (decreaseWidth > 0) {
                     // With extent 260 and a text width of 30, the total is 290, so the text
                     // exceeds the limit by 29. The cut is 15 - wordCount + 2 + 2 characters.
-                    truncatLimit = 15 - wordCount + (int)spaceToBeOccupied / 10 + (int)decreaseWidth / 10;
+                    truncatLimit = 15 - wordCount + spaceToBeOccupied / 10 + decreaseWidth / 10;
                 } else {
-                    truncatLimit = 20 - wordCount + (int)spaceToBeOccupied / 10;
+                    truncatLimit = 20 - wordCount + spaceToBeOccupied / 10;
                 }
 
                 values[0] = FileHelper.StringTruncat(values[0].ToString(), truncatLimit, "...");

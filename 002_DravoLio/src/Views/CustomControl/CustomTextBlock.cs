@@ -47,7 +47,7 @@ namespace DravoLio.Views.CustomControl
 
         public Object CommandParameter
         {
-            get { return (Object)GetValue(CommandParameterProperty); }
+            get { return GetValue(CommandParameterProperty); }
             set { SetValue(CommandParameterProperty, value); }
         }
     }

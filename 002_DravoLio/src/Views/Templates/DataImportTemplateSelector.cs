@@ -18,7 +18,7 @@ namespace DravoLio.Views.Templates
         {
 
             // NONMEM is the fallback for null items and labels matching neither text.
-            DataTemplate dt = NONMEMDataTemplate as DataTemplate;
+            DataTemplate dt = NONMEMDataTemplate;
             if (item != null)
             {
                 string t = (string)item;

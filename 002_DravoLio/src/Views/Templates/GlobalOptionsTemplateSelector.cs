@@ -20,7 +20,7 @@ namespace DravoLio.Views.Templates
         {
 
             // General is the fallback for null items, empty titles and unknown titles.
-            DataTemplate dt = GeneralTemplate as DataTemplate;
+            DataTemplate dt = GeneralTemplate;
             if (item != null)
             {
                 // Items must be Option or the cast throws.

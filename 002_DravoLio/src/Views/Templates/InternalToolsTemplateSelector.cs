@@ -14,7 +14,7 @@ namespace DravoLio.Views.Templates
         public override DataTemplate SelectTemplate(Object item, DependencyObject container)
         {
 
-            DataTemplate dt = VPCResultsTemplate as DataTemplate;
+            DataTemplate dt = VPCResultsTemplate;
             if (item != null)
             {
                 // Items must be Option or the cast throws.
