@@ -125,8 +125,7 @@ namespace dravolio_manager.ViewModel
         {
             get
             {
-                string d = this._updateLog;
-                return d;
+                return this._updateLog;
             }
             set
             {

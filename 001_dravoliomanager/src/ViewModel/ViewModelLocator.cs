@@ -23,10 +23,7 @@ namespace dravolio_manager.ViewModel
 
         public static ViewModelLocator GetInstance()
         {
-            ViewModelLocator obj = null;
-            obj = (ViewModelLocator)Application.Current.Resources["Locator"];
-
-            return obj;
+            return (ViewModelLocator)Application.Current.Resources["Locator"];
         }
 
         public MainViewModel Main

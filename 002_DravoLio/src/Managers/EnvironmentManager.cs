@@ -117,8 +117,7 @@ namespace DravoLio.Managers
         {
             get
             {
-                var valueFromPlugins = _hasAlgorithmModule;
-                return valueFromPlugins;
+                return _hasAlgorithmModule;
             }
         }
 
@@ -128,8 +127,7 @@ namespace DravoLio.Managers
         {
             get
             {
-                var valueFromPlugins = _currentEnvironmentMode;
-                return valueFromPlugins;
+                return _currentEnvironmentMode;
             }
         }
 

@@ -240,7 +240,6 @@ namespace DravoLio.ViewModels
         {
             get
             {
-                var getter = _currentFileIsSaved;
                 return _currentFileIsSaved;
             }
             set
@@ -258,7 +257,6 @@ namespace DravoLio.ViewModels
         {
             get
             {
-                var getter = _checkedPlotFlag;
                 return _checkedPlotFlag;
             }
             set
@@ -368,7 +366,6 @@ namespace DravoLio.ViewModels
         {
             get
             {
-                var getter = _checkedSelectAll;
                 return _checkedSelectAll;
             }
             set
@@ -385,7 +382,6 @@ namespace DravoLio.ViewModels
         {
             get
             {
-                var getter = _checkedGofPlot;
                 return _checkedGofPlot;
             }
             set
@@ -402,7 +398,6 @@ namespace DravoLio.ViewModels
         {
             get
             {
-                var getter = _checkedIndFitPlot;
                 return _checkedIndFitPlot;
             }
             set
@@ -451,7 +446,6 @@ namespace DravoLio.ViewModels
         {
             get
             {
-                var getter = _checkedCorrPlot;
                 return _checkedCorrPlot;
             }
             set

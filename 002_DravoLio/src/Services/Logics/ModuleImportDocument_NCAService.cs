@@ -37,8 +37,7 @@ namespace DravoLio.Services.Logics
             // to "/env/{workflowId}", so the Url must be set right before every call on the same
             // proxy instance.
             this._moduleProxy.Url = "http://127.0.0.1:" + Common.EbtPort + "/env/" + workflowId;
-            XmlRpcStruct result = this._moduleProxy.FetchParams();
-            return result;
+            return this._moduleProxy.FetchParams();
         }
 
         /// <summary>
@@ -50,8 +49,7 @@ namespace DravoLio.Services.Logics
             // Deserialization goes to "/env" without the workflow id; the id travels as an
             // argument instead.
             this._moduleProxy.Url = "http://127.0.0.1:" + Common.EbtPort + "/env";
-            XmlRpcStruct result = this._moduleProxy.JsonDeserialize(projPath, workflowId);
-            return result;
+            return this._moduleProxy.JsonDeserialize(projPath, workflowId);
         }
 
         /// <summary>
@@ -61,8 +59,7 @@ namespace DravoLio.Services.Logics
         private XmlRpcStruct JsonSerialize(string projPath, string workflowId)
         {
             this._moduleProxy.Url = "http://127.0.0.1:" + Common.EbtPort + "/env/" + workflowId;
-            XmlRpcStruct result = this._moduleProxy.JsonSerialize(projPath, workflowId);
-            return result;
+            return this._moduleProxy.JsonSerialize(projPath, workflowId);
         }
 
         /// <summary>
@@ -72,8 +69,7 @@ namespace DravoLio.Services.Logics
         private XmlRpcStruct Compute(string workflowId)
         {
             this._moduleProxy.Url = "http://127.0.0.1:" + Common.EbtPort + "/env/" + workflowId;
-            XmlRpcStruct result = this._moduleProxy.Compute();
-            return result;
+            return this._moduleProxy.Compute();
         }
 
         /// <summary>
@@ -84,8 +80,7 @@ namespace DravoLio.Services.Logics
         {
             this._moduleProxy.Url = "http://127.0.0.1:" + Common.EbtPort + "/env/" + workflowId;
 
-            XmlRpcStruct result = this._moduleProxy.Update(path_masproj, dict_data, dict_data_dose, dict_data_slope_selector, dict_setting_params);
-            return result;
+            return this._moduleProxy.Update(path_masproj, dict_data, dict_data_dose, dict_data_slope_selector, dict_setting_params);
         }
 
         /// <summary>
@@ -100,8 +95,7 @@ namespace DravoLio.Services.Logics
         public XmlRpcStruct NcaResultToFile(string tmp_dir, string path_masproj, string file_uuid, string cell_farmat, string workflowId)
         {
             this._moduleProxy.Url = "http://127.0.0.1:" + Common.EbtPort + "/env/" + workflowId;
-            XmlRpcStruct result = this._moduleProxy.NcaResultToFile(tmp_dir, path_masproj, file_uuid, cell_farmat);
-            return result;
+            return this._moduleProxy.NcaResultToFile(tmp_dir, path_masproj, file_uuid, cell_farmat);
         }
 
         /// <summary>
@@ -119,8 +113,7 @@ namespace DravoLio.Services.Logics
             // Figure calls use the "/plot" endpoint, and dose and slope file creation use "/nca",
             // both without a workflow id.
             this._moduleProxy.Url = "http://127.0.0.1:" + Common.EbtPort + "/plot";
-            XmlRpcStruct result = this._moduleProxy.SlopeSelectorFigure(path_masproj, data_id, graph_id, sort, time_var_name, dv_var_name);
-            return result;
+            return this._moduleProxy.SlopeSelectorFigure(path_masproj, data_id, graph_id, sort, time_var_name, dv_var_name);
         }
 
         /// <summary>
@@ -132,8 +125,7 @@ namespace DravoLio.Services.Logics
         public XmlRpcStruct UpdateSlopeSelectorFigureBySlopeData(string slope_graph_id, string slope_file_path)
         {
             this._moduleProxy.Url = "http://127.0.0.1:" + Common.EbtPort + "/plot";
-            XmlRpcStruct result = this._moduleProxy.UpdateSlopeSelectorFigureBySlopeData(slope_graph_id, slope_file_path);
-            return result;
+            return this._moduleProxy.UpdateSlopeSelectorFigureBySlopeData(slope_graph_id, slope_file_path);
         }
 
         /// <summary>
@@ -143,8 +135,7 @@ namespace DravoLio.Services.Logics
         private XmlRpcStruct GetModuleType(string workflowId)
         {
             this._moduleProxy.Url = "http://127.0.0.1:" + Common.EbtPort + "/env/" + workflowId;
-            XmlRpcStruct result = this._moduleProxy.GetModuleType();
-            return result;
+            return this._moduleProxy.GetModuleType();
         }
 
         /// <summary>
@@ -161,8 +152,7 @@ namespace DravoLio.Services.Logics
         public XmlRpcStruct NewFileDose(string path_csv, string path_masproj, string data_id, string admin_type, string[] sort, string[] stratify_on, string mode)
         {
             this._moduleProxy.Url = "http://127.0.0.1:" + Common.EbtPort + "/nca";
-            XmlRpcStruct result = this._moduleProxy.NewFileDose(path_csv, path_masproj, data_id, admin_type, sort, stratify_on, mode);
-            return result;
+            return this._moduleProxy.NewFileDose(path_csv, path_masproj, data_id, admin_type, sort, stratify_on, mode);
         }
 
         /// <summary>
@@ -178,8 +168,7 @@ namespace DravoLio.Services.Logics
         public XmlRpcStruct NewFileSlope(string path_csv, string path_masproj, string data_id, string slope_graph_id, string[] sort, string time_var_name)
         {
             this._moduleProxy.Url = "http://127.0.0.1:" + Common.EbtPort + "/nca";
-            XmlRpcStruct result = this._moduleProxy.NewFileSlope(path_csv, path_masproj, data_id, slope_graph_id, sort, time_var_name);
-            return result;
+            return this._moduleProxy.NewFileSlope(path_csv, path_masproj, data_id, slope_graph_id, sort, time_var_name);
         }
 
         /// <summary>
@@ -198,8 +187,7 @@ namespace DravoLio.Services.Logics
             // Object creation uses the proxy-manager proxy at "/env" and returns the workflow id
             // reported by the backend.
             this._proxy.Url = "http://127.0.0.1:" + Common.EbtPort + "/env";
-            string workflowIdReturn = this._proxy.Create_obj(apiName, workflowId, path_masproj, dict_data, dict_data_dose, dict_data_slope_selector, dict_setting_params);
-            return workflowIdReturn;
+            return this._proxy.Create_obj(apiName, workflowId, path_masproj, dict_data, dict_data_dose, dict_data_slope_selector, dict_setting_params);
         }
 
         /// <summary>
@@ -216,8 +204,7 @@ namespace DravoLio.Services.Logics
             // Validation uses the proxy-manager proxy on "/nca", unlike the model calls made
             // through the module proxy.
             this._proxy.Url = "http://127.0.0.1:" + Common.EbtPort + "/nca";
-            XmlRpcStruct result = this._proxy.ValidateNcaModelData(path_masproj, dict_data, dict_data_dose, dict_data_slope_selector, dict_setting_params);
-            return result;
+            return this._proxy.ValidateNcaModelData(path_masproj, dict_data, dict_data_dose, dict_data_slope_selector, dict_setting_params);
         }
 
         /// <summary>
