@@ -156,11 +156,14 @@ namespace DravoLio.Utilities.Attribute
             public IMessage SyncProcessMessage(IMessage msg)
             {
                 IMessage reply = null;
+                var mutexDecoratorAttribute = msg is IMethodCallMessage methodCallMessage
+                    ? _MethodAttributes.GetOrAdd(methodCallMessage.MethodBase,
+                        m => System.Attribute.GetCustomAttribute(m,
+                            typeof(MutexDecoratorMethodAttribute)) as MutexDecoratorMethodAttribute)
+                    : null;
                 // Calls that are not method calls, and methods without
                 // MutexDecoratorMethodAttribute, go straight through without locking.
-                if (!(msg is IMethodCallMessage methodCallMessage) ||
-                    System.Attribute.GetCustomAttribute(methodCallMessage.MethodBase,
-                        typeof(MutexDecoratorMethodAttribute)) == null)
+                if (mutexDecoratorAttribute == null)
                     // isn't a method call message
                     // or isn't decorated with the attribute
                 {
@@ -168,10 +171,6 @@ namespace DravoLio.Utilities.Attribute
                 }
                 else
                 {
-                    var mutexDecoratorAttribute = _MethodAttributes.GetOrAdd(methodCallMessage.MethodBase,
-                        m => System.Attribute.GetCustomAttribute(m,
-                            typeof(MutexDecoratorMethodAttribute)) as MutexDecoratorMethodAttribute);
-
                     Console.WriteLine("todo");
                     // A Mutex belongs to the thread that took it, so ReleaseMutex must run on the
                     // same thread, and the finally block below guarantees that.
