@@ -61,7 +61,7 @@ namespace DravoLio.Views.CustomControl
             var generator = this.datagrid.ItemContainerGenerator;
             // The row index comes from the item's realized container, so it is only meaningful for
             // rows that are currently generated.
-            var rowSequence = cells.Select(c => generator.IndexFromContainer(generator.ContainerFromItem(c.Item))).Where(i => i >= 0);
+            var rowSequence = cells.Select(c => generator.IndexFromContainer(generator.ContainerFromItem(c.Item))).Where(i => i >= 0).ToList();
             var columnSequence = cells.Select(c => c.Column.DisplayIndex);
             if (!rowSequence.Any())
             {
