@@ -44,6 +44,23 @@ namespace DravoLio.Tests
             }
         }
 
+        [Test]
+        public void ListingSubdirectoriesKeepsThem()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(path, "run1"));
+            File.WriteAllText(Path.Combine(path, "run1", "psn.lst"), "lst");
+            try
+            {
+                CollectionAssert.AreEqual(new[] { "run1" }, Array.ConvertAll(FileHelper.GetSubDirectory(path), d => d.Name));
+                Assert.IsTrue(File.Exists(Path.Combine(path, "run1", "psn.lst")));
+            }
+            finally
+            {
+                Directory.Delete(path, true);
+            }
+        }
+
         /// <summary>
         /// A NONMEM table is read with the engine FileHelper.ParseFitResultFile uses (that method
         /// itself shows a WPF message box on a missing file, so Mono cannot load it) and written

@@ -563,17 +563,6 @@ namespace DravoLio.Utilities.Helpers
         {
             var di = new DirectoryInfo(path);
             var subDirs = di.GetDirectories();
-            try
-            {
-                foreach (var dir in subDirs)
-                {
-                    dir.Delete(true);
-                }
-            }
-            catch (Exception ex)
-            {
-                _logger.Error(ex.Message);
-            }
             return subDirs;
         }
 
