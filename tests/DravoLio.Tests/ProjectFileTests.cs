@@ -97,6 +97,23 @@ namespace DravoLio.Tests
         }
 
         [Test]
+        public void AFailedSaveKeepsTheEntryItWouldReplace()
+        {
+            new ProjectEnvironment().Init(_projectPath);
+            string source = Path.Combine(_directory, "d1.xml");
+            File.WriteAllText(source, "<data/>");
+            ProjectHelper.GetInstance().SaveFile(_projectPath, source, "data/d1.xml");
+
+            // The temp file to store is gone.
+            ProjectHelper.GetInstance().SaveFile(_projectPath, Path.Combine(_directory, "missing.xml"), "manifest.xml");
+            // The document cannot be staged: the temp folder has no data subfolder.
+            ProjectHelper.GetInstance().Save(_projectPath, "data/d1.xml", new XDocument(new XElement("other")));
+
+            Assert.AreEqual("data", ProjectHelper.GetInstance().OpenFile(_projectPath, "data/d1.xml").Root.Name.LocalName);
+            Assert.IsTrue(ProjectFileRecoveryHelper.ValidateXmlInMasproj(_projectPath, EnvironmentMode.Project));
+        }
+
+        [Test]
         public void ACopiedDatasetKeepsItsDataWhenTheOriginalIsDeleted()
         {
             // The archive side of the project tree's copy and delete: ProjectExplorerViewModel's

@@ -82,15 +82,14 @@ namespace DravoLio.Utilities.Helpers
                 using (ZipArchive archive = GetZipArchive(projectPath, ZipArchiveMode.Update))
                 {
                     ZipArchiveEntry entry = archive.GetEntry(entryName);
+                    archive.CreateEntryFromFile(tempSavePath, entryName);
                     if (entry != null)
                     {
-                        // The existing entry is removed first, because CreateEntryFromFile always
-                        // adds a new entry and would otherwise leave two entries with the same
-                        // name.
+                        // The existing entry is removed once the new one is written, because
+                        // CreateEntryFromFile always adds a new entry and would otherwise leave
+                        // two entries with the same name. A failed write leaves the old one.
                         entry.Delete();
                     }
-
-                    archive.CreateEntryFromFile(tempSavePath, entryName);
                 }
 
             }
@@ -113,12 +112,11 @@ namespace DravoLio.Utilities.Helpers
                 {
                     // The entry lives under extensions/, so the old one is looked up there and replaced.
                     ZipArchiveEntry entry = archive.GetEntry(EXTENSIONS_DIRECTORY_NAME + entryName);
+                    archive.CreateEntryFromFile(tempSavePath, EXTENSIONS_DIRECTORY_NAME + entryName);
                     if (entry != null)
                     {
                         entry.Delete();
                     }
-
-                    archive.CreateEntryFromFile(tempSavePath, EXTENSIONS_DIRECTORY_NAME + entryName);
                 }
 
             }
@@ -404,17 +402,17 @@ namespace DravoLio.Utilities.Helpers
                 using (ZipArchive archive = GetZipArchive(zipFileName, ZipArchiveMode.Update))
                 {
                     ZipArchiveEntry entry = archive.GetEntry(entryName);
+
+                    // The document is staged in the project temp directory under the entry name.
+                    // An entryName that contains a folder such as data/x.xml needs that subfolder
+                    // to exist there; until the new entry is written the old one stays.
+                    string tempDocPath = Common.ProjectTempDirectory + "\\" + entryName;
+                    doc.Save(tempDocPath);
+                    archive.CreateEntryFromFile(tempDocPath, entryName);
                     if (entry != null)
                     {
                         entry.Delete();
                     }
-
-                    // The document is staged in the project temp directory under the entry name.
-                    // An entryName that contains a folder such as data/x.xml needs that subfolder
-                    // to exist there.
-                    string tempDocPath = Common.ProjectTempDirectory + "\\" + entryName;
-                    doc.Save(tempDocPath);
-                    archive.CreateEntryFromFile(tempDocPath, entryName);
                 }
             }
             catch (Exception ex)
