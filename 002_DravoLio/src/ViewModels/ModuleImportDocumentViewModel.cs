@@ -491,13 +491,16 @@ namespace DravoLio.ViewModels
             CanSelectModule = false;
             DisplayPath = Path.GetFileNameWithoutExtension(EnvironmentManager.ZipFilePath) + " > " + NGettext.Wpf.Translation._("分析轨迹") + " > " + pojo.Name;
             string filePath = AllTempDirectory + pojo.ID + ModuleImportDocumentViewModel.DRAVOLIO_JSON;
-            // Extraction is retried after JsonDeserializeToMasjson reports success. The loop exits
-            // only when extraction succeeds, or when the conversion returns false or throws.
+            // Extraction is retried once after JsonDeserializeToMasjson reports success. The loop
+            // exits when extraction succeeds, when the conversion returns false or throws, or when
+            // extraction fails again after a conversion.
+            bool converted = false;
             while (!ProjectHelper.GetInstance().ExtractFile(EnvironmentManager.ZipFilePath, "data/" + pojo.ID + DRAVOLIO_JSON, filePath))
             {
                 try
                 {
-                    if (!service.JsonDeserializeToMasjson(EnvironmentManager.ZipFilePath, pojo)) return false;
+                    if (converted || !service.JsonDeserializeToMasjson(EnvironmentManager.ZipFilePath, pojo)) return false;
+                    converted = true;
                 }
                 catch (Exception e)
                 {
