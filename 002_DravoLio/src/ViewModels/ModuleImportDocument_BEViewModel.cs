@@ -718,6 +718,11 @@ namespace DravoLio.ViewModels
                         ProjectPojo projectPojo = ProjectExplorer.FindProjectPojoById(JWorkflowData[DICT_DATA]["data_id"].ToString());
                         ModuleDataMapParams.Clear();
                         InitMapParams(value, null, ModuleDataMapParams);
+                        // A cleared dataset leaves an empty data_id, which finds no node.
+                        if (projectPojo == null)
+                        {
+                            return;
+                        }
                         JObject dict_data = (JObject)JWorkflowData[DICT_DATA];
                         if (((JValue)dict_data["data_id"]) != null && ((JValue)dict_data["data_id"]).ToString() != projectPojo.ID)
                         {
