@@ -840,9 +840,11 @@ namespace DravoLio.ViewModels
                 {
                     string dataId = System.Guid.NewGuid().ToString();
                     rpcStruct = _dataImporterProxy.Import2Masproj(masprojPath, tempPath, dataId);
-                    // The result is checked only to show an alert; the steps after it run either
-                    // way.
-                    ValidateXmlRpcResult(rpcStruct);
+                    // A failed import shows an alert and keeps the window open.
+                    if (!ValidateXmlRpcResult(rpcStruct))
+                    {
+                        return;
+                    }
                     string name = FileHelper.GetFileShortName(this.FilePath);
                     if (File.Exists(masprojPath))
                     {
@@ -856,7 +858,10 @@ namespace DravoLio.ViewModels
                 else
                 {
                     rpcStruct = _dataImporterProxy.Import2Masproj(masprojPath, tempPath, _dataId);
-                    ValidateXmlRpcResult(rpcStruct);
+                    if (!ValidateXmlRpcResult(rpcStruct))
+                    {
+                        return;
+                    }
                     this.ProjectExplorer.UpdateReferencePojoVerifcationById(_dataId);
                 }
 
@@ -866,8 +871,8 @@ namespace DravoLio.ViewModels
                 ThrowExceptionDialog(ex.Message);
                 return;
             }
-            // The window is closed only after a successful import; the catch returns early and
-            // keeps it open.
+            // The window is closed only after a successful import; a failed status and the catch
+            // return early and keep it open.
             var window = sender as RadWindow;
             DispatcherHelper.UIDispatcher.Invoke((Action)(() =>
             {
