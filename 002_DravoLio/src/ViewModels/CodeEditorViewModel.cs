@@ -31,6 +31,7 @@ using CefSharp.Wpf;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
 using System.Threading;
+using System.Threading.Tasks;
 
 using Resources = DravoLio.Startup.Localization.Languages.CodeEditor.Resources;
 using CommonResources = DravoLio.Startup.Localization.Languages.Common.Resources;
@@ -464,9 +465,9 @@ namespace DravoLio.ViewModels
         #region Command Initialize Method
         private void InitCommands()
         {
-            SaveFileCommand = new RelayCommand<Object>(x =>
+            SaveFileCommand = new RelayCommand<Object>(async x =>
             {
-                this.SaveFileHandler(x);
+                await this.SaveFileHandler(x);
             });
 
             TextChangedCommand = new RelayCommand<Object>(x =>
@@ -606,7 +607,7 @@ namespace DravoLio.ViewModels
         /// cancelling leaves the tab unsaved. args must be the ChromiumWebBrowser whose DataContext
         /// is this view model; a null args throws on the first dereference.
         /// </summary>
-        public async void SaveFileHandler(Object args)
+        public async Task SaveFileHandler(Object args)
         {
             // A new file is written as UTF-8. An existing file is rewritten with Encoding.Default,
             // the system ANSI code page, so characters outside that page are not kept.
@@ -854,11 +855,11 @@ namespace DravoLio.ViewModels
         /// Runs the model with the nmgo command. It stops if the user declines to save or declines
         /// to change the working directory; both validators return true to mean abort.
         /// </summary>
-        private void WfnExecuteHandler(Object args)
+        private async void WfnExecuteHandler(Object args)
         {
             var browser = args as ChromiumWebBrowser;
 
-            if (ValidateCurrentFileIsSaved(browser))
+            if (await ValidateCurrentFileIsSaved(browser))
             {
                 return;
             }
@@ -919,11 +920,11 @@ namespace DravoLio.ViewModels
         /// Runs the PsN "execute" command with the file name. Unlike the nmgo path, no environment
         /// variable is set and there is no pause.
         /// </summary>
-        private void PsnExecuteHandler(Object args)
+        private async void PsnExecuteHandler(Object args)
         {
             var browser = args as ChromiumWebBrowser;
 
-            if (ValidateCurrentFileIsSaved(browser))
+            if (await ValidateCurrentFileIsSaved(browser))
             {
                 return;
             }
@@ -956,9 +957,9 @@ namespace DravoLio.ViewModels
         /// at a preset page. They share the same save and directory checks and close the
         /// split-button menu first.
         /// </summary>
-        private void WfnBoostrapExecuteHandler(Object args)
+        private async void WfnBoostrapExecuteHandler(Object args)
         {
-            if (ValidateCurrentFileIsSaved())
+            if (await ValidateCurrentFileIsSaved())
             {
                 return;
             }
@@ -994,9 +995,9 @@ namespace DravoLio.ViewModels
             OpenWindow(dialog);
         }
 
-        private void PsnVpcExecuteHandler(Object args)
+        private async void PsnVpcExecuteHandler(Object args)
         {
-            if (ValidateCurrentFileIsSaved())
+            if (await ValidateCurrentFileIsSaved())
             {
                 return;
             }
@@ -1043,9 +1044,9 @@ namespace DravoLio.ViewModels
         }
 
 
-        private void PsnBoostrapExecuteHandler(Object args)
+        private async void PsnBoostrapExecuteHandler(Object args)
         {
-            if (ValidateCurrentFileIsSaved())
+            if (await ValidateCurrentFileIsSaved())
             {
                 return;
             }
@@ -1085,9 +1086,9 @@ namespace DravoLio.ViewModels
             OpenWindow(dialog);
         }
 
-        private void PsnRunrecordExecuteHandler(Object args)
+        private async void PsnRunrecordExecuteHandler(Object args)
         {
-            if (ValidateCurrentFileIsSaved())
+            if (await ValidateCurrentFileIsSaved())
             {
                 return;
             }
@@ -1155,7 +1156,7 @@ namespace DravoLio.ViewModels
         /// Returns true when the run must stop. A file with no path, or one whose name carries "*",
         /// prompts for save-and-run.
         /// </summary>
-        private bool ValidateCurrentFileIsSaved()
+        private async Task<bool> ValidateCurrentFileIsSaved()
         {
             bool flag = false;
 
@@ -1180,9 +1181,8 @@ namespace DravoLio.ViewModels
                     // This overload finds the browser through CurrentPane, so it needs a
                     // CodeEditor as the pane content.
                     var browser = (((ContentControl)this.CurrentPane).Content as CodeEditor).editorWebBrowser;
-                    // SaveFileHandler is async void and is not awaited, so the run may start
-                    // before the file is on disk.
-                    this.SaveFileHandler(browser);
+                    // The save is awaited, so the run starts once the file is on disk.
+                    await this.SaveFileHandler(browser);
                 }
                 else
                 {
@@ -1193,7 +1193,7 @@ namespace DravoLio.ViewModels
             return flag;
         }
 
-        private bool ValidateCurrentFileIsSaved(ChromiumWebBrowser browser)
+        private async Task<bool> ValidateCurrentFileIsSaved(ChromiumWebBrowser browser)
         {
             bool flag = false;
 
@@ -1213,7 +1213,7 @@ namespace DravoLio.ViewModels
                 {
                     flag = false;
 
-                    this.SaveFileHandler(browser);
+                    await this.SaveFileHandler(browser);
                 }
                 else
                 {
@@ -1431,7 +1431,7 @@ namespace DravoLio.ViewModels
                             // and line breaks in the file cannot end the call early.
                             browser.EvaluateScriptAsync("set('" + EncodeScriptString(content) + "')");
 
-                            this.SaveFileHandler(browser);
+                            await this.SaveFileHandler(browser);
                         }
                     }
                     else

@@ -4,6 +4,7 @@ using System.Text;
 using System.IO;
 using System.Linq;
 using System.Timers;
+using System.Threading.Tasks;
 
 using Telerik.Windows.Controls;
 using CefSharp;
@@ -191,7 +192,7 @@ namespace DravoLio.ViewModels
         {
             // Every command takes the editor's ChromiumWebBrowser as its parameter. The handlers
             // call JavaScript functions in its main frame.
-            SaveFileCommand = new RelayCommand<object>(SaveFileHandler);
+            SaveFileCommand = new RelayCommand<object>(async x => await SaveFileHandler(x));
             TextChangedCommand = new RelayCommand<object>(TextChangedHandler);
 
             UndoCommand = new RelayCommand<object>(UndoHandler);
@@ -225,7 +226,7 @@ namespace DravoLio.ViewModels
 
         #region Command Handlers
 
-        public async void SaveFileHandler(object args)
+        public async Task SaveFileHandler(object args)
         {
             var encoding = Encoding.UTF8;
             var browser = args as ChromiumWebBrowser;
@@ -409,7 +410,7 @@ namespace DravoLio.ViewModels
         /// The user is warned and then asked for a location. Declining the dialog returns false,
         /// which stops the run.
         /// </summary>
-        private bool ValidateCurrentFileExist(ChromiumWebBrowser browser)
+        private async Task<bool> ValidateCurrentFileExist(ChromiumWebBrowser browser)
         {
             var result = true;
 
@@ -435,11 +436,10 @@ namespace DravoLio.ViewModels
                 {
                     CurrentFileName = Path.GetFileName(saveFileDialog.FileName);
                     CurrentFilePath = saveFileDialog.FileName;
-                    // SaveFileHandler is async void and is not awaited, so it returns at its first
-                    // await. The file write and its own flag and header updates finish after the
-                    // lines below have run.
-                    SaveFileHandler(browser);
-                    CurrentFileIsSaved = true;
+                    // The save is awaited, so the file is written before the run goes on; a
+                    // completed save leaves the tab clean.
+                    await SaveFileHandler(browser);
+                    CurrentFileIsSaved = false;
                     CurrentPane.Header = CurrentFileName;
                 }
                 else
@@ -641,12 +641,12 @@ namespace DravoLio.ViewModels
         }
 
 
-        private void RunScriptHandler(object args)
+        private async void RunScriptHandler(object args)
         {
             var browser = args as ChromiumWebBrowser;
             // The checks run in this order: ensure a path exists, then ensure nothing is unsaved,
             // then settle the working directory. Each one can end the run.
-            if (!ValidateCurrentFileExist(browser))
+            if (!await ValidateCurrentFileExist(browser))
             {
                 return;
             }
