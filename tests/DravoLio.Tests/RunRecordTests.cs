@@ -121,6 +121,25 @@ namespace DravoLio.Tests
         }
 
         [Test]
+        public void AVpcRunFolderGivesTheSubjectAndObservationCounts()
+        {
+            WriteModel("run1", "$DATA pk.csv\n");
+            string runDirectory = Path.Combine(_directory, "vpc_dir1");
+            Directory.CreateDirectory(Path.Combine(runDirectory, "modelfit_dir1", "NM_run1"));
+            File.WriteAllText(Path.Combine(runDirectory, "version_and_option_info.txt"),
+                "Command:\r\nvpc run1.mod\r\n\r\nRun started: 2024-01-02 at 10:11:12\r\n");
+            File.WriteAllText(Path.Combine(runDirectory, "command.txt"), "vpc run1.mod\n");
+            File.WriteAllText(Path.Combine(runDirectory, "modelfit_dir1", "raw_results.csv"), "model,ofv\n1,123.4567\n");
+            File.WriteAllText(Path.Combine(runDirectory, "modelfit_dir1", "NM_run1", "psn.lst"),
+                " TOT. NO. OF INDIVIDUALS:       10\n TOT. NO. OF OBS RECS:      120\n");
+
+            RunRecordsDataPojo row = _service.GetModelList().Single();
+
+            Assert.AreEqual("10 / 120", row.IDAndObs);
+            StringAssert.EndsWith(@"vpc_dir1\modelfit_dir1\NM_run1\psn.xml", row.PsnXmlRelPath);
+        }
+
+        [Test]
         public void NewAndCopiedModelsAreAddedToTheRecordedOnes()
         {
             WriteModel("run1", "$DATA pk.csv\n");

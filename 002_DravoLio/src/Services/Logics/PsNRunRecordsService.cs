@@ -880,8 +880,8 @@ namespace DravoLio.Services.Logics
                     recordsDataPojoTemp.PsnXmlRelPath = directoryItem.Name + @"\NM_run" + (index + 1) + @"\psn.xml";
                     if (fileContent.Contains("vpc") || fileContent.Contains("bootstrap"))
                     {
-                        psnLstAbsPath = directoryItem.FullName + @"\" + directoryItem.Name + @"\modelfit_dir1\NM_run" + (index + 1) + @"\psn.lst";
-                        recordsDataPojoTemp.PsnXmlAbsPath = directoryItem.FullName + @"\" + directoryItem.Name + @"\modelfit_dir1\NM_run" + (index + 1) + @"\psn.xml";
+                        psnLstAbsPath = directoryItem.FullName + @"\modelfit_dir1\NM_run" + (index + 1) + @"\psn.lst";
+                        recordsDataPojoTemp.PsnXmlAbsPath = directoryItem.FullName + @"\modelfit_dir1\NM_run" + (index + 1) + @"\psn.xml";
                         recordsDataPojoTemp.PsnXmlRelPath = directoryItem.Name + @"\modelfit_dir1\NM_run" + (index + 1) + @"\psn.xml";
                     }
                     if (FileHelper.FileExists(psnLstAbsPath))
