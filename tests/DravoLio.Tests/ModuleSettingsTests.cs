@@ -1,5 +1,6 @@
 using DravoLio.Services.Logics;
 using DravoLio.Utilities.Commons;
+using DravoLio.Utilities.Helpers;
 using DravoLio.ViewModels;
 using Newtonsoft.Json.Linq;
 using NUnit.Framework;
@@ -116,6 +117,21 @@ namespace DravoLio.Tests
         private static RadioInfo Radio(List<MappingItemObject> rows, string column, string role)
         {
             return rows.Single(r => r.ID == column).HorizontalRadioInfos.Single(r => r.Key == role);
+        }
+
+        /// <summary>
+        /// PK and NCA keep a copy of the saved dose mapping to restore when the dose source
+        /// switches back.
+        /// </summary>
+        [Test]
+        public void ASavedMappingIsCopiedWhole()
+        {
+            JObject mapping = JObject.Parse("{\"ID\":\"ID\",\"dose_unit\":null,\"cmt\":1,\"covariates\":[\"AGE\",\"WT\"],\"time\":{\"name\":\"TIME\"}}");
+
+            JObject copy = JsonHelper.DeepCopy(mapping);
+
+            Assert.IsTrue(JToken.DeepEquals(mapping, copy), copy.ToString());
+            Assert.AreNotSame(mapping["time"], copy["time"]);
         }
 
         /// <summary>

@@ -166,7 +166,7 @@ namespace DravoLio.Utilities.Helpers
 
         /// <summary>
         /// Writes into the existing JObject and merges nested tables into any child object already
-        /// present. Values of types not listed here, such as long or null, are skipped silently.
+        /// present. Values of types not listed here are skipped silently.
         /// </summary>
         public static void HashTableToJObject(Hashtable hashtable, JObject jObject)
         {
@@ -176,6 +176,14 @@ namespace DravoLio.Utilities.Helpers
                 if (hashtable[key] is int)
                 {
                     jObject[key] = (int)hashtable[key];
+                }
+                else if (hashtable[key] is long)
+                {
+                    jObject[key] = (long)hashtable[key];
+                }
+                else if (hashtable[key] == null)
+                {
+                    jObject[key] = null;
                 }
                 else if (hashtable[key] is float)
                 {
@@ -216,8 +224,7 @@ namespace DravoLio.Utilities.Helpers
 
         /// <summary>
         /// Copies by round-tripping through a Hashtable. The result keeps only the value kinds
-        /// HashTableToJObject recognises. For example, integers parsed by Json.NET are long and are
-        /// not written back, and objects inside arrays do not survive.
+        /// HashTableToJObject recognises. For example, objects inside arrays do not survive.
         /// </summary>
         public static JObject DeepCopy(JObject jObject)
         {
