@@ -186,11 +186,11 @@ namespace DravoLio.ViewModels
         #region Psn_private methods
         private void UpdatePsnOriginalArguments(string str)
         {
-            // The lookbehind matches the text after "-categorical_covariates=". The lazy class
-            // stops at the first word boundary, so "-categorical_covariates=AGE,WT" gives "AGE".
-            if (RegexHelper.IsMatch(str, @"(?<=-categorical_covariates=)[^-]+?\b"))
+            // The lookbehind matches the text after "-categorical_covariates=". The value runs to
+            // the next blank, so "-categorical_covariates=AGE,WT" gives "AGE,WT".
+            if (RegexHelper.IsMatch(str, @"(?<=-categorical_covariates=)\S+"))
             {
-                PsnCategoricalCovariates = RegexHelper.GetMatchValue(str, @"(?<=-categorical_covariates=)[^-]+?\b");
+                PsnCategoricalCovariates = RegexHelper.GetMatchValue(str, @"(?<=-categorical_covariates=)\S+");
             }
             else
             {
@@ -259,7 +259,7 @@ namespace DravoLio.ViewModels
             // optionStr is the exact text searched for in the preview, and str is the pattern that
             // reads the value following it.
             var optionStr = " -" + key + "=";
-            var str = "(?<=-" + key + "=)[^-]+?\\b";
+            var str = "(?<=-" + key + "=)\\S+";
 
             // There are three cases. If the option is present with a value, that value is replaced
             // or removed. If it is present with no readable value, the new value is inserted after
