@@ -117,5 +117,24 @@ namespace DravoLio.Tests
             Assert.IsNull(qa.PsnContinuousCovariates);
             Assert.AreEqual("qa run1.mod -dvid=DVID -categorical_covariates=SEX", _modules.PsnExecuteArguments);
         }
+
+        [Test]
+        public void OptionValuesAreReplacedWhole()
+        {
+            // A list is changed and cleared as one value.
+            QaArgumentsViewModel qa = new QaArgumentsViewModel();
+            qa.PsnCategoricalCovariates = "AGE,WT";
+            Assert.AreEqual("AGE,WT", qa.PsnCategoricalCovariates);
+            qa.PsnCategoricalCovariates = "SEX";
+            Assert.AreEqual("qa run1.mod -dvid=DVID -categorical_covariates=SEX", _modules.PsnExecuteArguments);
+            qa.PsnCategoricalCovariates = "";
+            Assert.AreEqual("qa run1.mod -dvid=DVID", _modules.PsnExecuteArguments);
+
+            // A model name with a hyphen.
+            MimpArgumentsViewModel mimp = new MimpArgumentsViewModel();
+            mimp.PsnBaseModel = "run-1.mod";
+            Assert.AreEqual("run-1.mod", mimp.PsnBaseModel);
+            Assert.AreEqual("mimp  -base_model=run-1.mod", _modules.PsnExecuteArguments);
+        }
     }
 }

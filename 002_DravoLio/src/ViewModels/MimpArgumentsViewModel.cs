@@ -141,17 +141,17 @@ namespace DravoLio.ViewModels
         {
             // Reads from the property rather than from str, but the setter assigns the field
             // before calling here, so both hold the same text.
-            if (RegexHelper.IsMatch(this.PsnPreviewArguments, "(?<=-samples=)[^-\\s]+(?=\\s|$)"))
+            if (RegexHelper.IsMatch(this.PsnPreviewArguments, "(?<=-samples=)\\S+(?=\\s|$)"))
             {
-                this.PsnSamples = RegexHelper.GetMatchValue(this.PsnPreviewArguments, "(?<=-samples=)[^-\\s]+(?=\\s|$)");
+                this.PsnSamples = RegexHelper.GetMatchValue(this.PsnPreviewArguments, "(?<=-samples=)\\S+(?=\\s|$)");
             }
             else
             {
                 this.PsnSamples = null;
             }
-            if (RegexHelper.IsMatch(str, "(?<=-base_model=)[^-\\s]+(?=\\s|$)"))
+            if (RegexHelper.IsMatch(str, "(?<=-base_model=)\\S+(?=\\s|$)"))
             {
-                this.PsnBaseModel = RegexHelper.GetMatchValue(str, "(?<=-base_model=)[^-\\s]+(?=\\s|$)");
+                this.PsnBaseModel = RegexHelper.GetMatchValue(str, "(?<=-base_model=)\\S+(?=\\s|$)");
             }
             else
             {
@@ -159,9 +159,9 @@ namespace DravoLio.ViewModels
 
             }
 
-            if (RegexHelper.IsMatch(str, "(?<=-reg_model=)[^-\\s]+(?=\\s|$)"))
+            if (RegexHelper.IsMatch(str, "(?<=-reg_model=)\\S+(?=\\s|$)"))
             {
-                this.PsnRegModel = RegexHelper.GetMatchValue(str, "(?<=-reg_model=)[^-\\s]+(?=\\s|$)");
+                this.PsnRegModel = RegexHelper.GetMatchValue(str, "(?<=-reg_model=)\\S+(?=\\s|$)");
             }
             else
             {
@@ -170,17 +170,17 @@ namespace DravoLio.ViewModels
             }
 
 
-            if (RegexHelper.IsMatch(str, "(?<=-mi_model=)[^-\\s]+(?=\\s|$)"))
+            if (RegexHelper.IsMatch(str, "(?<=-mi_model=)\\S+(?=\\s|$)"))
             {
-                this.PsnMiModel = RegexHelper.GetMatchValue(str, "(?<=-mi_model=)[^-\\s]+(?=\\s|$)");
+                this.PsnMiModel = RegexHelper.GetMatchValue(str, "(?<=-mi_model=)\\S+(?=\\s|$)");
             }
             else
             {
                 this.PsnMiModel = null;
             }
-            if (RegexHelper.IsMatch(str, "(?<=-sim_model=)[^-\\s]+(?=\\s|$)"))
+            if (RegexHelper.IsMatch(str, "(?<=-sim_model=)\\S+(?=\\s|$)"))
             {
-                this.PsnSimModel = RegexHelper.GetMatchValue(str, "(?<=-sim_model=)[^-\\s]+(?=\\s|$)");
+                this.PsnSimModel = RegexHelper.GetMatchValue(str, "(?<=-sim_model=)\\S+(?=\\s|$)");
             }
             else
             {
@@ -226,13 +226,13 @@ namespace DravoLio.ViewModels
         }
 
         /// <summary>
-        /// A value is the text up to the next whitespace or the end, with no '-'. An empty value
-        /// removes the " -key=old" pair.
+        /// A value is the text up to the next whitespace or the end. An empty value removes the
+        /// " -key=old" pair.
         /// </summary>
         private void UpdatePsnPreviewArguments(string key, string value)
         {
             string keyWord = " -" + key + "=";
-            string pattern = "(?<=-" + key + "=)[^-\\s]+(?=\\s|$)";
+            string pattern = "(?<=-" + key + "=)\\S+(?=\\s|$)";
             if (PsnPreviewArguments.Contains(keyWord))
             {
                 if (RegexHelper.IsMatch(PsnPreviewArguments, pattern))
@@ -249,8 +249,8 @@ namespace DravoLio.ViewModels
                 }
                 else
                 {
-                    // Reached when the key is present but its value is empty or contains '-'. The
-                    // new value then replaces the text after the key.
+                    // Reached when the key is present but its value is empty. The new value then
+                    // replaces the text after the key.
                     if (!string.IsNullOrEmpty(value))
                     {
                         PsnPreviewArguments = new Regex(Regex.Escape(keyWord) + "\\S*").Replace(PsnPreviewArguments, m => keyWord + value, 1);
