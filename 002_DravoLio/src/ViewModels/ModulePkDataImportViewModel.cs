@@ -406,10 +406,10 @@ namespace DravoLio.ViewModels
                         weight_structure = "1/C";
                         break;
                     case "y_hat":
-                        weight_structure = "1/C/C";
+                        weight_structure = "1/Cpred";
                         break;
                     case "y_observed_sqt":
-                        weight_structure = "1/Cpred";
+                        weight_structure = "1/C/C";
                         break;
                     case "y_hat_sqt":
                         weight_structure = "1/Cpred/Cpred";
@@ -615,10 +615,10 @@ namespace DravoLio.ViewModels
                     weight_structure = "y_observed";
                     break;
                 case "1/C/C":
-                    weight_structure = "y_hat";
+                    weight_structure = "y_observed_sqt";
                     break;
                 case "1/Cpred":
-                    weight_structure = "y_observed_sqt";
+                    weight_structure = "y_hat";
                     break;
                 case "1/Cpred/Cpred":
                     weight_structure = "y_hat_sqt";
@@ -929,10 +929,10 @@ namespace DravoLio.ViewModels
                         weight_structure = "y_observed";
                         break;
                     case "1/C/C":
-                        weight_structure = "y_hat";
+                        weight_structure = "y_observed_sqt";
                         break;
                     case "1/Cpred":
-                        weight_structure = "y_observed_sqt";
+                        weight_structure = "y_hat";
                         break;
                     case "1/Cpred/Cpred":
                         weight_structure = "y_hat_sqt";

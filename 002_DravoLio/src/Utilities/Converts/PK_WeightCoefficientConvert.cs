@@ -16,8 +16,8 @@ namespace DravoLio.Utilities.Converts
         {
             { "uniform", "1" },
             { "y_observed", "1/C" },
-            { "y_hat", "1/C/C" },
-            { "y_observed_sqt", "1/Cpred" },
+            { "y_hat", "1/Cpred" },
+            { "y_observed_sqt", "1/C/C" },
             { "y_hat_sqt", "1/Cpred/Cpred" },
         };
 
@@ -39,7 +39,7 @@ namespace DravoLio.Utilities.Converts
         }
 
         /// <summary>
-        /// Reverse lookup by formula text, e.g. "1/C/C" gives "y_hat"; unmatched text is returned
+        /// Reverse lookup by formula text, e.g. "1/Cpred" gives "y_hat"; unmatched text is returned
         /// as entered.
         /// </summary>
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
