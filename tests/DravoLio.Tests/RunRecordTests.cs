@@ -137,6 +137,7 @@ namespace DravoLio.Tests
 
             Assert.AreEqual("10 / 120", row.IDAndObs);
             StringAssert.EndsWith(@"vpc_dir1\modelfit_dir1\NM_run1\psn.xml", row.PsnXmlRelPath);
+            Assert.AreEqual(runDirectory + @"\modelfit_dir1\NM_run1\psn.xml", row.PsnXmlAbsPath);
         }
 
         [Test]
