@@ -7,6 +7,7 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Xml.Linq;
 
 namespace DravoLio.Tests
@@ -111,6 +112,16 @@ namespace DravoLio.Tests
 
             Assert.AreEqual("data", ProjectHelper.GetInstance().OpenFile(_projectPath, "data/d1.xml").Root.Name.LocalName);
             Assert.IsTrue(ProjectFileRecoveryHelper.ValidateXmlInMasproj(_projectPath, EnvironmentMode.Project));
+        }
+
+        [Test]
+        public void AFailedProjectSetUpReleasesTheArchiveLock()
+        {
+            // The archive's folder does not exist, so the skeleton cannot be zipped.
+            Assert.Catch(() => ProjectHelper.GetInstance().InitProjectEnvironment(Path.Combine(_directory, "missing", "study.masproj"), _directory, "study"));
+
+            // An archive operation on another thread still gets the lock.
+            Assert.IsTrue(Task.Run(() => ProjectHelper.GetInstance().ExistsFile(_projectPath, "manifest.xml")).Wait(5000));
         }
 
         [Test]

@@ -249,46 +249,51 @@ namespace DravoLio.Utilities.Helpers
         public void InitProjectEnvironment(string projectFilePath, string projectDirectory, string projectName)
         {
             Mutex.WaitOne();
-            // The backslash-wrapped directory constants are used for the on-disk skeleton. The
-            // slash-suffixed *_DIRECTORY_NAME constants are the entry prefixes inside the zip.
-            string configDirectoryPath = projectDirectory + CONFIG_PROJECT_DIRECTORY;
-            Directory.CreateDirectory(configDirectoryPath);
+            try
+            {
+                // The backslash-wrapped directory constants are used for the on-disk skeleton. The
+                // slash-suffixed *_DIRECTORY_NAME constants are the entry prefixes inside the zip.
+                string configDirectoryPath = projectDirectory + CONFIG_PROJECT_DIRECTORY;
+                Directory.CreateDirectory(configDirectoryPath);
 
-            string dataDirectoryPath = projectDirectory + DATA_PROJECT_DIRECTORY;
-            Directory.CreateDirectory(dataDirectoryPath);
+                string dataDirectoryPath = projectDirectory + DATA_PROJECT_DIRECTORY;
+                Directory.CreateDirectory(dataDirectoryPath);
 
-            string extensionsDirectoryPath = projectDirectory + EXTENSIONS_PROJECT_DIRECTORY;
-            Directory.CreateDirectory(extensionsDirectoryPath);
+                string extensionsDirectoryPath = projectDirectory + EXTENSIONS_PROJECT_DIRECTORY;
+                Directory.CreateDirectory(extensionsDirectoryPath);
 
-            string manifestFilePath = projectDirectory + "/" + MANIFEST_PROJECT_FILENAME;
-            LinqToXmlHelper.CreateManifestXmlFile(manifestFilePath);
+                string manifestFilePath = projectDirectory + "/" + MANIFEST_PROJECT_FILENAME;
+                LinqToXmlHelper.CreateManifestXmlFile(manifestFilePath);
 
-            string assetsFilePath = projectDirectory + "/" + ASSETS_PROJECT_FILENAME;
-            LinqToXmlHelper.CreateAssetXmlFile(assetsFilePath);
+                string assetsFilePath = projectDirectory + "/" + ASSETS_PROJECT_FILENAME;
+                LinqToXmlHelper.CreateAssetXmlFile(assetsFilePath);
 
-            string workspaceFilePath = projectDirectory + "/" + WORKSPACE_PROJECT_FILENAME;
-            LinqToXmlHelper.CreateWorkspaceXmlFile(workspaceFilePath, projectDirectory);
+                string workspaceFilePath = projectDirectory + "/" + WORKSPACE_PROJECT_FILENAME;
+                LinqToXmlHelper.CreateWorkspaceXmlFile(workspaceFilePath, projectDirectory);
 
-            // The run record is written inside the extensions directory, so the zip stores it
-            // under extensions/ alongside the other skeleton content.
-            string psn_runrecordFilePath = projectDirectory + EXTENSIONS_PROJECT_DIRECTORY + PSNRUNRECORD_PROJECT_FILENAME;
-            LinqToXmlHelper.CreatePsNRunrecordXmlFile(psn_runrecordFilePath);
+                // The run record is written inside the extensions directory, so the zip stores it
+                // under extensions/ alongside the other skeleton content.
+                string psn_runrecordFilePath = projectDirectory + EXTENSIONS_PROJECT_DIRECTORY + PSNRUNRECORD_PROJECT_FILENAME;
+                LinqToXmlHelper.CreatePsNRunrecordXmlFile(psn_runrecordFilePath);
 
-            // The skeleton is zipped only after every file has been created, so the package
-            // contains them all.
-            ZipHelper.ZipFileFromDirectory(projectDirectory, projectFilePath, 4);
+                // The skeleton is zipped only after every file has been created, so the package
+                // contains them all.
+                ZipHelper.ZipFileFromDirectory(projectDirectory, projectFilePath, 4);
 
-            // Only the items this method created are removed, and projectDirectory itself is left
-            // in place. The psn run record goes away together with the extensions directory. There
-            // is no try/finally, so a failure before this point leaves the skeleton on disk and
-            // the mutex held.
-            FileHelper.DeleteDirOrFile(dataDirectoryPath);
-            FileHelper.DeleteDirOrFile(configDirectoryPath);
-            FileHelper.DeleteDirOrFile(extensionsDirectoryPath);
-            FileHelper.DeleteDirOrFile(workspaceFilePath);
-            FileHelper.DeleteDirOrFile(manifestFilePath);
-            FileHelper.DeleteDirOrFile(assetsFilePath);
-            Mutex.ReleaseMutex();
+                // Only the items this method created are removed, and projectDirectory itself is left
+                // in place. The psn run record goes away together with the extensions directory. A
+                // failure before this point leaves the skeleton on disk; the mutex is released.
+                FileHelper.DeleteDirOrFile(dataDirectoryPath);
+                FileHelper.DeleteDirOrFile(configDirectoryPath);
+                FileHelper.DeleteDirOrFile(extensionsDirectoryPath);
+                FileHelper.DeleteDirOrFile(workspaceFilePath);
+                FileHelper.DeleteDirOrFile(manifestFilePath);
+                FileHelper.DeleteDirOrFile(assetsFilePath);
+            }
+            finally
+            {
+                Mutex.ReleaseMutex();
+            }
         }
 
         /// <summary>
