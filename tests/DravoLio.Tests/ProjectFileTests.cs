@@ -105,10 +105,10 @@ namespace DravoLio.Tests
             File.WriteAllText(source, "<data/>");
             ProjectHelper.GetInstance().SaveFile(_projectPath, source, "data/d1.xml");
 
-            // The temp file to store is gone.
-            ProjectHelper.GetInstance().SaveFile(_projectPath, Path.Combine(_directory, "missing.xml"), "manifest.xml");
+            // The temp file to store is gone; the caller learns of it.
+            Assert.Catch(() => ProjectHelper.GetInstance().SaveFile(_projectPath, Path.Combine(_directory, "missing.xml"), "manifest.xml"));
             // The document cannot be staged: the temp folder has no data subfolder.
-            ProjectHelper.GetInstance().Save(_projectPath, "data/d1.xml", new XDocument(new XElement("other")));
+            Assert.Catch(() => ProjectHelper.GetInstance().Save(_projectPath, "data/d1.xml", new XDocument(new XElement("other"))));
 
             Assert.AreEqual("data", ProjectHelper.GetInstance().OpenFile(_projectPath, "data/d1.xml").Root.Name.LocalName);
             Assert.IsTrue(ProjectFileRecoveryHelper.ValidateXmlInMasproj(_projectPath, EnvironmentMode.Project));

@@ -95,10 +95,14 @@ namespace DravoLio.Utilities.Helpers
             }
             catch (Exception ex)
             {
+                // Passed on, so the caller does not go on as if the entry were saved.
                 _logger.Error(ex.Message);
+                throw;
             }
-
-            Mutex.ReleaseMutex();
+            finally
+            {
+                Mutex.ReleaseMutex();
+            }
         }
 
         public void SavePsNRunrecordFile(string projectPath, string tempSavePath, string entryName)
@@ -122,10 +126,14 @@ namespace DravoLio.Utilities.Helpers
             }
             catch (Exception ex)
             {
+                // Passed on, so the caller does not go on as if the entry were saved.
                 _logger.Error(ex.Message);
+                throw;
             }
-
-            Mutex.ReleaseMutex();
+            finally
+            {
+                Mutex.ReleaseMutex();
+            }
         }
 
         public void SavePlotFile(string projectPath, string newJsonPath, string newPlotUUid)
@@ -422,10 +430,14 @@ namespace DravoLio.Utilities.Helpers
             }
             catch (Exception ex)
             {
+                // Passed on, so the caller does not go on as if the entry were saved.
                 _logger.Error(ex.Message);
+                throw;
             }
-
-            Mutex.ReleaseMutex();
+            finally
+            {
+                Mutex.ReleaseMutex();
+            }
         }
 
         /// <summary>
