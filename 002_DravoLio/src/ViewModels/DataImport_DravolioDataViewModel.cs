@@ -717,6 +717,7 @@ namespace DravoLio.ViewModels
                     // With status 1 the message field is read as a string array and its first
                     // entry is shown.
                     ThrowExceptionDialog(((string[])updateResult["message"])[0]);
+                    return false;
                 }
                 else
                 {
@@ -763,6 +764,7 @@ namespace DravoLio.ViewModels
                     // The message table is keyed by culture name with an underscore, e.g. "zh-CN"
                     // looks up "zh_CN".
                     ThrowExceptionDialog(((Hashtable)rpcSturct["message"])[Thread.CurrentThread.CurrentUICulture.Name.Replace("-", "_")] as string);
+                    return false;
                 }
             }
             catch (XmlRpcFaultException xmlex)

@@ -110,7 +110,8 @@ namespace DravoLio.ViewModels
 						// 无法识别的单位等于没有
 						if (UnitCheckResult == true)
 						{
-							_updateUnitDelegate(_name, _dataType, value);
+							// A unit the service rejects fails the check too; a cleared unit stays valid.
+							UnitCheckResult = _updateUnitDelegate(_name, _dataType, value) || String.IsNullOrEmpty(_unit);
 						}
 					}
 
