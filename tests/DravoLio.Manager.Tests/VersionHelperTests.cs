@@ -1,5 +1,8 @@
 using dravolio_manager.Utility;
 using NUnit.Framework;
+using System;
+using System.Diagnostics;
+using System.IO;
 
 namespace DravoLio.Manager.Tests
 {
@@ -21,6 +24,27 @@ namespace DravoLio.Manager.Tests
         public void AnEmptyVersionLosesToAWellFormedOne()
         {
             Assert.AreEqual("1.3.0.0", VersionHelper.GetHigherVersion("", "1.3.0.0"));
+        }
+
+        [Test]
+        public void TheAppReleaseLineIsTheStudiosFileVersion()
+        {
+            // The manager sits beside DravoLio.exe; any versioned program stands in for it here.
+            string appDirectory = Path.Combine(Path.GetTempPath(), "manager-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(appDirectory);
+            string studio = typeof(Assert).Assembly.Location;
+            File.Copy(studio, Path.Combine(appDirectory, "DravoLio.exe"));
+            string savedDirectory = Commons.AppDirectory;
+            Commons.AppDirectory = appDirectory;
+            try
+            {
+                Assert.AreEqual(FileVersionInfo.GetVersionInfo(studio).FileVersion, VersionHelper.GetAppReleaseLine());
+            }
+            finally
+            {
+                Commons.AppDirectory = savedDirectory;
+                Directory.Delete(appDirectory, true);
+            }
         }
     }
 }

@@ -49,7 +49,7 @@ namespace dravolio_manager.Utility
         }
         public static String GetAppReleaseLine()
         {
-            string LocationFilePath = Assembly.GetEntryAssembly().Location;
+            string LocationFilePath = Commons.AppDirectory + "\\DravoLio.exe";
             FileVersionInfo info = FileVersionInfo.GetVersionInfo(LocationFilePath);
             string FileVersion = info.FileVersion;
             return FileVersion;
