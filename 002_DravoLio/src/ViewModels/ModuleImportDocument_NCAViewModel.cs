@@ -507,10 +507,9 @@ namespace DravoLio.ViewModels {
                         JWorkflowData[DICT_DATA]["dict_var_names"]["carry"] = new JArray();
                     }
                 }
-                // When the dose section has no sort list, it inherits the concentration dataset's
-                // sort list. This relies on the dose section and its `dict_var_names` already
-                // existing.
-                if (!JWorkflowData.ContainsKey(DICT_DATA_DOSE) || !((JObject)JWorkflowData[DICT_DATA_DOSE]).ContainsKey("dict_var_names") || !((JObject)JWorkflowData[DICT_DATA_DOSE]["dict_var_names"]).ContainsKey("sort"))
+                // When the dose section's `dict_var_names` has no sort list, it inherits the
+                // concentration dataset's sort list.
+                if (JWorkflowData.ContainsKey(DICT_DATA_DOSE) && ((JObject)JWorkflowData[DICT_DATA_DOSE]).ContainsKey("dict_var_names") && !((JObject)JWorkflowData[DICT_DATA_DOSE]["dict_var_names"]).ContainsKey("sort"))
                 {
                     JWorkflowData[DICT_DATA_DOSE]["dict_var_names"]["sort"] = new JArray(((JArray)JWorkflowData[DICT_DATA]["dict_var_names"]["sort"]).Values<string>().ToArray());
                 }

@@ -322,11 +322,11 @@ namespace DravoLio.ViewModels
                         JWorkflowData[DICT_DATA]["dict_var_names"]["carry"] = new JArray();
                     }
                 }
-                if (!JWorkflowData.ContainsKey(DICT_DATA_DOSE) || !((JObject)JWorkflowData[DICT_DATA_DOSE]).ContainsKey("dict_var_names") || !((JObject)JWorkflowData[DICT_DATA_DOSE]["dict_var_names"]).ContainsKey("sort"))
+                if (JWorkflowData.ContainsKey(DICT_DATA_DOSE) && ((JObject)JWorkflowData[DICT_DATA_DOSE]).ContainsKey("dict_var_names") && !((JObject)JWorkflowData[DICT_DATA_DOSE]["dict_var_names"]).ContainsKey("sort"))
                 {
                     JWorkflowData[DICT_DATA_DOSE]["dict_var_names"]["sort"] = new JArray(((JArray)JWorkflowData[DICT_DATA]["dict_var_names"]["sort"]).Values<string>().ToArray());
                 }
-                if (!JWorkflowData.ContainsKey(DICT_START_VALUES) || !((JObject)JWorkflowData[DICT_START_VALUES]).ContainsKey("dict_data_customized_start_values") || !((JObject)JWorkflowData[DICT_START_VALUES]["dict_data_customized_start_values"]).ContainsKey("dict_var_names") || !((JObject)JWorkflowData[DICT_START_VALUES]["dict_data_customized_start_values"]["dict_var_names"]).ContainsKey("sort"))
+                if (JWorkflowData.ContainsKey(DICT_START_VALUES) && ((JObject)JWorkflowData[DICT_START_VALUES]).ContainsKey("dict_data_customized_start_values") && ((JObject)JWorkflowData[DICT_START_VALUES]["dict_data_customized_start_values"]).ContainsKey("dict_var_names") && !((JObject)JWorkflowData[DICT_START_VALUES]["dict_data_customized_start_values"]["dict_var_names"]).ContainsKey("sort"))
                 {
                     JWorkflowData[DICT_START_VALUES]["dict_data_customized_start_values"]["dict_var_names"]["sort"] = new JArray(((JArray)JWorkflowData[DICT_DATA]["dict_var_names"]["sort"]).Values<string>().ToArray());
                 }
