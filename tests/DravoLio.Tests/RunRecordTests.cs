@@ -145,6 +145,7 @@ namespace DravoLio.Tests
         {
             WriteModel("run1", "$DATA pk.csv\n");
             WriteModel("run12", "$DATA pk.csv\n");
+            WriteModel("run3.1", "$DATA pk.csv\n");
             // The grid proposes "run" + (highest number + 1).
             int max = _service.GetMaxModelNoIndex();
             Assert.AreEqual(12, max);

@@ -148,9 +148,8 @@ namespace DravoLio.Services.Logics
                 {
                     fileShortName = FileHelper.GetFileShortName(modFile);
                     // The first run of digits in the short name is taken as the model number, for
-                    // example 12 from "run12". The pattern can also match a decimal such as "3.5",
-                    // and Convert.ToInt32 then throws.
-                    string pattern = @"\d+\.?\d*";
+                    // example 12 from "run12" and 3 from "run3.5".
+                    string pattern = @"\d+";
                     if (RegexHelper.IsMatch(fileShortName, pattern))
                     {
                         int tempIndex = Convert.ToInt32(RegexHelper.GetMatchValue(fileShortName, pattern));
